@@ -1,0 +1,19 @@
+using System;
+
+namespace Velrirex.Console.DataAbstractions
+{
+	/// <summary>
+	/// Selects rows between two row keys inside one partition.
+	/// </summary>
+	public interface IRangedQuery
+	{
+		string GetPartitionKey();
+
+		// ValueTuple<string, bool>， string is rowkey， bool isInclusive
+		(string, bool) GetLowRowKey();
+
+		(string, bool) GetHighRowKey();
+
+		long Count { get; }
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using Velrirex.Console.DataAbstractions;
+using Velrirex.Console.Localization;
+
+namespace Velrirex.Console.ClusterServices.RobotService.V1.DTO.Request
+{
+    /// <summary>
+    /// Body for updating a robot, with the same limits as creation: Name is required and at most 30
+    /// characters, Description at most 200, and at most 20 tags and 20 properties.
+    /// </summary>
+    public class UpdateRobotRequestDTO
+    {
+        [Description("robot name")]
+        [Required(ErrorMessageResourceName = nameof(Resource.ParameterCanNotBeNull),
+            ErrorMessageResourceType = typeof(Resource))]
+        [MaxLength(30,
+            ErrorMessageResourceName = nameof(Resource.ParameterMaximumLimit),
+            ErrorMessageResourceType = typeof(Resource))]
+        public string Name { get; set; }
+
+        [Description("robot description")]
+        [MaxLength(200,
+            ErrorMessageResourceName = nameof(Resource.ParameterMaximumLimit),
+            ErrorMessageResourceType = typeof(Resource))]
+        public string Description { get; set; }
+
+        [Description("tags, max 20 tags")]
+        [CollectionCount(20, "max 20 tags",
+            ErrorMessageResourceName = nameof(Resource.ParameterMaximumLimit),
+            ErrorMessageResourceType = typeof(Resource))]
+        public IList<string> Tags { get; set; }
+
+        [Description("max 20 Properties.")]
+        [CollectionCount(20, "max 20 properties.",
+            ErrorMessageResourceName = nameof(Resource.ParameterMaximumLimit),
+            ErrorMessageResourceType = typeof(Resource))]
+        public IDictionary<string, string> Properties { get; set; }
+    }
+}

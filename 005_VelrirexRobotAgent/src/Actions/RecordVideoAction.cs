@@ -1,0 +1,123 @@
+using System.Runtime.InteropServices;
+using SharedResources;
+
+namespace Velrirex.Robot.Agent.Actions;
+
+internal class RecordVideoAction : BaseAction
+{
+    private static readonly VelrirexLogger _logger = VelrirexLogger.GetLogger<RecordVideoAction>();
+    private readonly CancellationTokenSource _recordingTokenSource;
+    private AgentException _exception;
+
+    public RecordVideoAction(Options opt) : base(opt)
+    {
+        _recordingTokenSource = new CancellationTokenSource();
+    }
+
+    public override void CheckValid()
+    {
+        // Failures here throw ArgumentException, which Main turns into exit code -7.
+        if (string.IsNullOrWhiteSpace(Option.FfmpegPath))
+        {
+            throw new ArgumentException("ffmpeg path missing");
+        }
+
+        if (!File.Exists(Option.FfmpegPath))
+        {
+            throw new ArgumentException("ffmpeg is not exists in " + Option.FfmpegPath);
+        }
+
+        if (string.IsNullOrWhiteSpace(Option.RecordVideoOutputFileName))
+        {
+            throw new ArgumentException("video output path missing");
+        }
+    }
+
+    public override async Task Run()
+    {
+      
+    }
+
+    private void _ffmpeg_ErrorOccurred(Exception obj)
+    {
+        _logger.Error(obj, "recording error captrued");
+        // Only out-of-memory cancels recording; other errors are just logged.
+        if (obj is OutOfMemoryException)
+        {
+            _exception = new AgentException(ErrorCode.OutOfMemory);
+            _recordingTokenSource.Cancel();
+        }
+    }
+
+    [DllImport("user32.dll")]
+    private static extern bool SetProcessDPIAware();
+
+    public override Task Stop()
+    {
+        _recordingTokenSource?.Cancel();
+        return Task.CompletedTask;
+    }
+
+    public async Task Finish()
+    {
+        await Stop();
+    }
+
+    /// <summary>
+    /// Ends when the executor process exits, no longer exists (ArgumentException) or cannot be
+    /// inspected, or when the token is cancelled.
+    /// </summary>
+    private Task ExecutorMonitoring(int excutorProcessid, CancellationToken token)
+    {
+        return Task.Run(async () =>
+        {
+            while (!token.IsCancellationRequested)
+            {
+                try
+                {
+                    var process = System.Diagnostics.Process.GetProcessById(excutorProcessid);
+                    if (process.HasExited)
+                    {
+                        break;
+                    }
+
+                    // Polls once per second.
+                    await Task.Delay(TimeSpan.FromSeconds(1));
+                }
+                catch (ArgumentException _)
+                {
+                    break;
+                }
+                catch (InvalidOperationException _)
+                {
+                    break;
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e, "monitoring the executor process failed");
+                    break;
+                }
+            }
+
+            // Adds a further one-second wait after the loop ends, before the task completes.
+            await Task.Delay(TimeSpan.FromSeconds(1));
+            _logger.Debug("executor monitoring exit");
+        });
+    }
+
+    /// <summary>
+    /// Completes when 'q' is read from stdin; the token is checked only between reads, so a blocked
+    /// read keeps the task alive.
+    /// </summary>
+    private Task WaitingInput(CancellationToken token)
+    {
+        return Task.Run(() =>
+        {
+            var input = Console.Read();
+            while (!token.IsCancellationRequested && input != 'q')
+            {
+                input = Console.Read();
+            }
+        }, token);
+    }
+}

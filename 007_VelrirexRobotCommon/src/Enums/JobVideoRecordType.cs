@@ -1,0 +1,12 @@
+namespace Velrirex.Robot.Common.Enums
+{
+    /// <summary>
+    /// Stored as short; it chooses which executions keep their recordings.
+    /// </summary>
+    public enum JobVideoRecordType: short
+    {
+        All = 0,
+        ExecutionSucceeded = 1,
+        ExecutionFailed = 2,
+    }
+}

@@ -1,0 +1,10 @@
+namespace BraleVex.DataContract.Robot
+{
+    /// <summary>
+    /// Empty request; the user info refresh needs no parameters.
+    /// </summary>
+    public class ProxyRefreshConsoleUserInfoRequest
+    {
+        
+    }
+}

@@ -1,0 +1,119 @@
+using System.Linq;
+
+using BraleVex.DataContract.Robot;
+
+using Velrirex.Robot.Common.Enums;
+using Velrirex.Robot.Common.Log.V2.Domain;
+using Velrirex.Robot.Service.Abstractions.Entity;
+using Velrirex.Robot.Service.Base;
+
+namespace Velrirex.Robot.Service.Controller
+{
+    /// <summary>
+    /// Maps the agent's stored settings and scheduled-job records into the contract shapes sent
+    /// over the control interface. Each mapping returns null for a null source instead of throwing.
+    /// </summary>
+    internal static class DtoExtensions
+    {
+        /// <summary>
+        /// Sends the error code on as its integer value, so the integer must match the code the
+        /// caller expects. A null response is skipped silently.
+        /// </summary>
+        public static void Failed(this BaseResponse response, BraleVex.CommonLib.ErrorCodes errorCode) => response?.Failed((int)errorCode);
+
+        /// <summary>
+        /// 转换为 Dto
+        /// </summary>
+        public static RobotConfigurationDto ToDto(this Common.UserConfig config)
+        {
+            // A null config maps to a null DTO, so callers must handle a null result.
+            if (config is null) return null;
+            // EnterpriseConsoleVersion comes from the static helper rather than from config, so it
+            // reflects the value held at call time.
+            return new RobotConfigurationDto
+            {
+                CultureName = config.CULTURE_NAME,
+                IsRunOnStartup = config.STARTUP,
+
+                EnableLogStorageByDay = config.EnableLogStorageByDay,
+                EnableVideoStorageByDay = config.EnableVideoStorageByDay,
+                EnableVideoStorageBySize = config.EnableVideoStorageBySize,
+                LogStorageMaxDay = config.LogStorageMaxDay,
+                VideoStorageMaxDay = config.VideoStorageMaxDay,
+                VideoStorageMaxG = config.VideoStorageMaxG,
+
+                MinimizeWhenExecuting = config.MinimizeWhenExecuting,
+                EnablePipShareClipboard = config.EnablePipShareClipboard,
+                EnableErrorLogScreenshot = config.EnableErrorLogScreenshot,
+                EnableProgressNotice = config.EnableProgressNotice,
+                
+                EnterpriseConsoleVersion = Common.ConsoleVersionHelper.EnterpriseVersion,
+
+                RdpSessionHold = config.RdpSessionHold,
+                PrimaryScreenResolution = config.PrimaryScreenResolution,
+                ConsoleSessionHold = config.ConsoleSessionHold
+            };
+        }
+
+        /// <summary>
+        /// 转换为 TaskSchedulerDto
+        /// </summary>
+        public static TaskSchedulerDto ToDto(this Service.Abstractions.Entity.TaskScheduler p)
+        {
+            // A null job maps to a null DTO. Each nested trigger part (Monthly, Weekly, Cron) and
+            // RunJobOptions also stays null when its source is null, so the DTO keeps the same
+            // shape as the stored record.
+            if (p is null) return null;
+            // When the video record option is absent, recording is reported as disabled and the
+            // record type falls back to 任务结束后, so those fields always hold a value.
+            var dto = new TaskSchedulerDto
+            {
+                Id = p.Id,
+                Name = p.Name,
+                PackageId = p.PackageId,
+                PackageName = p.PackageName,
+                PackageSource = p.PackageSource,
+                PackageVersion = p.PackageVersion,
+                PackageVersionId = p.PackageVersionId,
+                TriggerType = p.TriggerType,
+                EndTime = p.EndTime,
+                StartTime = p.StartTime,
+                NextRunTime = p.NextRunTime,
+                Enabled = p.Enabled,
+                Trigger = p.Trigger is null ? null : new TaskSchedulerDto.TriggerModel
+                {
+                    Interval = p.Trigger.Interval,
+                    ExecuteTime = p.Trigger.ExecuteTime,
+                    Monthly = p.Trigger.Monthly is null ? null : new TaskSchedulerDto.TriggerModel.MonthlyTriggerModel
+                    {
+                        DayOfWeek = p.Trigger.Monthly.DayOfWeek,
+                        LoopType = p.Trigger.Monthly.LoopType,
+                        Nth = p.Trigger.Monthly.Nth,
+                    },
+                    Weekly = p.Trigger.Weekly is null ? null : new TaskSchedulerDto.TriggerModel.WeeklyTriggerModel
+                    {
+                        DayOfWeeks = p.Trigger.Weekly.DayOfWeeks
+                    },
+                    Cron = p.Trigger.Cron is null ? null : new TaskSchedulerDto.TriggerModel.CronTriggerModel
+                    {
+                        CronExpression = p.Trigger.Cron.CronExpression
+                    }
+                },
+                RunJobOption = p.RunJobOptions is null ? null : new RunJobOptionDto
+                {
+                    Arguments = p.RunJobOptions.Arguments?.To<BraleVex.DataContract.Robot.ArgumentItem>().ToList(),
+                    IsRunAsAdmin = p.RunJobOptions.RunAsAdmin,
+                    EnableRecordVideo = p.RunJobOptions.VideoRecordOption?.EnableRecord ?? false,
+                    VideoRecordType = (p.RunJobOptions.VideoRecordOption?.RecordType ?? Common.Enums.JobVideoRecordType.任务结束后).To<BraleVex.DataContract.Robot.Enums.JobVideoRecordType>(),
+                    IsNeedScreenshot = p.RunJobOptions.IsNeedScreenshot,
+                    Timeout = p.RunJobOptions.Timeout.To<TimeoutSettingDto>()
+                },
+                OnRobotBusyAction = p.OnRobotBusyAction.To<OnRobotBusyActionEnum>(),
+                RetryOnFailedCount = p.RetryOnFailedCount,
+            };
+
+            // Arguments stay null when the source is null and become a new list otherwise.
+            return dto;
+        }
+    }
+}

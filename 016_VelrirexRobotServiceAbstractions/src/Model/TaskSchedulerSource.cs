@@ -1,0 +1,14 @@
+using Velrirex.Robot.Common.Interface;
+using Velrirex.Robot.Common.Models.TaskScheduler;
+
+namespace Velrirex.Robot.Service.Abstractions.Model
+{
+    /// <summary>
+    /// Console is implicitly 1.
+    /// </summary>
+    public enum TaskSchedulerSource
+    {
+        Local = 0,
+        Console
+    }
+}

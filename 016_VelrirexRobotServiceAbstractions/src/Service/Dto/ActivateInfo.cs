@@ -1,0 +1,36 @@
+using Velrirex.Robot.Common;
+using Velrirex.Robot.Common.Enums;
+using Velrirex.Robot.Dto;
+using System;
+
+namespace Velrirex.Robot.Service.Abstractions.Service.Dto
+{
+    /// <summary>
+    /// HTTP verb used for a console call.
+    /// </summary>
+    public enum ConsoleRequestType
+    {
+        Get = 0,
+        Post = 1,
+        Put = 2,
+        Delete = 3,
+        Patch = 4,
+    }
+
+    /// <summary>
+    /// Controls when a job's recording is sent to the console.
+    /// </summary>
+    public enum VideoReportMode : short
+    {
+        ReportOnlyWhenSucceeded = 0,
+        ReportOnlyWhenFailed = 1,
+        NoReport = 2,
+        AlwaysReport = 3,
+    }
+
+    public enum ActivityType
+    {
+        AiHub = 0,
+        Console = 1
+    }
+}

@@ -1,0 +1,14 @@
+namespace Velrirex.Robot.Service.Abstractions.Service.Dto
+{
+    /// <summary>
+    /// Pauses the job with this id.
+    /// </summary>
+    public class PauseJobRequest : UserRequestBase
+    {
+        public string JobId { get; set; }
+
+        public PauseJobRequest(string windowsUserName, string sid) : base(windowsUserName, sid)
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace ExecutionService.Abstractions.Enum
+{
+    public enum LogQuerySource
+    {
+        /// <summary>
+        /// Values take the implicit numbers 0 to 2, so adding one in the middle shifts them.
+        /// </summary>
+        File,Robot,Database
+    }
+}

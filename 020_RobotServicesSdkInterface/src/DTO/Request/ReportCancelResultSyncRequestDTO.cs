@@ -1,0 +1,21 @@
+using System;
+
+namespace RobotServices.Sdk.Interface.DTO.Request
+{
+    public class ReportCancelResultSyncRequestDTO
+    {
+        /// <summary>
+        /// Unknown is fixed at 999; ErrorCode defaults to 0, which matches no named value, so read
+        /// it only when Success is false.
+        /// </summary>
+        public enum CancelResultSyncErrorCode
+        { 
+            Unknown = 999,
+        }
+
+        public Guid MessageId { get; set; }
+        public bool Success { get; set; }
+        public CancelResultSyncErrorCode ErrorCode { get; set; }
+        public string Message { get; set; }
+    }
+}
