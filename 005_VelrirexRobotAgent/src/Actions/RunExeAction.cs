@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO.Pipes;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Reactive.Subjects;
 using Velrirex.Robot.Agent.Models;
 using SharedResources;
@@ -15,6 +16,7 @@ internal class RunExeAction : BaseAction
     private readonly Subject<string> _subject = new();
     private Process _process;
     private StreamWriter _writer;
+    private Task _sending = Task.CompletedTask;
     public RunExeAction(Options opt) : base(opt)
     {
         _enablePipeline = !string.IsNullOrWhiteSpace(Option.NamedpipeName);
@@ -22,11 +24,12 @@ internal class RunExeAction : BaseAction
         {
             // Batches output lines every 0.5 s or every 99 lines, whichever comes first; Concat
             // sends the batches one at a time, so lines stay in order on the pipe.
-            _subject.Buffer(TimeSpan.FromSeconds(0.5), 99)
+            _sending = _subject.Buffer(TimeSpan.FromSeconds(0.5), 99)
                 .Where(x => x.Count > 0)
                 .Select(list => Observable.FromAsync(() => SendLogs(list)))
                 .Concat()
-                .Subscribe( _subjectCancelTokenSource.Token);
+                .LastOrDefaultAsync()
+                .ToTask(_subjectCancelTokenSource.Token);
 
         }
 
@@ -45,8 +48,8 @@ internal class RunExeAction : BaseAction
         var processInfo =
             new ProcessStartInfo(Option.ExeFilePath)
             {
-                RedirectStandardError = true,
-                RedirectStandardOutput = true,
+                RedirectStandardError = _enablePipeline,
+                RedirectStandardOutput = _enablePipeline,
                 UseShellExecute = false,
                 CreateNoWindow = true
             };
@@ -92,6 +95,9 @@ internal class RunExeAction : BaseAction
             // early output is lost.
             _process.BeginOutputReadLine();
             _process.BeginErrorReadLine();
+            string processName;
+            try { processName = _process.ProcessName; }
+            catch (InvalidOperationException) { processName = Path.GetFileNameWithoutExtension(processInfo.FileName); }
             // ProcessInfo is sent first, before any batch of log lines can be written.
             await _writer.WriteLineAsync(new PipeMessage()
             {
@@ -99,7 +105,7 @@ internal class RunExeAction : BaseAction
                 Body = new PipeMessage.ProcessInfo()
                 {
                     ProcessId = _process.Id,
-                    ProcessName = _process.ProcessName
+                    ProcessName = processName
                 }.ToString()
             }.ToString());
         }
@@ -108,8 +114,9 @@ internal class RunExeAction : BaseAction
         _process.WaitForExit();
         if (_enablePipeline)
         {
-            // Flushes the last partial buffer. Run can return before that batch has been written.
+            // Flushes the last partial buffer and waits until that batch has been written.
             _subject.OnCompleted();
+            await _sending;
         }
 
         // The agent exits with the child's exit code.

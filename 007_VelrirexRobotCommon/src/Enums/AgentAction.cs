@@ -1,11 +1,11 @@
 namespace Velrirex.Robot.Common.Enums
 {
     /// <summary>
-    /// None stands for no agent action requested.
+    /// Nothing stands for no agent action requested.
     /// </summary>
     public enum AgentAction
     {
-        None,
+        Nothing,
         RecordVideo,
         RunExe
     }

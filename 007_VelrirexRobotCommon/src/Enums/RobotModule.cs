@@ -6,6 +6,8 @@ namespace Velrirex.Robot.Common.Enums
     public enum RobotModule
     {
         Monitor,
-        Service
+        Service,
+        Console,
+        RobotMonitorService
     }
 }

@@ -12,6 +12,8 @@ namespace Velrirex.Robot.Common.Enums
         /// <summary>
         /// 非交互模式
         /// </summary>
-        User = 1
+        User = 1,
+        Host = 2,
+        Console = 3
     }
 }

@@ -26,7 +26,7 @@ namespace Velrirex.Robot.Common.Telemetry
             this._edition = edition;
         }
 
-        protected void ReportEvent(EventType key, Dictionary<string, string> infos)
+        protected void ReportEvent(EventType key, Dictionary<string, string> infos = null)
         {
             if (infos == null) { infos = new Dictionary<string, string>(); }
 

@@ -3,7 +3,7 @@ using BraleVex.DataContract;
 using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
 using Velrirex.DataType.Console;
-using Velrirex.SharedResources;
+using SharedResources;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using Velrirex.Robot.Platform.Factory;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
-using VelrirexLogger = Velrirex.Robot.SharedResources.VelrirexLogger;
+using VelrirexLogger = SharedResources.VelrirexLogger;
 namespace Velrirex.Robot.Service.Manager;
 
 /// <summary>

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Velrirex.Robot.SharedResources;
+using SharedResources;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Service.Worker.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Newtonsoft.Json;
-using VelrirexLogger = Velrirex.Robot.SharedResources.VelrirexLogger;
+using VelrirexLogger = SharedResources.VelrirexLogger;
 
 namespace Velrirex.Robot.Service.Worker.ScheduleJob;
 

@@ -7,7 +7,7 @@ using Velrirex.Robot.Common;
 using Velrirex.Robot.Service.BL.LogProcess;
 using Velrirex.Robot.Service.Worker.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
-using VelrirexLogger = Velrirex.Robot.SharedResources.VelrirexLogger;
+using VelrirexLogger = SharedResources.VelrirexLogger;
 
 namespace Velrirex.Robot.Service.Worker.ScheduleJob;
 
