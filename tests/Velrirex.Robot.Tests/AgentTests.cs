@@ -78,6 +78,7 @@ public class AgentTests
     [InlineData("-a", "RunExe")]                      // CheckValid: no --exeFilePath
     [InlineData("-a", "nothing")]                     // parse failure: values are case-sensitive
     [InlineData("-a", "RunExe", "--exeArguments", "-c x")] // parse failure: an argument taken for an option
+    [InlineData("-a", "RecordVideo", "--ffmpegPath", "/no/ffmpeg", "--recordVideoOutputFileName", "v.mp4")] // CheckValid: no ffmpeg there
     public void OptionErrors_ExitWithOptionErrorCode(params string[] args)
     {
         Assert.Equal(249, RunAgent(args)); // -7 on Linux

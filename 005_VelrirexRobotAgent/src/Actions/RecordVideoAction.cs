@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 using SharedResources;
 
@@ -35,7 +36,58 @@ internal class RecordVideoAction : BaseAction
 
     public override async Task Run()
     {
-      
+        if (OperatingSystem.IsWindows())
+        {
+            SetProcessDPIAware();
+        }
+
+        var token = _recordingTokenSource.Token;
+        // Records until the executor process exits or, without one, until 'q' is typed.
+        var waiting = Option.ExecutorProcessId.HasValue
+            ? ExecutorMonitoring(Option.ExecutorProcessId.Value, token)
+            : WaitingInput(token);
+        try
+        {
+            var args = new List<string>();
+            if (Option.RecordFramerate > 0)
+            {
+                args.AddRange(new[] { "-framerate", Option.RecordFramerate.ToString() });
+            }
+
+            // On Linux the screen is the X display named in DISPLAY.
+            args.AddRange(OperatingSystem.IsWindows()
+                ? new[] { "-f", "gdigrab", "-i", "desktop" }
+                : new[] { "-f", "x11grab", "-i", Environment.GetEnvironmentVariable("DISPLAY") ?? ":0" });
+            args.AddRange(new[] { "-c:v", "libx264", "-pix_fmt", "yuv420p" });
+            if (Option.RecordCrf.HasValue)
+            {
+                args.AddRange(new[] { "-crf", Option.RecordCrf.Value.ToString() });
+            }
+
+            args.AddRange(new[] { "-y", Option.RecordVideoOutputFileName });
+            var info = new ProcessStartInfo(Option.FfmpegPath, args) { RedirectStandardInput = true, UseShellExecute = false };
+            using var ffmpeg = Process.Start(info);
+            await Task.WhenAny(waiting, ffmpeg.WaitForExitAsync(), Task.Delay(Timeout.Infinite, token));
+            if (!ffmpeg.HasExited)
+            {
+                // 'q' makes ffmpeg write the end of the file before it exits.
+                await ffmpeg.StandardInput.WriteAsync('q');
+                await ffmpeg.StandardInput.FlushAsync();
+                await ffmpeg.WaitForExitAsync();
+            }
+
+            _logger.Debug("ffmpeg exit with code " + ffmpeg.ExitCode);
+        }
+        catch (Exception e)
+        {
+            _ffmpeg_ErrorOccurred(e);
+        }
+
+        await Finish();
+        if (_exception != null)
+        {
+            throw _exception;
+        }
     }
 
     private void _ffmpeg_ErrorOccurred(Exception obj)
@@ -113,10 +165,10 @@ internal class RecordVideoAction : BaseAction
     {
         return Task.Run(() =>
         {
-            var input = Console.Read();
+            var input = System.Console.Read();
             while (!token.IsCancellationRequested && input != 'q')
             {
-                input = Console.Read();
+                input = System.Console.Read();
             }
         }, token);
     }
