@@ -1,4 +1,5 @@
 using System;
+using ConsoleVersion = Velrirex.Robot.Common.ConsoleVersion;
 
 namespace BraleVex.DataContract.Robot
 {

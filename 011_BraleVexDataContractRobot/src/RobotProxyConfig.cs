@@ -1,4 +1,4 @@
-using BraleVex.DataContract.Enums;
+using Privilege = Velrirex.Robot.Common.Enums.Privilege;
 
 namespace BraleVex.DataContract.Robot
 {

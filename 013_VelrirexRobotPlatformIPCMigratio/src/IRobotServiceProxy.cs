@@ -1,4 +1,3 @@
-using BraleVex.CommonLib.Constants;
 using BraleVex.DataContract;
 using BraleVex.DataContract.Robot;
 using Velrirex.DataType.Console;

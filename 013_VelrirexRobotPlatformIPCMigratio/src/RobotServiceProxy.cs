@@ -1,5 +1,5 @@
 using BraleVex.DataContract;
-using BraleVex.DataContract.Enums;
+using Privilege = Velrirex.Robot.Common.Enums.Privilege;
 using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
 using Velrirex.DataType.Console;

@@ -1,5 +1,4 @@
 using Velrirex.DataType.Console;
-using Velrirex.Robot.Platform.FrameworkMigration.ClientService;
 using Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp;
 using Velrirex.Robot.Platform.IPCMigration.Models;
 using BraleVex.CommonLib;

@@ -5,7 +5,6 @@ using BraleVex.DataContract;
 using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
 using Velrirex.DataType.Console;
-using Velrirex.Robot.Platform.FrameworkMigration;
 using Velrirex.Robot.Platform.IPCMigration.Adapter.Robot;
 using Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp;
 using Velrirex.Robot.Platform.IPCMigration.Models;

@@ -1,0 +1,9 @@
+namespace Velrirex.Robot.Platform.IPCMigration.Adapter
+{
+    /// <summary>
+    /// Marks a connection adapter, of either end.
+    /// </summary>
+    public interface IConnectionAdapter
+    {
+    }
+}
