@@ -10,9 +10,9 @@ namespace Velrirex.Console.DataAbstractions
 		string GetPartitionKey();
 
 		// ValueTuple<string, bool>， string is rowkey， bool isInclusive
-		(string, bool) GetLowRowKey();
+		(string RowKey, bool IsInclusive) GetLowRowKey();
 
-		(string, bool) GetHighRowKey();
+		(string RowKey, bool IsInclusive) GetHighRowKey();
 
 		long Count { get; }
 	}

@@ -12,5 +12,11 @@ namespace Velrirex.Console.DataAbstractions
 		Minute = 1,
 
 		Hour = 2,
+
+		Seconds = Second,
+
+		Minutes = Minute,
+
+		Hours = Hour,
 	}
 }

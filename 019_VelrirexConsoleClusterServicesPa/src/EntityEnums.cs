@@ -95,6 +95,11 @@ namespace Velrirex.Console.ClusterServices.PackageService
         /// 属性
         /// </summary>
         Property = 3,
+
+        /// <summary>
+        /// 输入 (same value as In)
+        /// </summary>
+        Input = In,
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Velrirex.Console.Framework.ValueObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;

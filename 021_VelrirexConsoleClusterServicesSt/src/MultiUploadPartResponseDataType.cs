@@ -7,6 +7,7 @@ namespace Velrirex.Console.ClusterServices.StorageService
         /// </summary>
         None = 1,
         Header = 2,
-        ContentHeader = 3
+        ContentHeader = 3,
+        Content = ContentHeader,
     }
 }

@@ -8,6 +8,10 @@ namespace Velrirex.Console.ClusterServices.StorageService
         SingleFile = 1,
         MultiPart = 2,
         Combine = 3,
-        CombineByConsole = 4
+        CombineByConsole = 4,
+        Singlefile = SingleFile,
+        Multipart = MultiPart,
+        Block = MultiPart,
+        CombineByString = Combine,
     }
 }

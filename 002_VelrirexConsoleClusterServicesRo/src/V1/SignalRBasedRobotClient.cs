@@ -2,7 +2,6 @@ using Velrirex.Console.ClusterServices.ExecutionService.Abstractions.V1.Entity;
 using Velrirex.Console.ClusterServices.PackageService;
 using Velrirex.Console.ClusterServices.RobotClient.Model;
 using Velrirex.Console.ClusterServices.RobotService;
-using Velrirex.Console.ClusterServices.RobotService.DTO.Request;
 using Velrirex.Console.ClusterServices.RobotService.Enums;
 using Velrirex.Console.ClusterServices.RobotService.V1.DTO.Request;
 using Velrirex.Console.ClusterServices.RobotService.V1.Entity;

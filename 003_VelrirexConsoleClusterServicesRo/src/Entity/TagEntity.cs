@@ -1,4 +1,3 @@
-using Velrirex.Console.Framework.Entities;
 using System;
 using System.Collections.Generic;
 

@@ -8,5 +8,8 @@ namespace Velrirex.Console.ClusterServices.RobotService.Enums
         Inactive,
         Active,
         Limited,
+        ConsoleLocked,
+        ConsoleUnlocked,
+        RDPSession,
     }
 }

@@ -64,5 +64,60 @@ public enum RobotHubExceptionCode
     /// <summary>
     /// 机器人协议包解析失败/未知机器人状态/Protocol is too broken robot will disconnect with hub
     /// </summary>
-    InternalError
+    InternalError,
+
+    ClientError,
+
+    ClientNotConnected,
+
+    ConnectionExpired,
+
+    InternalServerError,
+
+    InvalidAccessToken,
+
+    InvalidArgument,
+
+    InvalidConnectionString,
+
+    InvalidToken,
+
+    LicenseNotMatched,
+
+    LowerThanMinimumRequiredApiVersion,
+
+    MachineMismatch,
+
+    ServerError,
+
+    UserAccountSuspended,
+
+    VersionDifferent,
+
+    // Names under which the clients report a code listed above; they keep its number.
+    Duplicate = DuplicateConnection,
+    InvalidClientId = InvalidRobotId,
+    NoLicenseAvailable = LicenseOutOfQuota,
+    ServerDoesNotSupportLongPolling = UnsupportedTransportType,
+    TokenInvalidClient = InvalidClient,
+    TokenInvalidRequest = InvalidRequest,
+    TokenInvalidGrant = InvalidGrant,
+    TokenUnauthorizedClient = UnauthorizedClient,
+    TokenUnsupportedGrantType = UnsupportedGrantType,
+    TokenInvalidScope = InvalidScope,
+    TokenInvalidTarget = InvalidTarget,
+    TokenServerException = GetTokenInvalid,
+    TokenServerNetworkError = NetworkError,
+    OAuthInvalidClient = InvalidClient,
+    OAuthInvalidRequest = InvalidRequest,
+    OAuthInvalidGrant = InvalidGrant,
+    OAuthUnauthorizedClient = UnauthorizedClient,
+    OAuthUnsupportedGrantType = UnsupportedGrantType,
+    OAuthInvalidScope = InvalidScope,
+    OAuthInvalidTarget = InvalidTarget,
+    OAuthUnknownError = GetTokenInvalid,
+    CallTokenServerFailed = NetworkError,
+    LongPollingFailed = UnsupportedTransportType,
+    UnknowError = UnknownException,
+    RequestParameterIsNotCorrect = InvalidRequest
 }

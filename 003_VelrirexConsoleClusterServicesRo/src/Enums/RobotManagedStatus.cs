@@ -12,6 +12,10 @@ namespace Velrirex.Console.ClusterServices.RobotService.Enums
         /// <summary>
         /// 未被托管
         /// </summary>
-        Unmanaged
+        Unmanaged,
+        /// <summary>
+        /// 未设置
+        /// </summary>
+        NA
     }
 }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Velrirex.Console.ClusterServices.RobotService.Enums;
 using Velrirex.Console.DataAbstractions;
-using Velrirex.Console.Framework;
 using Velrirex.Console.Localization;
 
 namespace Velrirex.Console.ClusterServices.RobotService.DTO.Request

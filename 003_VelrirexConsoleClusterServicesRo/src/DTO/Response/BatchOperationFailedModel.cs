@@ -1,5 +1,4 @@
 using Velrirex.Console.ClusterServices.RobotService.Entity;
-using Velrirex.Console.Framework.Entities;
 using System;
 
 namespace Velrirex.Console.ClusterServices.RobotService.DTO.Response

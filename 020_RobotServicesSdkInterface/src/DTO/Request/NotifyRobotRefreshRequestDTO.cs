@@ -9,10 +9,11 @@ namespace RobotServices.Sdk.Interface.DTO.Request
     }
 
     /// <summary>
-    /// Tells the robot which data to reload; TaskScheduler is currently the only value.
+    /// Tells the robot which data to reload.
     /// </summary>
     public enum NotifyRobotRefreshDataType
     {
         TaskScheduler,
+        JobStatusChanged,
     }
 }

@@ -11,6 +11,7 @@ namespace RobotServices.Sdk.Interface.DTO.Request
         public enum PauseResultSyncErrorCode
         { 
             Unknown = 999,
+            RobotNotSupport,
         }
 
         public Guid MessageId { get; set; }
