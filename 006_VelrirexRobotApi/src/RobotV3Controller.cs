@@ -137,7 +137,7 @@ namespace Velrirex.Robot.Api
 
                 #region Check Params
                 if (string.IsNullOrWhiteSpace(req.FilePath)) throw new ArgumentNullException(nameof(req.FilePath));
-                if (!File.Exists(req.FilePath)) throw new FileNotFoundException("file not found", req.FilePath);
+                if (!System.IO.File.Exists(req.FilePath)) throw new FileNotFoundException("file not found", req.FilePath);
                 if (string.IsNullOrWhiteSpace(req.Name)) throw new ArgumentNullException(nameof(req.Name));
                 if (string.IsNullOrWhiteSpace(req.Version)) throw new ArgumentNullException(nameof(req.Version));
                 if (string.IsNullOrWhiteSpace(req.PublishUser)) throw new ArgumentNullException(nameof(req.PublishUser));
@@ -164,7 +164,7 @@ namespace Velrirex.Robot.Api
                 #region Check Params
 
                 if (string.IsNullOrWhiteSpace(req.DgsPath)) throw new ArgumentNullException(nameof(req.DgsPath));
-                if (!File.Exists(req.DgsPath)) throw new FileNotFoundException(req.DgsPath);
+                if (!System.IO.File.Exists(req.DgsPath)) throw new FileNotFoundException(req.DgsPath);
                 #endregion
 
                 var res = await ExecuteDgsFile(WindowsUserName, req);

@@ -25,5 +25,10 @@ namespace Velrirex.Robot.Common.Enums
         /// 远程调用webapi
         /// </summary>
         WebApi = 3,
+
+        /// <summary>
+        /// Console调用webapi
+        /// </summary>
+        ConsoleApi = 4,
     }
 }

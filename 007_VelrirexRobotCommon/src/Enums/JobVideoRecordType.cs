@@ -8,5 +8,11 @@ namespace Velrirex.Robot.Common.Enums
         All = 0,
         ExecutionSucceeded = 1,
         ExecutionFailed = 2,
+        Success = ExecutionSucceeded,
+        Failure = ExecutionFailed,
+        AlwaysRecord = All,
+        Together = All,
+        Basic = All,
+        任务结束后 = All,
     }
 }

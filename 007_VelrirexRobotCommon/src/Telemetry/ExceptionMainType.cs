@@ -13,5 +13,9 @@ namespace Velrirex.Robot.Common.Telemetry
         /// 与Console通信异常
         /// </summary>
         ConsoleCommunicationService,
+        /// <summary>
+        /// 服务异常
+        /// </summary>
+        Service,
     }
 }

@@ -13,7 +13,10 @@ namespace BraleVex.DataContract.Robot.Enums
         InWaitingQueue = 5,
         Preparing = 6,
         Aborted = 7,
-        Cancelled = 8
+        Cancelled = 8,
+        Aborting = 9,
+        PreparingRequired = 10,
+        Pausing = 11
     }
 
     /// <summary>
@@ -26,7 +29,11 @@ namespace BraleVex.DataContract.Robot.Enums
         Console = 2,
         ProjectFolder = 3,
         Marketplace = 4,
-        DgsFile = 5
+        DgsFile = 5,
+        /// <summary>
+        /// The same source as ProjectFolder
+        /// </summary>
+        Velrirex = ProjectFolder
     }
 
     /// <summary>
@@ -37,5 +44,11 @@ namespace BraleVex.DataContract.Robot.Enums
         All = 0,
         ExecutionSucceeded = 1,
         ExecutionFailed = 2,
+        Success = ExecutionSucceeded,
+        Failure = ExecutionFailed,
+        AlwaysRecord = All,
+        Together = All,
+        Basic = All,
+        任务结束后 = All,
     }
 }

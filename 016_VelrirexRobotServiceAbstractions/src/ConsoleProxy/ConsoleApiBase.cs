@@ -1,4 +1,3 @@
-using Velrirex.Robot.Common.Consts;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy.Dto;
 using Velrirex.Robot.Service.Abstractions.Dto;
 using Velrirex.Robot.Service.Abstractions.Entity;

@@ -1,9 +1,7 @@
-using Velrirex.Robot.Service.Abstractions.Common;
 using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
-using Velrirex.Robot.Service.Abstractions.Worker.Service.Dto;
 using Newtonsoft.Json;
 using Velrirex.Robot.Common.Models;
 

@@ -18,6 +18,13 @@ namespace Velrirex.Robot.Service.Abstractions.Model
             ConsoleVersion = consoleVersion;
         }
 
+        /// <summary>
+        /// Console version, activation type and sku are left unset.
+        /// </summary>
+        public ActivateRequestModel(string sid, string license, string connectionString) : this(sid, license, connectionString, default, default, default)
+        {
+        }
+
         public string ConnectionString { get; set; }
 
         public ConsoleVersion ConsoleVersion { get; set; }

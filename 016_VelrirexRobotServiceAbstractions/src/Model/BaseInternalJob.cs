@@ -159,7 +159,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
         /// </summary>
         public bool IsNeedDownloadDgs => Source == JobSource.OnlineDgs || Source == JobSource.Console;
 
-        public bool IsNeedExecutor => PackageType == Common.Enums.PackageType.NetWorkflow;
+        public bool IsNeedExecutor => PackageType == Common.Enums.PackageType.VelrirexDgs;
 
         public bool IsConsolePackage => Source == JobSource.OnlineDgs || Source == JobSource.Console;
 
@@ -341,8 +341,8 @@ namespace Velrirex.Robot.Service.Abstractions.Model
             Arguments = option.Arguments;
             // Recording is on only when the option exists and is explicitly true.
             EnableRecord = option.VideoRecordOption?.EnableRecord == true;
-            // Playback is used when no record type is given.
-            VideoRecordType = option.VideoRecordOption?.RecordType ?? Common.Enums.JobVideoRecordType.Playback;
+            // All is used when no record type is given.
+            VideoRecordType = option.VideoRecordOption?.RecordType ?? Common.Enums.JobVideoRecordType.All;
             RunAsAdmin = option.RunAsAdmin;
             IsNeedScreenshot = option.IsNeedScreenshot;
 

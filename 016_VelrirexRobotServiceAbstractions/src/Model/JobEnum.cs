@@ -15,7 +15,10 @@ namespace Velrirex.Robot.Service.Abstractions.Model
         InWaitingQueue = 5,
         Preparing = 6,
         Aborted = 7,
-        Cancelled = 8
+        Cancelled = 8,
+        Aborting = 9,
+        PreparingRequired = 10,
+        Pausing = 11
     }
 
     /// <summary>
@@ -28,6 +31,10 @@ namespace Velrirex.Robot.Service.Abstractions.Model
         Console = 2,
         ProjectFolder = 3,
         Marketplace = 4,
-        DgsFile = 5
+        DgsFile = 5,
+        /// <summary>
+        /// The same source as ProjectFolder
+        /// </summary>
+        Velrirex = ProjectFolder
     }
 }

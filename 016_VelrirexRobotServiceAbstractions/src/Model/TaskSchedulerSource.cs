@@ -1,6 +1,3 @@
-using Velrirex.Robot.Common.Interface;
-using Velrirex.Robot.Common.Models.TaskScheduler;
-
 namespace Velrirex.Robot.Service.Abstractions.Model
 {
     /// <summary>

@@ -2,22 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using BraleVex.Nuget.Config;
-using Velrirex.PackageLoader;
-using Velrirex.PackageLoader.Services;
-using BraleVex.DataAccess;
 using Velrirex.Robot.Workflow.Package;
-using Velrirex.Project.Converter;
-using BraleVex.DataAccess.Utility;
-using Velrirex.Project.Models;
-using Velrirex.Workflow.Utility;
-using BraleVex.CommonLib.Services.NugetDownloader;
-using Velrirex.MigrationTool;
-using Velrirex.Workflow.Constants;
-using BraleVex.CommonLib.Constants;
-using Velrirex.PackageLoader.Config;
-using BraleVex.CommonLib.Services.NugetDownloader.Nuget;
-using BraleVex.CommonLib.Services.Projects;
 using Velrirex.Robot.Common.Enums;
 using System.Net.Http;
 using Newtonsoft.Json;
@@ -34,9 +19,9 @@ namespace Velrirex.Robot.Workflow.Package
         {
             switch (type)
             {
-                case Common.Enums.PackageType.Dgs:
+                case Common.Enums.PackageType.VelrirexDgs:
                     return DgsArgumentsDefinition.FromJson(jsonContent)?.Arguments;
-                case Common.Enums.PackageType.Clickterm:
+                case Common.Enums.PackageType.Clicknium:
                     return ClickniumArgumentsDefinition.FromJson(jsonContent)?.Arguments;
             }
 

@@ -1,10 +1,4 @@
-using BraleVex.CommonLib.Cryptography;
-using BraleVex.CommonLib.Services.Projects;
-using Velrirex.PackageLoader.Entities;
-using Velrirex.PackageLoader.Services;
-using Velrirex.Robot.Workflow.Extensions;
 using Velrirex.Robot.Workflow.Project;
-using GlobalDependencyResolution.Exceptions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SharedResources;

@@ -1,14 +1,7 @@
-using BraleVex.DataAccess;
-using Velrirex.PackageLoader.Entities;
-using Velrirex.PackageLoader.Services;
 using Velrirex.Robot.Common.Enums;
-using Velrirex.Robot.Workflow.Extensions;
 using Velrirex.Robot.Workflow.Project;
-using GlobalDependencyResolution.Exceptions;
-using Ionic.Zip;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SharedResources;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;

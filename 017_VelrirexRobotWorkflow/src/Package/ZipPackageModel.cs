@@ -1,21 +1,11 @@
-using BraleVex.CommonLib.Cryptography;
-using Velrirex.Project.Converter;
-using Velrirex.PackageLoader.Config;
-using Velrirex.PackageLoader.Entities;
-using Velrirex.Project.Models;
 using Velrirex.Robot.Common.Enums;
-using Velrirex.Robot.Workflow.Extensions;
 using Velrirex.Robot.Workflow.Project;
-using GlobalDependencyResolution.Exceptions;
 using Ionic.Zip;
-using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SharedResources;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
-using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -55,9 +45,9 @@ namespace Velrirex.Robot.Workflow.Package
             // only if new types are added.
             switch (model.GetProjectType())
             {
-                case PackageType.Dgs:
+                case PackageType.VelrirexDgs:
                     return new DgsModel(model);
-                case PackageType.Clickterm:
+                case PackageType.Clicknium:
                     return new ClickniumPackageModel(model);
             }
 
@@ -87,9 +77,9 @@ namespace Velrirex.Robot.Workflow.Package
 
             switch (model.GetProjectType())
             {
-                case PackageType.Dgs:
+                case PackageType.VelrirexDgs:
                     return new DgsModel(model);
-                case PackageType.Clickterm:
+                case PackageType.Clicknium:
                     return new ClickniumPackageModel(model);
             }
 
@@ -342,11 +332,11 @@ namespace Velrirex.Robot.Workflow.Package
             // Dgs.
             if (this.ProjectDefinition?.ProjectType?.ToLower() == "clicknium")
             {
-                return PackageType.Clickterm;
+                return PackageType.Clicknium;
             }
             else
             {
-                return PackageType.Dgs;
+                return PackageType.VelrirexDgs;
             }
         }
     }

@@ -1,4 +1,3 @@
-using Velrirex.Project.Converter;
 using Velrirex.Project.Models;
 using Velrirex.Robot.Workflow.Package;
 using System;

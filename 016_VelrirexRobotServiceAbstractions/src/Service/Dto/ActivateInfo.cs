@@ -1,6 +1,5 @@
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
-using Velrirex.Robot.Dto;
 using System;
 
 namespace Velrirex.Robot.Service.Abstractions.Service.Dto

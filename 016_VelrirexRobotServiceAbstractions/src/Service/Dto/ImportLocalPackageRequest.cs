@@ -17,5 +17,9 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         public ImportLocalPackageRequest(string windowsUserName, string sid) : base(windowsUserName, sid)
         {
         }
+
+        public ImportLocalPackageRequest(string windowsUserName) : base(windowsUserName, null)
+        {
+        }
     }
 }

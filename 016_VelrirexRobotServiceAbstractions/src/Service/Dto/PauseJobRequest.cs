@@ -10,5 +10,9 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         public PauseJobRequest(string windowsUserName, string sid) : base(windowsUserName, sid)
         {
         }
+
+        public PauseJobRequest(string windowsUserName) : base(windowsUserName, null)
+        {
+        }
     }
 }

@@ -10,5 +10,9 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         public ResumeJobRequest(string windowsUserName, string sid) : base(windowsUserName, sid)
         {
         }
+
+        public ResumeJobRequest(string windowsUserName) : base(windowsUserName, null)
+        {
+        }
     }
 }

@@ -13,6 +13,10 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         {
         }
 
+        public StopJobRequest(string windowsUserName) : base(windowsUserName, null)
+        {
+        }
+
         /// <summary>
         /// Copies JobId and UserName from another request under a new Windows user; the sid is
         /// dropped and set to null.

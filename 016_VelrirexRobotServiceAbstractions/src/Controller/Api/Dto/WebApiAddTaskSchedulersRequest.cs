@@ -1,4 +1,4 @@
-using Velrirex.Robot.Service.Abstractions.Entity;
+using TaskScheduler = Velrirex.Robot.Service.Abstractions.Entity.TaskScheduler;
 using Newtonsoft.Json;
 namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
 {

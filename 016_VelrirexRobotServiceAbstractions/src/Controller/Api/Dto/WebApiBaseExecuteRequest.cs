@@ -48,7 +48,7 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
         {
             // Every job started this way is marked as triggered by the local API and never runs in
             // a local RDP session, whatever the caller sent.
-            req.TriggeredBy = JobTriggeredType.LocalAPI;
+            req.TriggeredBy = JobTriggeredType.WebApi;
             req.EnableRecordVideo = this.EnableRecordVideo;
             req.VideoRecordType = VideoRecordType;
             req.RunAsAdmin = this.RunAsAdmin;

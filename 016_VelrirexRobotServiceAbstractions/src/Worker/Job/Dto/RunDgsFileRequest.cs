@@ -10,6 +10,10 @@ namespace Velrirex.Robot.Service.Abstractions.Worker.Job.Dto
         public RunDgsFileRequest(string windowsUserName, string sid) : base(windowsUserName, sid)
         {
         }
+
+        public RunDgsFileRequest(string windowsUserName) : base(windowsUserName, null)
+        {
+        }
         /// <summary>
         /// Dgs文件路径
         /// </summary>
