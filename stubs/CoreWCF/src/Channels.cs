@@ -37,8 +37,9 @@ namespace CoreWCF.Channels
 
         public static Message CreateMessage(MessageVersion version, System.ServiceModel.Channels.MessageFault fault, string action)
         {
+            // A fault without its own action takes the WS-Addressing 1.0 fault action.
             return new Message(System.ServiceModel.Channels.Message.CreateMessage(version.Version, fault.Code,
-                fault.Reason.GetMatchingTranslation().Text, action));
+                fault.Reason.GetMatchingTranslation().Text, action ?? "http://www.w3.org/2005/08/addressing/soap/fault"));
         }
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. The host-builder extensions: they record the net.tcp
-// address, the services and their endpoints in the host's services. No listener is started here.
+// 013_VelrirexRobotPlatformIPCMigratio calls. The host-builder extensions: Kestrel listens on the
+// net.tcp address and hands each connection to a net.tcp session serving the configured endpoints.
 using System.Net;
 using CoreWCF.Channels;
 using CoreWCF.Description;
+using CoreWCF.Dispatcher;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Connections;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -36,13 +38,40 @@ namespace CoreWCF.Configuration
             Services[typeof(TService)].Endpoints.Add(new ServiceEndpoint(typeof(TContract), binding, address));
             return this;
         }
+
+        internal List<EndpointHost> Hosts { get; } = new List<EndpointHost>();
+
+        /// <summary>
+        /// Gives each endpoint its channel dispatcher and applies the service's behaviours to them.
+        /// </summary>
+        internal void Open()
+        {
+            foreach (var description in Services.Values)
+            {
+                var host = new ServiceHostBase();
+                foreach (var endpoint in description.Endpoints)
+                {
+                    var dispatcher = new ChannelDispatcher();
+                    host.ChannelDispatchers.Add(dispatcher);
+                    Hosts.Add(new EndpointHost(endpoint, description.ServiceType, dispatcher));
+                }
+
+                foreach (var behavior in description.ServiceType.GetCustomAttributes(true).OfType<IServiceBehavior>())
+                {
+                    behavior.Validate(description, host);
+                    behavior.AddBindingParameters(description, host, description.Endpoints, new BindingParameterCollection());
+                    behavior.ApplyDispatchBehavior(description, host);
+                }
+            }
+        }
     }
 
     public static class ServiceModelExtensions
     {
         public static IWebHostBuilder UseNetTcp(this IWebHostBuilder webHostBuilder, IPAddress address, int port)
         {
-            return webHostBuilder.ConfigureServices(services => services.AddSingleton(new IPEndPoint(address, port)));
+            return webHostBuilder.ConfigureKestrel(options =>
+                options.Listen(new IPEndPoint(address, port), listen => listen.UseConnectionHandler<NetTcpConnectionHandler>()));
         }
 
         public static IServiceCollection AddServiceModelServices(this IServiceCollection services)
@@ -61,7 +90,9 @@ namespace CoreWCF.Configuration
 
         public static IApplicationBuilder UseServiceModel(this IApplicationBuilder app, Action<IServiceBuilder> configureServices)
         {
-            configureServices(app.ApplicationServices.GetRequiredService<ServiceBuilder>());
+            var builder = app.ApplicationServices.GetRequiredService<ServiceBuilder>();
+            configureServices(builder);
+            builder.Open();
             return app;
         }
     }
