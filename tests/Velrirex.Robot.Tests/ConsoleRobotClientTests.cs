@@ -70,8 +70,8 @@ public class ConsoleRobotClientTests
         public override Task QueryJobLogsAsync(Guid queryId, QueryRunInstanceLogRequestDTO req, CancellationToken token) => Task.CompletedTask;
     }
 
-    /// <summary>Starts the test console, then connects and registers a robot to it.</summary>
-    static async Task<(WebApplication App, SignalRBasedRobotClient Client)> Connect(Calls calls)
+    /// <summary>Starts the test console on loopback: the token endpoint and the robot hub.</summary>
+    internal static async Task<WebApplication> StartConsole(Calls calls)
     {
         var builder = WebApplication.CreateBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
@@ -86,6 +86,13 @@ public class ConsoleRobotClientTests
         });
         app.MapHub<RobotHub>("/v2/robothub");
         await app.StartAsync();
+        return app;
+    }
+
+    /// <summary>Starts the test console, then connects and registers a robot to it.</summary>
+    static async Task<(WebApplication App, SignalRBasedRobotClient Client)> Connect(Calls calls)
+    {
+        var app = await StartConsole(calls);
         var url = app.Urls.First();
 
         var client = new SignalRBasedRobotClient(new RobotClientOptions

@@ -9,6 +9,12 @@ namespace Velrirex.Robot.Common.Enums
 
         Active = 1,
 
-        Limited = 2
+        Limited = 2,
+
+        Locked = 3,
+
+        Unlocked = 4,
+
+        RDPSession = 5
     }
 }

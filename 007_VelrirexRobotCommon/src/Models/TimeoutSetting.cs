@@ -12,7 +12,10 @@ namespace Velrirex.Robot.Common.Models
         {
             Second ,
             Minute ,
-            Hour 
+            Hour ,
+            Seconds = Second,
+            Minutes = Minute,
+            Hours = Hour
         }
 
         /// <summary>

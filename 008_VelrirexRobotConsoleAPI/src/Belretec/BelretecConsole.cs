@@ -656,7 +656,7 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
                                 LogAt = log.Timestamp,
 
                                 Content = log.Content,
-                                LogLevel = log.Level,
+                                LogLevel = (DTO.LogLevel)log.Level,
                                 Screenshot = screenshotUrl
                             };
 

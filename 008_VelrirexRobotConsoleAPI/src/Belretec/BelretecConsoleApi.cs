@@ -21,6 +21,22 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
         {
         }
 
+        public override Task<LoginResponse> Login(LoginRequest req, CancellationToken token = default)
+        {
+            // No sign-on call: the same fixed token as RefreshToken, for the account given.
+            return Task.FromResult(new LoginResponse()
+            {
+                ApiUrl = this.ApiUrl,
+                AuthenticationUrl = this.SSOUrl,
+                Account = req.Account,
+                AcquireTime = new DateTime(1980, 1, 1),
+                Token = "belretec_placeholder",
+                RefreshToken = "belretec_placeholder",
+                TokenExpireIn = int.MaxValue,
+                Properties = req.Properties
+            });
+        }
+
         public override Task<string> GetConsoleData(string dataType, string id, string accessToken, CancellationToken token = default)
         {
             // Returns an empty JSON object so callers that parse the result still get valid JSON.

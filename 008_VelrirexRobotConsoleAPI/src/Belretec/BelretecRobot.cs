@@ -68,11 +68,12 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
             _websocketUri = new Uri(u, robotId);
             _registerCode = registerCode;
             _registerKey = registerKey;
-            _client = new WebsocketClient(_websocketUri, null);
+            _client = new WebsocketClient(_websocketUri, (Func<ClientWebSocket>)null);
             // Subscriptions are made once here, so reconnects of the same client reuse these
             // handlers.
             _client.MessageReceived.Subscribe(msg => OnMessage(msg));
             _client.DisconnectionHappened.Subscribe(d => OnDisconnect(d));
+            _client.ReconnectionHappened.Subscribe(r => OnOpened(_client, EventArgs.Empty));
         }
 
         /// <summary>

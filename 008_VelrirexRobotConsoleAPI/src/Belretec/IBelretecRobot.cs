@@ -40,6 +40,9 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
         /// <summary>
         /// 失败
         /// </summary>
-        Failed = 2
+        Failed = 2,
+
+        Cancel = Cancelled,
+        Fail = Failed
     }
 }

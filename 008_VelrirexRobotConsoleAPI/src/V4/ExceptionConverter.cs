@@ -47,7 +47,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
         /// The message comes from the parsed body when there is content, otherwise from RestSharp's
         /// ErrorMessage; if the body does not parse as JSON, msg is null.
         /// </summary>
-        public static ConsoleException ToException(RestResponse response)
+        public static ConsoleException ToException(this RestResponse response)
         {
             BaseErrorResponse errRes = null;
             string msg;

@@ -5,7 +5,7 @@ using Serilog.Sinks.SystemConsole.Themes;
 using System;
 using System.Threading;
 
-namespace Velrirex.Robot.ConsoleAPI.V4
+namespace Velrirex.Robot.Platform.FrameworkMigration.Logging
 {
     internal static class LoggerExtensions
     {

@@ -1,5 +1,4 @@
 using Velrirex.Console.ClusterServices.StorageService;
-using Velrirex.Robot.Common.Extensions;
 using Velrirex.Robot.ConsoleAPI.V4.Dto;
 using Newtonsoft.Json;
 using SharedResources;

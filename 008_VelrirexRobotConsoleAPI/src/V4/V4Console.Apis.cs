@@ -19,10 +19,8 @@ using Velrirex.Console.ClusterServices.RobotService.DTO;
 using Velrirex.Console.ClusterServices.RobotService.DTO.Request;
 using Velrirex.Console.ClusterServices.RobotService.Entity;
 using Velrirex.Console.ClusterServices.RobotService.Enums;
-using Velrirex.Console.ClusterServices.RobotService.Enums.Errors;
 using Velrirex.Console.ClusterServices.StorageService;
 using Velrirex.Console.DataAbstractions;
-using Velrirex.Console.Framework.DependencyInjection;
 using Velrirex.Console.Framework.DTO;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
@@ -45,7 +43,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using RobotServices.Sdk.Interface.DTO.Request;
-using StorageService.Abstractions.DTO;
+using PauseJobRequest = Velrirex.Robot.Service.Abstractions.Worker.Console.Dto.PauseJobRequest;
+using ResumeJobRequest = Velrirex.Robot.Service.Abstractions.Worker.Console.Dto.ResumeJobRequest;
 using PackageVersionArgument = Velrirex.Console.ClusterServices.PackageService.PackageVersionArgument;
 using RobotTaskSchedulerDTO = Velrirex.Console.ClusterServices.RobotService.DTO.RobotTaskSchedulerDTO;
 using RunInstanceResult = Velrirex.Console.ClusterServices.ExecutionService.RunInstanceResult;
@@ -904,7 +903,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                     Arguments = p.Arguments?.Select(q => new ArgumentDto()
                     {
                         Default = q.DefaultValue,
-                        Direction = q.Direction,
+                        Direction = (Direction)q.Direction,
                         Name = q.Name,
                         Type = q.Type,
                         IgnoreValueSupportCheck = q.IgnoreSupportCheck ?? false,
@@ -1690,7 +1689,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
             }, 3);
 
 
-            await uploadSasTool.UploadStreamByMultiPartAsync(uploadUri, fs, progress);
+            await uploadSasTool.UploadStreamByMultiPartAsync(uploadUri, fs, progress, CancellationToken.None);
 
 
             return uploadSuccess;
@@ -2181,7 +2180,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
         {
             get
             {
-                return ConsoleVersion.v4;
+                return ConsoleVersion.V4;
             }
         }
 

@@ -7,6 +7,8 @@ using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker.Console.Dto;
 using RobotServices.Sdk.Interface.DTO.Request;
 using SharedResources;
+using PauseJobRequest = Velrirex.Robot.Service.Abstractions.Worker.Console.Dto.PauseJobRequest;
+using ResumeJobRequest = Velrirex.Robot.Service.Abstractions.Worker.Console.Dto.ResumeJobRequest;
 
 namespace Velrirex.Robot.ConsoleAPI.V4;
 

@@ -168,9 +168,9 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
         /// loop, and the delay runs after every attempt, so a failing console is not retried
         /// without a pause.
         /// </summary>
-        private async Task _heartbeat()
+        private async Task _heartbeat(CancellationTokenSource cts)
         {
-            while (!_heartbeatCancellationTokenSource.IsCancellationRequested)
+            while (!cts.IsCancellationRequested)
             {
                 try
                 {
@@ -203,15 +203,15 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
             }
         }
         /// <summary>
-        /// Each call creates a new token source; calling it twice without Stop leaves the first
-        /// loop running.
+        /// Each call creates a new token source and cancels the one before, so only one loop runs.
         /// </summary>
         protected virtual void StartHeartbeat()
         {
-            this._heartbeatCancellationTokenSource = new CancellationTokenSource();
+            this._heartbeatCancellationTokenSource?.Cancel();
+            var cts = this._heartbeatCancellationTokenSource = new CancellationTokenSource();
             // StartNew with an async delegate returns a Task<Task>, so this task completes at the
             // first await and does not follow the loop.
-            _heartbeatTask = Task.Factory.StartNew(_heartbeat, this._heartbeatCancellationTokenSource.Token);
+            _heartbeatTask = Task.Factory.StartNew(() => _heartbeat(cts), cts.Token);
         }
 
         /// <summary>

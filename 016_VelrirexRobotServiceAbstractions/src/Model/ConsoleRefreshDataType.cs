@@ -5,6 +5,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
     /// </summary>
     public enum ConsoleRefreshDataType
     {
-        TaskScheduler = 0
+        TaskScheduler = 0,
+        JobStatusChanged = 1
     }
 }

@@ -25,6 +25,14 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         ReportOnlyWhenFailed = 1,
         NoReport = 2,
         AlwaysReport = 3,
+        ReportOnlySucceeded = ReportOnlyWhenSucceeded,
+        ReportOnlyFailed = ReportOnlyWhenFailed,
+        Never = NoReport,
+        Always = AlwaysReport,
+        Success = ReportOnlyWhenSucceeded,
+        Failure = ReportOnlyWhenFailed,
+        All = AlwaysReport,
+        Abort = 4,
     }
 
     public enum ActivityType

@@ -11,6 +11,11 @@ namespace Velrirex.Console.ClusterServices.ExecutionService
         ReportOnlyWhenSucceeded = 1,
         ReportOnlyWhenFailed = 2,
         AlwaysRecord = 3,
-        AlwaysReport = 4
+        AlwaysReport = 4,
+        NoRecord = NeverRecord,
+        WithSuccess = ReportOnlyWhenSucceeded,
+        WithFailure = ReportOnlyWhenFailed,
+        WithSuccessAndFailure = AlwaysReport,
+        WithAbort = 5
     }
 }
