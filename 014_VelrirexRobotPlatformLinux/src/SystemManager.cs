@@ -23,15 +23,21 @@ public class SystemManager : ISystemManager
         return false;
     }
 
+    /// <summary>
+    /// The monitor starts with the session through an XDG autostart entry, the user's or the
+    /// machine's.
+    /// </summary>
     public bool IsMonitorRunOnStartup(string sid)
     {
-        throw new NotImplementedException();
+        return File.Exists(Path.Combine(UserManager.InternalGetUserHomePath(sid), ".config", "autostart", MonitorAutostartFileName));
     }
 
     public bool IsMonitorRunOnStartupOnMachine()
     {
-        throw new NotImplementedException();
+        return File.Exists(Path.Combine("/etc/xdg/autostart", MonitorAutostartFileName));
     }
+
+    private const string MonitorAutostartFileName = Consts.ProductName + ".desktop";
 
     public void RemoveMonitorRunOnStartup(string sid)
     {

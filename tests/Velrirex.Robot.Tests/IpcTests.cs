@@ -10,8 +10,10 @@ namespace Velrirex.Robot.Tests;
 
 /// <summary>
 /// The service's net.tcp IPC endpoint (013's WcfNetTcpServer) answered by 013's own WCF client, on a
-/// free loopback port given through the ProxyServer address setting.
+/// free loopback port given through the ProxyServer address setting. Its handlers on the static
+/// service events outlive it, so it shares a collection with the service tests.
 /// </summary>
+[Collection("net.tcp")]
 public class IpcTests
 {
     private static (WcfNetTcpServer Server, string Address) StartServer()

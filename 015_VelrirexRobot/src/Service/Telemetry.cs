@@ -1,6 +1,5 @@
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Telemetry;
-using Velrirex.Robot.Platform.FrameworkMigration.Web;
 using SharedResources;
 
 namespace Velrirex.Robot.Service;
@@ -18,6 +17,11 @@ public class Telemetry : BaseServiceTelemetry
         : base(consoleUserId, consoleUserName, userMachineCode, edition)
     {
     }
+
+    /// <summary>
+    /// Reports an event sent in by a client, such as the monitor.
+    /// </summary>
+    public void ReportLog(string eventName, Dictionary<string, string> infos) => ReportEvent(eventName, infos);
 
     /// <summary>
     /// Events are accepted but nothing is sent; the empty task keeps the call non-blocking.

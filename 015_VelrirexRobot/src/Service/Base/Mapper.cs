@@ -19,16 +19,14 @@ using BraleVex.CommonAPI.Models.V3.Agent;
 using Velrirex.Robot.Service.BL;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Dto;
 using Velrirex.Robot.Workflow.Package;
-using Velrirex.Robot.Platform.Factory.Base;
 using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
-using Velrirex.DataType.Console;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 
 namespace Velrirex.Robot.Service.Base;
 
-public class Mapper
+public static class Mapper
 {
     private static IMapper _mapper;
     /// <summary>
@@ -43,7 +41,7 @@ public class Mapper
         _mapper = config.CreateMapper();
     }
 
-    public static T To<T>(object src)
+    public static T To<T>(this object src)
     {
         return _mapper.Map<T>(src);
     }
@@ -52,7 +50,7 @@ public class Mapper
     /// Select is lazy, so nothing is mapped until the result is enumerated, and enumerating it
     /// twice maps every item twice.
     /// </summary>
-    public static IEnumerable<T> To<T>(IEnumerable<object> src)
+    public static IEnumerable<T> To<T>(this IEnumerable<object> src)
     {
         return src.Select(To<T>);
     }

@@ -2,9 +2,7 @@ using System.Linq;
 
 using BraleVex.DataContract.Robot;
 
-using Velrirex.Robot.Common.Enums;
-using Velrirex.Robot.Common.Log.V2.Domain;
-using Velrirex.Robot.Service.Abstractions.Entity;
+using Velrirex.Robot.Common.Models;
 using Velrirex.Robot.Service.Base;
 
 namespace Velrirex.Robot.Service.Controller
@@ -56,6 +54,38 @@ namespace Velrirex.Robot.Service.Controller
         }
 
         /// <summary>
+        /// 转换为 UserConfigModel, the reverse of ToDto; the console session user becomes the unlock
+        /// user.
+        /// </summary>
+        public static Abstractions.Model.UserConfigModel ToModel(this RobotConfigurationDto dto)
+        {
+            if (dto is null) return null;
+            return new Abstractions.Model.UserConfigModel
+            {
+                CULTURE_NAME = dto.CultureName,
+                STARTUP = dto.IsRunOnStartup,
+
+                EnableLogStorageByDay = dto.EnableLogStorageByDay,
+                EnableVideoStorageByDay = dto.EnableVideoStorageByDay,
+                EnableVideoStorageBySize = dto.EnableVideoStorageBySize,
+                LogStorageMaxDay = dto.LogStorageMaxDay,
+                VideoStorageMaxDay = dto.VideoStorageMaxDay,
+                VideoStorageMaxG = dto.VideoStorageMaxG,
+
+                MinimizeWhenExecuting = dto.MinimizeWhenExecuting,
+                EnablePipShareClipboard = dto.EnablePipShareClipboard,
+                EnableErrorLogScreenshot = dto.EnableErrorLogScreenshot,
+                EnableProgressNotice = dto.EnableProgressNotice,
+
+                RdpSessionHold = dto.RdpSessionHold,
+                PrimaryScreenResolution = dto.PrimaryScreenResolution,
+                ConsoleSessionHold = dto.ConsoleSessionHold,
+                UnlockUserName = dto.ConsoleSessionUserName,
+                UnlockPassword = dto.ConsoleSessionUserPassword
+            };
+        }
+
+        /// <summary>
         /// 转换为 TaskSchedulerDto
         /// </summary>
         public static TaskSchedulerDto ToDto(this Service.Abstractions.Entity.TaskScheduler p)
@@ -72,10 +102,10 @@ namespace Velrirex.Robot.Service.Controller
                 Name = p.Name,
                 PackageId = p.PackageId,
                 PackageName = p.PackageName,
-                PackageSource = p.PackageSource,
+                PackageSource = (PackageSource)p.PackageSource,
                 PackageVersion = p.PackageVersion,
                 PackageVersionId = p.PackageVersionId,
-                TriggerType = p.TriggerType,
+                TriggerType = (TriggerType)p.TriggerType,
                 EndTime = p.EndTime,
                 StartTime = p.StartTime,
                 NextRunTime = p.NextRunTime,
@@ -87,7 +117,7 @@ namespace Velrirex.Robot.Service.Controller
                     Monthly = p.Trigger.Monthly is null ? null : new TaskSchedulerDto.TriggerModel.MonthlyTriggerModel
                     {
                         DayOfWeek = p.Trigger.Monthly.DayOfWeek,
-                        LoopType = p.Trigger.Monthly.LoopType,
+                        LoopType = (TaskSchedulerDto.TriggerModel.MonthlyTriggerModel.EnumLoopType)p.Trigger.Monthly.LoopType,
                         Nth = p.Trigger.Monthly.Nth,
                     },
                     Weekly = p.Trigger.Weekly is null ? null : new TaskSchedulerDto.TriggerModel.WeeklyTriggerModel

@@ -21,6 +21,11 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Dto
         public string Version { get; set; }
 
         /// <summary>
+        /// 机器码
+        /// </summary>
+        public string MachineCode { get; set; }
+
+        /// <summary>
         /// SKU
         /// </summary>
         public string Sku { get; set; }

@@ -18,6 +18,7 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
                 this.IsActivated = info.IsActivated;
                 this.Name = info.Name;
                 this.Version = info.Version;
+                this.MachineCode = info.MachineCode;
                 this.Sku = info.Sku;
                 this.WorkerName = info.WorkerName;
                 this.IsConnected = info.IsConnected;
@@ -29,6 +30,8 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
         public string Name { get; set; }
 
         public string Version { get; set; }
+
+        public string MachineCode { get; set; }
 
         public string Sku { get; set; }
 

@@ -1,10 +1,8 @@
 using Velrirex.Robot.Common;
-using Velrirex.Robot.Config;
 using Velrirex.Robot.Platform.Factory;
 using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Config;
-using Autofac;
 using Newtonsoft.Json;
 using SharedResources;
 using System;
@@ -23,7 +21,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
         private readonly UserConfigContext _context;
         public event EventHandler<UserConfigChangedEventArgs> OnUserConfigChanged;
 
-        public ConfigService(IServiceCenter center, string sid, UserContext userContext, Autofac.IContainer container, ServiceConfig? config) : base(center, sid, userContext, container, config)
+        public ConfigService(IServiceCenter center, string sid, UserContext userContext, Autofac.IContainer container, ServiceConfig? config) : base(center, sid, userContext, config)
         {
             // A null config takes the per-user branch here, unlike GetRobotDataPath and
             // GetRunOnStartup, which read Config without a null check.

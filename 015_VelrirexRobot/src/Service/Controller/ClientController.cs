@@ -1,0 +1,123 @@
+using System.Collections.Concurrent;
+using BraleVex.DataContract.Robot;
+using BraleVex.DataContract.Robot.Enums;
+using Microsoft.Extensions.Configuration;
+using Velrirex.Robot.Common.Models;
+using Velrirex.Robot.Platform.Factory;
+using Velrirex.Robot.Platform.IPCMigration;
+using Velrirex.Robot.Platform.IPCMigration.Adapter;
+using Velrirex.Robot.Platform.IPCMigration.Models;
+using Velrirex.Robot.Platform.Interface.Models;
+using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
+using Velrirex.Robot.Service.Abstractions.Model;
+using Velrirex.Robot.Service.Abstractions.Service.Config.Dto;
+using Velrirex.Robot.Service.Abstractions.Service.Dto;
+using Velrirex.Robot.Service.Abstractions.Service.Interface;
+using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Base;
+using Velrirex.Robot.Service.Worker;
+using MonitorInitDto = BraleVex.DataContract.Robot.MonitorInitDto;
+using MonitorInitRequest = BraleVex.DataContract.Robot.MonitorInitRequest;
+
+namespace Velrirex.Robot.Service.Controller
+{
+    /// <summary>
+    /// Serves the monitor over net.tcp (013's RobotServiceProxy on the address of the ProxyServer
+    /// setting) and hands its calls to the robot service. The monitor runs as the user this service
+    /// runs as; each monitor connection is kept under that user so that the user's caller can push
+    /// to it.
+    /// </summary>
+    public class ClientController : IClientController<UserWorker>
+    {
+        private readonly IConfiguration _configuration;
+        private readonly ConcurrentDictionary<string, UserContext> _monitors = new();
+        private IRobotServiceProxy _proxy;
+        private IRobotService<UserWorker> _robotService;
+
+        public ClientController(IConfiguration configuration)
+        {
+            _configuration = configuration;
+        }
+
+        public void Start(IRobotService<UserWorker> robotService)
+        {
+            _robotService = robotService;
+            var proxyServer = new ProxyServer();
+            _configuration.GetSection(nameof(ProxyServer)).Bind(proxyServer);
+            var proxyConfig = new RobotProxyConfig();
+            _configuration.GetSection(nameof(RobotProxyConfig)).Bind(proxyConfig);
+            _proxy = new RobotServiceProxy(proxyServer, new WcfNetTcpServerAdapter(proxyServer), proxyConfig);
+
+            _proxy.OnMonitorInitV3Event += MonitorInitV3;
+            _proxy.OnRequestMonitorInfosEvent += RequestMonitorInfos;
+            _proxy.OnSaveConfigurationEvent += SaveConfiguration;
+            _proxy.OnAddWindowsUserEvent += AddWindowsUser;
+            _proxy.OnDelWindowsUserEvent += DelWindowsUser;
+            _proxy.OnSendTelemetryLogEvent += SendTelemetryLog;
+            _proxy.Start();
+        }
+
+        public IClientControllerCaller GenerateCaller(UserContext context) => new ClientControllerCaller(context, _proxy, _monitors);
+
+        private UserSystemIdentityModel GetUser(string connectionId)
+        {
+            var user = PlatformFactory.UserManager.GetCurrent();
+            _monitors[connectionId] = new UserContext(user.UserName);
+            return user;
+        }
+
+        private Task<BaseResponse<MonitorInitDto>> MonitorInitV3(string connectionId, MonitorInitRequest req)
+        {
+            var user = GetUser(connectionId);
+            var dto = _robotService.MonitorInit(new Abstractions.Service.Dto.MonitorInitRequest(user.UserName, user.Uid));
+            return Task.FromResult(new BaseResponse<MonitorInitDto>(new MonitorInitDto
+            {
+                Config = dto.UserConfig.ToDto(),
+                MachineCode = dto.MachineCode,
+                RobotVersion = dto.RobotVersion,
+                Culture = dto.UserConfig?.CULTURE_NAME
+            }));
+        }
+
+        /// <summary>
+        /// Answers by pushes to the asking monitor: robot name, version, machine code, its user's
+        /// config and activation type, then the heartbeat data.
+        /// </summary>
+        private void RequestMonitorInfos(string connectionId, GetMonitorInfoRequest req)
+        {
+            var user = GetUser(connectionId);
+            var info = _robotService.GetRobotInfo(new GetRobotInfoRequest(user.UserName));
+            _proxy.SetRobotName(connectionId, info.Name);
+            _proxy.SetRobotVersion(connectionId, info.Version);
+            _proxy.SendMachineCode(connectionId, _robotService.GetMachineCode(new GetMachineCodeRequest(user.UserName, user.Uid)));
+            _proxy.SetRobotConfiguration(connectionId, _robotService.GetUserConfig(new GetUserConfigRequest(user.UserName, user.Uid)).ToDto());
+            _proxy.SetActivateType(connectionId, (ActivateTypes)_robotService.ProcessRequest(new GetActivateTypeRequest(user.UserName, user.Uid), w => Task.FromResult(w.GetActivateType())).Result);
+            _robotService.MonitorHeartbeat(new MonitorHeartbeatRequest(user.UserName, user.Uid));
+        }
+
+        private void SaveConfiguration(string connectionId, RobotConfigurationPerUserDto dto)
+        {
+            var user = GetUser(connectionId);
+            _robotService.SaveUserConfig(new SaveUserConfigRequest(user.UserName, user.Uid) { Config = dto.Config.ToModel() });
+        }
+
+        private void AddWindowsUser(string connectionId, UserDto user)
+        {
+            var caller = GetUser(connectionId);
+            _robotService.AddWindowsUser(new AddWindowsUserRequest(caller.UserName, caller.Uid, user.To<WindowsUser>()));
+        }
+
+        private void DelWindowsUser(string connectionId, string userName)
+        {
+            var caller = GetUser(connectionId);
+            _robotService.DelWindowsUser(new DelWindowsUserRequest(caller.UserName, caller.Uid, userName));
+        }
+
+        private void SendTelemetryLog(string connectionId, TelemetryLogDto log)
+        {
+            var user = GetUser(connectionId);
+            var req = new SendTelemetryLogRequest(user.UserName, user.Uid) { Types = log.Type.ToString(), OuterData = log.Data };
+            _robotService.ProcessRequest(req, w => w.SendTelemetryLog(req));
+        }
+    }
+}

@@ -1,0 +1,197 @@
+using System.Globalization;
+using Velrirex.Robot.Common;
+using Velrirex.Robot.Common.Enums;
+using Velrirex.Robot.Common.Helpers;
+using Velrirex.Robot.Config;
+using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
+using Velrirex.Robot.Service.Abstractions.Entity;
+using Velrirex.Robot.Service.Abstractions.Model;
+using Velrirex.Robot.Service.Abstractions.Service.Dto;
+using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
+using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
+using Velrirex.Robot.Service.Base;
+using Velrirex.Robot.Service.Manager;
+using Velrirex.Robot.Service.Worker.Attributes;
+using TaskScheduler = Velrirex.Robot.Service.Abstractions.Entity.TaskScheduler;
+
+namespace Velrirex.Robot.Service.Worker
+{
+    /// <summary>
+    /// One Windows user's front over its service center. It is created as a class proxy with the
+    /// authorize and exception interceptors, so its members are virtual; the members that run jobs
+    /// carry [Authorize].
+    /// </summary>
+    public class UserWorker
+    {
+        private readonly Func<IClientControllerCaller> _callerResolver;
+        private readonly Func<List<string>> _getWindowsUsers;
+
+        public UserWorker(UserContext userContext, WindowsUser user, IServiceCenter serviceCenter, Func<IClientControllerCaller> callerResolver, Func<List<string>> getWindowsUsers)
+        {
+            UserContext = userContext;
+            User = user;
+            ServiceCenter = serviceCenter;
+            _callerResolver = callerResolver;
+            _getWindowsUsers = getWindowsUsers;
+            Telemetry = new Telemetry(null, null, GlobalConfig.DeviceMachineCode, null);
+        }
+
+        public UserContext UserContext { get; }
+        public WindowsUser User { get; }
+        public IServiceCenter ServiceCenter { get; }
+        public virtual Telemetry Telemetry { get; }
+
+        public virtual bool IsActivated => ServiceCenter.ActivateService?.IsActivated == true;
+        public virtual bool IsConnected => ServiceCenter.ConsoleCommunicationService?.IsConnected == true;
+        public virtual CultureInfo Culture => ServiceCenter.ConfigService.CurrentCulture;
+
+        public virtual ActivateType GetActivateType() => ServiceCenter.ActivateService?.ActivateType ?? ActivateType.None;
+
+        public virtual void Start()
+        {
+            ServiceCenter.Start();
+            ServiceCenter.JobService?.Start(_callerResolver);
+        }
+
+        #region Robot, config, monitor
+        public virtual RobotInfoDto GetRobotInfo() => new RobotInfoDto
+        {
+            IsActivated = IsActivated,
+            Name = ServiceCenter.ConsoleCommunicationService?.RobotName ?? ResourceManager.GetDefaultRobotName(Culture),
+            Version = VersionHelper.GetCurrentVersion()?.ProductVersion,
+            MachineCode = GetMachineCode(),
+            Sku = ServiceCenter.ActivateService?.Sku?.ToString(),
+            WorkerName = UserContext.WindowsUserName,
+            IsConnected = ServiceCenter.ConsoleCommunicationService?.IsConnected
+        };
+
+        public virtual string GetMachineCode() => GlobalConfig.DeviceMachineCode;
+
+        public virtual UserConfig GetUserConfig() => ServiceCenter.ConfigService.UserConfig;
+
+        public virtual void SaveUserConfig(UserConfigModel config) => ServiceCenter.ConfigService.SaveUserConfig(config);
+
+        public virtual MonitorInitDto MonitorInit() => new MonitorInitDto
+        {
+            UserConfig = GetUserConfig(),
+            MachineCode = GetMachineCode(),
+            RobotVersion = GetRobotInfo().Version
+        };
+
+        /// <summary>
+        /// Sends the monitors of this user the state they show: users, latest jobs, next schedule,
+        /// bind state and the package refresh keys.
+        /// </summary>
+        public virtual void MonitorHeartbeat()
+        {
+            var console = ServiceCenter.ConsoleCommunicationService;
+            _callerResolver().SendMonitorHeartbeatData(new MonitorHeartbeatDto
+            {
+                WindowsUsers = _getWindowsUsers(),
+                PerPackageVersionJobs = ServiceCenter.JobService?.GetRunningList().Select(p => p.To<JobModel>()).ToList() ?? new List<JobModel>(),
+                IsBoundToConsole = console?.IsBound == true,
+                NextTaskScheduler = ServiceCenter.SchedulerService?.GetNext()?.ToGlobalModel(),
+                LocalPackagesRefreshKey = ServiceCenter.LocalPackageService?.PackagesKey.ToString(),
+                ConsolePackagesRefreshKey = console?.PackagesKey.ToString()
+            });
+        }
+
+        public virtual void SendTelemetryLog(SendTelemetryLogRequest req) => Telemetry.ReportLog(req.Types, req.OuterData);
+
+        public virtual Task Test() => Task.CompletedTask;
+        #endregion
+
+        #region Local packages
+        public virtual List<PackageDto> GetLocalPackages(GetLocalPackagesRequest req) => ServiceCenter.LocalPackageService.GetPackages(req.SearchPattern).To<PackageDto>().ToList();
+
+        public virtual List<PackageDto> GetLocalPackageVersions(GetLocalPackageVersionsRequest req) => ServiceCenter.LocalPackageService.GetVersions(req.PackageName, req.PageIndex, req.PageSize).To<PackageDto>().ToList();
+
+        public virtual int GetLocalPackageCount(GetLocalPackageCountRequest req) => ServiceCenter.LocalPackageService.GetPackageCount(req.SearchPattern);
+
+        public virtual int GetLocalPackageVersionCount(GetLocalPackageVersionCountRequest req) => ServiceCenter.LocalPackageService.GetPackageVersionCount(req.PackageName);
+
+        public virtual string GetLocalPackageMaxVersion(GetLocalPackageMaxVersionRequest req) => ServiceCenter.LocalPackageService.GetPackageMaxVersion(req.Name);
+
+        public virtual string ImportLocalPackage(ImportLocalPackageRequest req) => req.File != null
+            ? ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.File, req.Description, req.PublishBy, req.ReleaseLog)
+            : ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.FilePath, req.Description, req.PublishBy, req.ReleaseLog);
+
+        public virtual void DeleteLocalPackageVersion(DeleteLocalPackageVersionRequest req) => ServiceCenter.LocalPackageService.DeletePackageVersion(req.Id);
+        #endregion
+
+        #region Jobs
+        [Authorize]
+        public virtual string RunLocalPackage(RunLocalPackageRequest req) => throw new NotImplementedException();
+
+        [Authorize]
+        public virtual string RunLocalProject(RunProjectRequest req) => throw new NotImplementedException();
+
+        [Authorize]
+        public virtual string RunMarketplacePackage(RunMarketplacePackageRequest req) => throw new NotImplementedException();
+
+        [Authorize(true)]
+        public virtual string RunConsolePackage(RunConsolePackageRequest req) => throw new NotImplementedException();
+
+        [Authorize]
+        public virtual string RunDgsFile(RunDgsFileRequest req) => throw new NotImplementedException();
+
+        public virtual void StopJob(StopJobRequest req) => ServiceCenter.JobService.Abort(req.JobId, abortBy: req.UserName);
+
+        public virtual void PauseJob(PauseJobRequest req) => ServiceCenter.JobService.Pause(req.JobId);
+
+        public virtual void ResumeJob(ResumeJobRequest req) => ServiceCenter.JobService.Resume(req.JobId);
+
+        public virtual Task BatchCancelJobs(BatchCancelJobRequest req) => ServiceCenter.JobService.BatchCancel(req);
+
+        public virtual JobStatus? GetJobStatus(GetJobStatusRequest req) => ServiceCenter.JobService.Get(req.JobId, true)?.ExecutionState;
+
+        public virtual JobOutputResult GetJobOutputResult(GetJobOutputResuleRequest req) => ServiceCenter.JobService.GetJobOutputResult(req.JobId);
+
+        public virtual List<string> GetJobLogs(GetJobLogsRequest req) => ServiceCenter.JobService.GetJobLogs(req.JobId, req.MaxLineCount, req.SkipLineCount, req.LogType);
+
+        public virtual List<JobRecord> GetJobRecords(GetJobRecordsRequest req) => ServiceCenter.JobRecordService.Query(req);
+
+        public virtual void ReportJobLog(ReportJobLogRequest req) => ServiceCenter.JobService.WriteJobLog(ServiceCenter.JobService.Get(req.JobId), req.Log);
+
+        public virtual void ReportJobStart(ReportJobStartRequest req) => ServiceCenter.ConsoleCommunicationService?.ReportJobStart(ServiceCenter.JobService.Get(req.JobId)).Wait();
+
+        public virtual void ReportJobScreenshot(ReportJobScreenshotRequest req) => throw new NotImplementedException();
+        #endregion
+
+        #region Task schedulers and shortcuts
+        public virtual List<TaskScheduler> QueryTaskSchedulers() => ServiceCenter.SchedulerService.Query();
+
+        public virtual Task<TaskScheduler> SaveTaskScheduler(TaskScheduler taskScheduler) => ServiceCenter.SchedulerService.Save(taskScheduler);
+
+        public virtual Task<Shortcut> SaveShortcutAsync(SaveShortcutRequest req) => ServiceCenter.ShortcutService.SaveAsync(req);
+
+        public virtual Task<Shortcut> GetShortcutAsync(GetShortcutRequest req) => ServiceCenter.ShortcutService.GetAsync(req.Id);
+
+        [Authorize]
+        public virtual Task<string> ExecuteShortcutAsync(ExecuteShortcutRequest req) => ServiceCenter.ShortcutService.ExecuteAsync(req);
+        #endregion
+
+        #region Licence, activation, console
+        public virtual void Activate(ActivateRequest req) => ServiceCenter.ActivateService.Activate(req.ActivateModel);
+
+        public virtual License GetLicense() => ServiceCenter.LicenseService.Info;
+
+        public virtual void BindToConsole(BindToConsoleRequest req) => throw new NotImplementedException();
+
+        public virtual void UnbindToConsole() => ServiceCenter.ConsoleCommunicationService.Unbind();
+
+        public virtual List<PackageDto> GetConsolePackages(GetConsolePackagesRequest req) => ServiceCenter.ConsoleCommunicationService.GetPackages(req)
+            .Select(p => new PackageDto { Id = p.Id, Name = p.Name }).ToList();
+
+        public virtual List<ConsolePackageVersionDto> GetConsolePackageVersions(GetConsolePackageVersionsRequest req) => ServiceCenter.ConsoleCommunicationService.GetPackageVersions(req.Id)
+            .Select(p => new ConsolePackageVersionDto { Id = p.Id, Version = p.Version, Remark = p.Remark }).ToList();
+
+        public virtual ConsoleAgentResultDto RequestConsoleAgent(ConsoleAgentRequest req) => throw new NotImplementedException();
+
+        public virtual CheckVersionDto CheckVersion() => new CheckVersionDto { HasNewVersion = ServiceCenter.ConsoleCommunicationService.CheckVersion() };
+
+        public virtual UpgradeDto Upgrade() => throw new NotImplementedException();
+        #endregion
+    }
+}
