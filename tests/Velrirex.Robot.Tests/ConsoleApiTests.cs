@@ -41,14 +41,14 @@ public class ConsoleApiTests
         {
             // The unbound robot's loop tries to reconnect on its second beat; a long interval keeps
             // that beat out of the bind.
-            proxy.Startup(new ConsoleProxyStartupConfig { ConnectionString = connectionString, IsBound = false, HeartbeatInterval = 1500 });
+            proxy.Startup(new ConsoleProxyStartupConfig { ConnectionString = connectionString, IsBound = false, HeartbeatInterval = 3000 });
             proxy.Bind(new ConsoleConnectDto { BindKey = connectionString });
             Assert.True(proxy.IsBound);
             Assert.Equal("licence text", ((RobotRegisterRequestDTO)(await calls.Get("RobotRegisterAsync"))[0]).License);
 
             Interlocked.Exchange(ref ticks, 0);
-            await Task.Delay(4500);
-            // One loop beats at most 4 times in 4.5 s (the first beat reads it twice, as it
+            await Task.Delay(9500);
+            // One loop beats at most 4 times in 9.5 s (the first beat reads it twice, as it
             // reconnects); the loop that Startup began must have ended.
             Assert.InRange(ticks, 1, 5);
         }
