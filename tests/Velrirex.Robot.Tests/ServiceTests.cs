@@ -41,6 +41,23 @@ public sealed class ServiceFixture : IDisposable
         catch (AggregateException) { return false; }
     }
 
+    public async Task<(HttpStatusCode Status, JsonElement Body)> Call(HttpMethod method, string path, string json = null)
+    {
+        var req = new HttpRequestMessage(method, path) { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") };
+        req.Headers.Add("UserName", Environment.UserName);
+        var res = await Http.SendAsync(req);
+        var text = await res.Content.ReadAsStringAsync();
+        return (res.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement);
+    }
+
+    public RobotMonitorProxy Monitor(out string id)
+    {
+        id = Guid.NewGuid().ToString("N");
+        var adapter = new WcfNetTcpClientAdapter(new ProxyClient { ServerAddress = ServerAddress, ConnectId = id });
+        Assert.True(adapter.WaitServerAvailable(10_000));
+        return new RobotMonitorProxy(adapter);
+    }
+
     private static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -60,25 +77,8 @@ public sealed class ServiceFixture : IDisposable
 [Collection("net.tcp")]
 public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture>
 {
-    private async Task<(HttpStatusCode Status, JsonElement Body)> Call(HttpMethod method, string path, string json = null)
-    {
-        var req = new HttpRequestMessage(method, path) { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") };
-        req.Headers.Add("UserName", Environment.UserName);
-        var res = await service.Http.SendAsync(req);
-        var text = await res.Content.ReadAsStringAsync();
-        return (res.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement);
-    }
-
-    private RobotMonitorProxy Monitor(out string id)
-    {
-        id = Guid.NewGuid().ToString("N");
-        var adapter = new WcfNetTcpClientAdapter(new ProxyClient { ServerAddress = service.ServerAddress, ConnectId = id });
-        Assert.True(adapter.WaitServerAvailable(10_000));
-        return new RobotMonitorProxy(adapter);
-    }
-
     /// <summary>Asks for the monitor infos until a push satisfies the check.</summary>
-    private static async Task<T> Pushed<T>(RobotMonitorProxy monitor, string id, Action<Action<T>> subscribe, Func<T, bool> check)
+    internal static async Task<T> Pushed<T>(RobotMonitorProxy monitor, string id, Action<Action<T>> subscribe, Func<T, bool> check)
     {
         var seen = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
         subscribe(p => { if (check(p)) seen.TrySetResult(p); });
@@ -93,7 +93,7 @@ public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture
     [Fact]
     public async Task WebApi_Robot_AnswersNameVersionMachineCodeAndActivation()
     {
-        var (status, body) = await Call(HttpMethod.Get, "robot");
+        var (status, body) = await service.Call(HttpMethod.Get, "robot");
         Assert.Equal(HttpStatusCode.OK, status);
         var robot = body.GetProperty("result");
         Assert.Equal("Velrirex Robot", robot.GetProperty("name").GetString());
@@ -105,14 +105,14 @@ public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture
     [Fact]
     public async Task WebApi_Test_Answers200()
     {
-        Assert.Equal(HttpStatusCode.OK, (await Call(HttpMethod.Post, "test")).Status);
+        Assert.Equal(HttpStatusCode.OK, (await service.Call(HttpMethod.Post, "test")).Status);
     }
 
     [Fact]
     public async Task WebApi_RunJob_RobotNotActivated_IsRefusedWithTheLicenceError()
     {
         var dgs = typeof(ServiceTests).Assembly.Location;
-        var (status, body) = await Call(HttpMethod.Post, "dgs/execute", JsonSerializer.Serialize(new { dgsPath = dgs }));
+        var (status, body) = await service.Call(HttpMethod.Post, "dgs/execute", JsonSerializer.Serialize(new { dgsPath = dgs }));
         Assert.Equal(HttpStatusCode.BadRequest, status);
         Assert.Equal(33001, body.GetProperty("errorCode").GetInt32());
         Assert.Equal("The robot is not activated yet.", body.GetProperty("message").GetString());
@@ -121,7 +121,7 @@ public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture
     [Fact]
     public async Task Monitor_SavedConfig_IsReadBackByInitAndByTheConfigPush()
     {
-        var monitor = Monitor(out var id);
+        var monitor = service.Monitor(out var id);
         try
         {
             var config = (await monitor.MonitorInitV3(id, new MonitorInitRequest())).Result.Config;
@@ -143,7 +143,7 @@ public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture
     [Fact]
     public async Task Monitor_AddThenDelWindowsUser_ChangesTheUserListPushed()
     {
-        var monitor = Monitor(out var id);
+        var monitor = service.Monitor(out var id);
         try
         {
             monitor.AddWindowsUser(id, new UserDto { UserName = "Runner", Password = "key" });

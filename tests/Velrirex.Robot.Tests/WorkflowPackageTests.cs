@@ -16,9 +16,9 @@ public class WorkflowPackageTests : IDisposable
 
     public void Dispose() => Directory.Delete(_dir, true);
 
-    private string MakePackage(string fileName, params (string Name, string Text)[] entries)
+    internal static string MakePackage(string dir, string fileName, params (string Name, string Text)[] entries)
     {
-        var path = Path.Combine(_dir, fileName);
+        var path = Path.Combine(dir, fileName);
         using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
         {
             foreach (var (name, text) in entries)
@@ -35,7 +35,7 @@ public class WorkflowPackageTests : IDisposable
     [Fact]
     public void DgsPackage_LoadsTypeMd5ArgumentsAndRunAsAdmin()
     {
-        var path = MakePackage("flow.dgs",
+        var path = MakePackage(_dir, "flow.dgs",
             ("VelrirexRPA.json", "{}"),
             ("arguments.json", "{\"Arguments\":[{\"Name\":\"city\",\"Type\":\"String\",\"Direction\":0,\"Default\":\"Paris\"}]}"),
             (".settings/project.settings.json", "{\"Settings\":[{\"SettingLocation\":\"General\",\"Properties\":[{\"Key\":\"RunAsAdmin\",\"Value\":\"True\"}]}]}"));
@@ -53,7 +53,7 @@ public class WorkflowPackageTests : IDisposable
     [Fact]
     public void ClickniumZipPackage_LoadsTypeMd5ArgumentsAndRunAsAdmin()
     {
-        var path = MakePackage("tool.zip",
+        var path = MakePackage(_dir, "tool.zip",
             ("project.json", "{\"ProjectName\":\"tool\",\"ProjectType\":\"clicknium\"}"),
             ("tool", "#!/bin/sh"),
             ("arguments.json", "[{\"Alias\":\"-c\",\"Dest\":\"count\",\"Default\":\"3\",\"Type\":\"int\"}]"));
@@ -71,7 +71,7 @@ public class WorkflowPackageTests : IDisposable
     [Fact]
     public void PackageWithoutMarkerFile_IsRefused()
     {
-        var path = MakePackage("other.zip", ("readme.txt", "no project here"));
+        var path = MakePackage(_dir, "other.zip", ("readme.txt", "no project here"));
 
         Assert.Throws<InvalidPackageException>(() => ZipPackageModel.Load(path));
     }
@@ -79,7 +79,7 @@ public class WorkflowPackageTests : IDisposable
     [Fact]
     public void Export_RefusesEntryOutsideTargetFolder()
     {
-        var path = MakePackage("escape.dgs", ("VelrirexRPA.json", "{}"), ("../escaped.txt", "outside"));
+        var path = MakePackage(_dir, "escape.dgs", ("VelrirexRPA.json", "{}"), ("../escaped.txt", "outside"));
         using var package = ZipPackageModel.Load(path);
         var target = Path.Combine(_dir, "out");
 

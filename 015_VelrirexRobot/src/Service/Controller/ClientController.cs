@@ -18,6 +18,9 @@ using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.Worker;
 using MonitorInitDto = BraleVex.DataContract.Robot.MonitorInitDto;
 using MonitorInitRequest = BraleVex.DataContract.Robot.MonitorInitRequest;
+using GetLocalPackagesRequest = BraleVex.DataContract.Robot.GetLocalPackagesRequest;
+using GetLocalPackageMaxVersionRequest = BraleVex.DataContract.Robot.GetLocalPackageMaxVersionRequest;
+using DeleteLocalPackageVersionRequest = BraleVex.DataContract.Robot.DeleteLocalPackageVersionRequest;
 
 namespace Velrirex.Robot.Service.Controller
 {
@@ -54,6 +57,11 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnAddWindowsUserEvent += AddWindowsUser;
             _proxy.OnDelWindowsUserEvent += DelWindowsUser;
             _proxy.OnSendTelemetryLogEvent += SendTelemetryLog;
+            _proxy.OnGetLocalPackagesV2Event += GetLocalPackagesV2;
+            _proxy.OnGetLocalPackageCountEvent += GetLocalPackageCount;
+            _proxy.OnGetLocalPackageMaxVersionEvent += GetLocalPackageMaxVersion;
+            _proxy.OnImportLocalPackageEvent += ImportLocalPackage;
+            _proxy.OnDeleteLocalPackageVersionEvent += DeleteLocalPackageVersion;
             _proxy.Start();
         }
 
@@ -118,6 +126,56 @@ namespace Velrirex.Robot.Service.Controller
             var user = GetUser(connectionId);
             var req = new SendTelemetryLogRequest(user.UserName, user.Uid) { Types = log.Type.ToString(), OuterData = log.Data };
             _robotService.ProcessRequest(req, w => w.SendTelemetryLog(req));
+        }
+
+        /// <summary>
+        /// Each package (named by its name) with all its versions, newest upload first.
+        /// </summary>
+        private BaseResponse<List<WorkflowPackageDto>> GetLocalPackagesV2(string connectionId, GetLocalPackagesRequest req)
+        {
+            var user = GetUser(connectionId);
+            var packages = _robotService.GetLocalPackages(new Abstractions.Service.Dto.GetLocalPackagesRequest(user.UserName, user.Uid) { SearchPattern = req.SearchKey });
+            return new BaseResponse<List<WorkflowPackageDto>>(packages.Select(p => new WorkflowPackageDto
+            {
+                Id = p.Name,
+                Name = p.Name,
+                Versions = _robotService.GetLocalPackageVersions(new GetLocalPackageVersionsRequest(user.UserName, user.Uid) { PackageName = p.Name, PageIndex = 1, PageSize = int.MaxValue })
+                    .Select(v => new WorkflowPackageVersionDto { Id = v.Id, Version = v.Version, Remark = v.Description, Parameters = v.Parameters, IsRunAsAdmin = v.IsRunAsAdmin, Type = (int)v.Type }).ToList()
+            }).ToList());
+        }
+
+        private BaseResponse<int> GetLocalPackageCount(string connectionId, GetLocalPackagesRequest req)
+        {
+            var user = GetUser(connectionId);
+            return new BaseResponse<int>(_robotService.GetLocalPackageCount(new GetLocalPackageCountRequest(user.UserName, user.Uid) { SearchPattern = req.SearchKey }));
+        }
+
+        private BaseResponse<string> GetLocalPackageMaxVersion(string connectionId, GetLocalPackageMaxVersionRequest req)
+        {
+            var user = GetUser(connectionId);
+            return new BaseResponse<string>(_robotService.GetLocalPackageMaxVersion(new Abstractions.Service.Dto.GetLocalPackageMaxVersionRequest(user.UserName, user.Uid) { Name = req.Name }));
+        }
+
+        private BaseResponse ImportLocalPackage(string connectionId, ImportPackageRequest req)
+        {
+            var user = GetUser(connectionId);
+            _robotService.ImportLocalPackage(new ImportLocalPackageRequest(user.UserName, user.Uid)
+            {
+                Name = req.Name,
+                Version = req.Version,
+                Description = req.Description,
+                File = req.DgsFile,
+                FilePath = req.DgsFilePath,
+                PublishBy = user.UserName
+            });
+            return new BaseResponse();
+        }
+
+        private BaseResponse DeleteLocalPackageVersion(string connectionId, DeleteLocalPackageVersionRequest req)
+        {
+            var user = GetUser(connectionId);
+            _robotService.DeleteLocalPackageVersion(new Abstractions.Service.Dto.DeleteLocalPackageVersionRequest(user.UserName, user.Uid) { Id = req.Id });
+            return new BaseResponse();
         }
     }
 }

@@ -27,6 +27,7 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterInstance(config ?? new ServiceConfig());
             builder.Register(c => _container).As<IContainer>().ExternallyOwned();
             builder.RegisterType<ConfigService>().As<IConfigService>().SingleInstance();
+            builder.RegisterType<Service.LocalPackages.LocalPackageService>().As<ILocalPackageService>().SingleInstance();
             _container = builder.Build();
         }
 

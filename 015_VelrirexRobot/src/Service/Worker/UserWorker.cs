@@ -113,11 +113,23 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual string GetLocalPackageMaxVersion(GetLocalPackageMaxVersionRequest req) => ServiceCenter.LocalPackageService.GetPackageMaxVersion(req.Name);
 
-        public virtual string ImportLocalPackage(ImportLocalPackageRequest req) => req.File != null
-            ? ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.File, req.Description, req.PublishBy, req.ReleaseLog)
-            : ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.FilePath, req.Description, req.PublishBy, req.ReleaseLog);
+        /// <summary>
+        /// Import and delete push the heartbeat, so the monitors see the new package refresh key.
+        /// </summary>
+        public virtual string ImportLocalPackage(ImportLocalPackageRequest req)
+        {
+            var id = req.File != null
+                ? ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.File, req.Description, req.PublishBy, req.ReleaseLog)
+                : ServiceCenter.LocalPackageService.Import(req.Name, req.Version, req.FilePath, req.Description, req.PublishBy, req.ReleaseLog);
+            MonitorHeartbeat();
+            return id;
+        }
 
-        public virtual void DeleteLocalPackageVersion(DeleteLocalPackageVersionRequest req) => ServiceCenter.LocalPackageService.DeletePackageVersion(req.Id);
+        public virtual void DeleteLocalPackageVersion(DeleteLocalPackageVersionRequest req)
+        {
+            ServiceCenter.LocalPackageService.DeletePackageVersion(req.Id);
+            MonitorHeartbeat();
+        }
         #endregion
 
         #region Jobs
