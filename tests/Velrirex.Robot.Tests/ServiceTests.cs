@@ -41,7 +41,7 @@ public sealed class ServiceFixture : IDisposable
         catch (AggregateException) { return false; }
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -11,6 +11,7 @@ namespace BraleVex.CommonLib
         ExecutorFileNotExist = 32001,
         WorkerNotActiveYet = 33001,
         DisconnectWithConsole = 33002,
+        InvalidLicense = 33004,
         UnKnow = 33999,
     }
 }

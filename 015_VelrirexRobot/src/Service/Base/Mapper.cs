@@ -180,6 +180,9 @@ public static class Mapper
         
         //  将命令行任务执行检测版本请求转换为检测版本请求对象
         config.CreateMap<CheckVersionDto, BraleVex.DataContract.Robot.CheckVersionDto>(MemberList.Source);
+        config.CreateMap<Velrirex.Robot.Service.Abstractions.Controller.Client.Dto.LicenseInfoDto, BraleVex.DataContract.Robot.LicenseInfoDto>();
+        config.CreateMap<BindConfigDto, BraleVex.DataContract.Robot.RobotBindConfigDto>(MemberList.None);
+        config.CreateMap<ActivateInfo, BraleVex.DataContract.Robot.ActivateInfoDto>();
 
         config.CreateMap<UpgradeDto, BraleVex.DataContract.Robot.UpgradeDto>(MemberList.Source);
 

@@ -16,6 +16,7 @@ using Velrirex.Robot.Service.Abstractions.Service.Interface;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.Worker;
+using ActivateRequest = BraleVex.DataContract.Robot.ActivateRequest;
 using MonitorInitDto = BraleVex.DataContract.Robot.MonitorInitDto;
 using MonitorInitRequest = BraleVex.DataContract.Robot.MonitorInitRequest;
 
@@ -54,6 +55,7 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnAddWindowsUserEvent += AddWindowsUser;
             _proxy.OnDelWindowsUserEvent += DelWindowsUser;
             _proxy.OnSendTelemetryLogEvent += SendTelemetryLog;
+            _proxy.OnActivateV2Event += ActivateV2;
             _proxy.Start();
         }
 
@@ -118,6 +120,32 @@ namespace Velrirex.Robot.Service.Controller
             var user = GetUser(connectionId);
             var req = new SendTelemetryLogRequest(user.UserName, user.Uid) { Types = log.Type.ToString(), OuterData = log.Data };
             _robotService.ProcessRequest(req, w => w.SendTelemetryLog(req));
+        }
+
+        /// <summary>
+        /// Activates the robot for the asking monitor's user; a refused activation answers its error.
+        /// Either way the activation info then goes to the user's monitors, and the licence, the
+        /// activation type and the finish notice to the asking one.
+        /// </summary>
+        private BaseResponse ActivateV2(string connectionId, ActivateRequest req)
+        {
+            var user = GetUser(connectionId);
+            var response = new BaseResponse();
+            try
+            {
+                var model = new ActivateRequestModel(user.Uid, req.License, req.ConnectionString, req.ConsoleVersion, (Common.Enums.ActivateType)req.ActivateType, req.Sku) { Properties = req.Properties };
+                _robotService.Activate(new Abstractions.Service.Dto.ActivateRequest(user.UserName, model));
+            }
+            catch (WorkerException ex)
+            {
+                response.Failed((int)ex.ErrorCode, ex.Message);
+            }
+            var info = _robotService.ProcessRequest(new GetLocalLicenseInfoRequest(user.UserName, user.Uid), w => Task.FromResult(w.GetActivateInfo())).Result;
+            GenerateCaller(new UserContext(user.UserName)).SendActivateResult(info);
+            _proxy.SetLicenseInfo(connectionId, info.License?.To<LicenseInfoDto>());
+            _proxy.SetActivateType(connectionId, (ActivateTypes)info.ActivateType);
+            _proxy.NoticeActivateFinish(connectionId);
+            return response;
         }
     }
 }

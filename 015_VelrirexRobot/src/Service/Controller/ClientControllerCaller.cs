@@ -73,7 +73,7 @@ namespace Velrirex.Robot.Service.Controller
 
         public void NoticeJobResumeToMonitor(string jobId) => Push(id => _proxy.ProxyNoticeJobResume(id, new ProxyNoticeJobPauseResume { JobId = jobId }));
 
-        public void SendActivateResult(ActivateInfo info) => throw new NotImplementedException();
+        public void SendActivateResult(ActivateInfo info) => Push(id => _proxy.SendActivateInfo(id, info.To<ActivateInfoDto>()));
 
         public Task<ExecutorProcessInfo> RunJob(ExecutorStartInfo startInfo, Func<string, Task<int>> executorStartFunc) => throw new NotImplementedException();
 

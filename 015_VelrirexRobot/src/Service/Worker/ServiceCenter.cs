@@ -3,6 +3,7 @@ using SharedResources;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Job;
+using Velrirex.Robot.Service.Worker.Service.Activate;
 using Velrirex.Robot.Service.Worker.Service.Config;
 
 namespace Velrirex.Robot.Service.Worker
@@ -27,6 +28,8 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterInstance(config ?? new ServiceConfig());
             builder.Register(c => _container).As<IContainer>().ExternallyOwned();
             builder.RegisterType<ConfigService>().As<IConfigService>().SingleInstance();
+            builder.RegisterType<LicenseService>().As<ILicenseService>().SingleInstance();
+            builder.RegisterType<ActivateService>().As<IActivateService>().SingleInstance();
             _container = builder.Build();
         }
 

@@ -66,7 +66,7 @@ namespace Velrirex.Robot.Service.Worker
             IsConnected = ServiceCenter.ConsoleCommunicationService?.IsConnected
         };
 
-        public virtual string GetMachineCode() => GlobalConfig.DeviceMachineCode;
+        public virtual string GetMachineCode() => ServiceCenter.LicenseService.MachineCode;
 
         public virtual UserConfig GetUserConfig() => ServiceCenter.ConfigService.UserConfig;
 
@@ -176,6 +176,23 @@ namespace Velrirex.Robot.Service.Worker
         public virtual void Activate(ActivateRequest req) => ServiceCenter.ActivateService.Activate(req.ActivateModel);
 
         public virtual License GetLicense() => ServiceCenter.LicenseService.Info;
+
+        /// <summary>
+        /// What the monitor shows of the activation: its type, the licence and the console binding.
+        /// </summary>
+        public virtual ActivateInfo GetActivateInfo()
+        {
+            var license = GetLicense();
+            return new ActivateInfo
+            {
+                IsBoundToConsole = ServiceCenter.ConsoleCommunicationService?.IsBound == true,
+                ConsoleRobotName = ServiceCenter.ConsoleCommunicationService?.RobotName,
+                IsLocalActivated = GetActivateType() == ActivateType.Local,
+                ActivateType = GetActivateType(),
+                License = license == null ? null : new Abstractions.Controller.Client.Dto.LicenseInfoDto { ActivateDate = license.ActivateTime, ExpireDate = license.ExpireTime, Raw = ServiceCenter.LicenseService.LicenseText },
+                Sku = ServiceCenter.ActivateService?.Sku
+            };
+        }
 
         public virtual void BindToConsole(BindToConsoleRequest req) => throw new NotImplementedException();
 
