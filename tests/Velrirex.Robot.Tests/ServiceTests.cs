@@ -58,7 +58,7 @@ public sealed class ServiceFixture : IDisposable
         return new RobotMonitorProxy(adapter);
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
