@@ -6,6 +6,7 @@ using BraleVex.DataContract.Robot.Enums;
 using Velrirex.Robot.Platform.IPCMigration;
 using Velrirex.Robot.Platform.IPCMigration.Adapter;
 using Velrirex.Robot.Platform.IPCMigration.Models;
+using Castle.DynamicProxy;
 using Xunit;
 
 namespace Velrirex.Robot.Tests;
@@ -84,5 +85,33 @@ public class LicenceTests(ServiceFixture service) : IClassFixture<ServiceFixture
         {
             Directory.Delete(home, true);
         }
+    }
+}
+
+/// <summary>
+/// AuthorizeInterceptor on a worker proxy built as RobotService builds it. The activation state is
+/// set by the test's own worker subclass: nothing in the program can reach it without a licence.
+/// </summary>
+public class AuthorizeInterceptorTests
+{
+    public class ConsoleActivatedWorker(bool activated) : Velrirex.Robot.Service.Worker.UserWorker(new Velrirex.Robot.Service.Abstractions.Worker.UserContext("user"), null, null, null, null)
+    {
+        public override bool IsActivated => activated;
+        public override bool IsConnected => false;
+        public override System.Globalization.CultureInfo Culture => System.Globalization.CultureInfo.InvariantCulture;
+        public override Common.Enums.ActivateType GetActivateType() => Common.Enums.ActivateType.Console;
+    }
+
+    private static Velrirex.Robot.Service.Worker.UserWorker Worker(bool activated) =>
+        (Velrirex.Robot.Service.Worker.UserWorker)new Castle.DynamicProxy.ProxyGenerator().CreateClassProxy(typeof(ConsoleActivatedWorker), new object[] { activated },
+            new Velrirex.Robot.Service.Worker.Interceptor.ExceptionInterceptor().ToInterceptor(), new Velrirex.Robot.Service.Worker.Interceptor.AuthorizeInterceptor());
+
+    [Theory]
+    [InlineData(false, 33001)] // not activated
+    [InlineData(true, 33002)]  // activated by console, offline, on a method that must be online
+    public void RunConsolePackage_IsRefused(bool activated, int errorCode)
+    {
+        var ex = Assert.ThrowsAny<Velrirex.Robot.Service.Abstractions.Worker.WorkerException>(() => Worker(activated).RunConsolePackage(null));
+        Assert.Equal(errorCode, (int)ex.ErrorCode);
     }
 }
