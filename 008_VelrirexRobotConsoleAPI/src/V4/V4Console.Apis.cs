@@ -2709,6 +2709,8 @@ namespace Velrirex.Robot.ConsoleAPI.V4
         {
             RefreshHeartbeatData();
             await _client.StartAsync(RegisterRequest, _cancellationTokenSource.Token);
+            // A reconnect asked for before this connect succeeded is no longer needed.
+            _isNeedReconnect = false;
             _consoleAdapter.TriggerHeartbeat();
             InitProperty();
             ReportMachineInfoAsync();
