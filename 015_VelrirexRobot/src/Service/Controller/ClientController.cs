@@ -13,6 +13,7 @@ using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Service.Config.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Interface;
+using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.Worker;
@@ -64,6 +65,13 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnImportLocalPackageEvent += ImportLocalPackage;
             _proxy.OnDeleteLocalPackageVersionEvent += DeleteLocalPackageVersion;
             _proxy.OnActivateV2Event += ActivateV2;
+            _proxy.OnSaveTaskSchedulerEvent += SaveTaskScheduler;
+            _proxy.OnQueryTaskSchedulerEvent += QueryTaskScheduler;
+            _proxy.OnGetTaskSchedulerEvent += GetTaskScheduler;
+            _proxy.OnDeleteTaskSchedulerEvent += DeleteTaskScheduler;
+            _proxy.OnSaveShortcutAsyncEvent += SaveShortcutAsync;
+            _proxy.OnGetShortcutAsyncEvent += GetShortcutAsync;
+            _proxy.OnExecuteShortcutAsyncEvent += ExecuteShortcutAsync;
             _proxy.Start();
         }
 
@@ -203,6 +211,77 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.SetLicenseInfo(connectionId, info.License?.To<LicenseInfoDto>());
             _proxy.SetActivateType(connectionId, (ActivateTypes)info.ActivateType);
             _proxy.NoticeActivateFinish(connectionId);
+            return response;
+        }
+
+        private async Task<BaseResponse> SaveTaskScheduler(string connectionId, SaveTaskSchedulerRequest req)
+        {
+            var user = GetUser(connectionId);
+            await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => w.SaveTaskScheduler(req.Model.ToModel()));
+            return new BaseResponse();
+        }
+
+        private async Task<BaseResponse<List<TaskSchedulerDto>>> QueryTaskScheduler(string connectionId, QueryTaskSchedulerRequest req)
+        {
+            var user = GetUser(connectionId);
+            var tasks = await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => Task.FromResult(w.QueryTaskSchedulers()));
+            return new BaseResponse<List<TaskSchedulerDto>>(tasks.Select(p => p.ToDto()).ToList());
+        }
+
+        private async Task<BaseResponse<TaskSchedulerDto>> GetTaskScheduler(string connectionId, GetTaskSchedulerRequest req)
+        {
+            var user = GetUser(connectionId);
+            var task = await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => Task.FromResult(w.GetTaskScheduler(req.Id)));
+            return new BaseResponse<TaskSchedulerDto>(task.ToDto());
+        }
+
+        private async Task<BaseResponse> DeleteTaskScheduler(string connectionId, DeleteTaskSchedulerRequest req)
+        {
+            var user = GetUser(connectionId);
+            await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => w.DeleteTaskScheduler(req.Id));
+            return new BaseResponse();
+        }
+
+        private async Task<BaseResponse<ProxyShortcutDto>> SaveShortcutAsync(string connectionId, ProxySaveShortcutRequest req)
+        {
+            var user = GetUser(connectionId);
+            var shortcut = await _robotService.SaveShortcutAsync(new SaveShortcutRequest(user.UserName, user.Uid)
+            {
+                Id = req.Id,
+                Name = req.Name,
+                PackageId = req.PackageId,
+                PackageName = req.PackageName,
+                PackageVersionId = req.PackageVersionId,
+                PackageVersion = req.PackageVersion,
+                PackageSource = (Abstractions.Entity.PackageSource)req.PackageSource,
+                RunOptions = req.RunOptions?.To<Abstractions.Entity.RunJobOptions>()
+            });
+            return new BaseResponse<ProxyShortcutDto>(shortcut.To<ProxyShortcutDto>());
+        }
+
+        private async Task<BaseResponse<ProxyShortcutDto>> GetShortcutAsync(string connectionId, ProxyGetShortcutRequest req)
+        {
+            var user = GetUser(connectionId);
+            var shortcut = await _robotService.GetShortcutAsync(new GetShortcutRequest(user.UserName, user.Uid) { Id = req.Id });
+            return new BaseResponse<ProxyShortcutDto>(shortcut?.To<ProxyShortcutDto>());
+        }
+
+        /// <summary>
+        /// Answers the id of the job queued; a run the worker refuses answers its error.
+        /// </summary>
+        private async Task<BaseResponse<RunJobDto>> ExecuteShortcutAsync(string connectionId, ProxyExecuteShortcutRequest req)
+        {
+            var user = GetUser(connectionId);
+            var response = new BaseResponse<RunJobDto>();
+            try
+            {
+                var jobId = await _robotService.ExecuteShortcutAsync(new ExecuteShortcutRequest(user.UserName, user.Uid) { Id = req.Id, PipSessionId = req.PipSessionId, TargetSessionId = req.TargetSessionId });
+                response = new BaseResponse<RunJobDto>(new RunJobDto { JobId = jobId });
+            }
+            catch (WorkerException ex)
+            {
+                response.Failed((int)ex.ErrorCode, ex.Message);
+            }
             return response;
         }
     }

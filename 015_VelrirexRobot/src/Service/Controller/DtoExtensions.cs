@@ -145,5 +145,49 @@ namespace Velrirex.Robot.Service.Controller
             // Arguments stay null when the source is null and become a new list otherwise.
             return dto;
         }
+
+        /// <summary>
+        /// 转换为 TaskScheduler, the reverse of ToDto.
+        /// </summary>
+        public static Service.Abstractions.Entity.TaskScheduler ToModel(this TaskSchedulerDto dto)
+        {
+            if (dto is null) return null;
+            return new Service.Abstractions.Entity.TaskScheduler
+            {
+                Id = dto.Id,
+                Name = dto.Name,
+                PackageId = dto.PackageId,
+                PackageName = dto.PackageName,
+                PackageSource = (Service.Abstractions.Entity.PackageSource)dto.PackageSource,
+                PackageVersion = dto.PackageVersion,
+                PackageVersionId = dto.PackageVersionId,
+                TriggerType = (Service.Abstractions.Entity.TriggerType)dto.TriggerType,
+                EndTime = dto.EndTime,
+                StartTime = dto.StartTime,
+                Enabled = dto.Enabled,
+                Trigger = dto.Trigger is null ? null : new Service.Abstractions.Entity.TaskScheduler.TriggerModel
+                {
+                    Interval = dto.Trigger.Interval,
+                    ExecuteTime = dto.Trigger.ExecuteTime,
+                    Monthly = dto.Trigger.Monthly is null ? null : new Service.Abstractions.Entity.TaskScheduler.TriggerModel.MonthlyTriggerModel
+                    {
+                        DayOfWeek = dto.Trigger.Monthly.DayOfWeek,
+                        LoopType = (Service.Abstractions.Entity.TaskScheduler.TriggerModel.MonthlyTriggerModel.EnumLoopType)dto.Trigger.Monthly.LoopType,
+                        Nth = dto.Trigger.Monthly.Nth,
+                    },
+                    Weekly = dto.Trigger.Weekly is null ? null : new Service.Abstractions.Entity.TaskScheduler.TriggerModel.WeeklyTriggerModel
+                    {
+                        DayOfWeeks = dto.Trigger.Weekly.DayOfWeeks
+                    },
+                    Cron = dto.Trigger.Cron is null ? null : new Service.Abstractions.Entity.TaskScheduler.TriggerModel.CronTriggerModel
+                    {
+                        CronExpression = dto.Trigger.Cron.CronExpression
+                    }
+                },
+                RunJobOptions = dto.RunJobOption?.To<Service.Abstractions.Entity.RunJobOptions>(),
+                OnRobotBusyAction = dto.OnRobotBusyAction.To<Service.Abstractions.Entity.OnRobotBusyActionEnum>(),
+                RetryOnFailedCount = dto.RetryOnFailedCount,
+            };
+        }
     }
 }

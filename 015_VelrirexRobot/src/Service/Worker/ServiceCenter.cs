@@ -3,6 +3,7 @@ using SharedResources;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Job;
+using Velrirex.Robot.Service.Worker.ScheduleJob;
 using Velrirex.Robot.Service.Worker.Service.Activate;
 using Velrirex.Robot.Service.Worker.Service.Config;
 
@@ -18,10 +19,12 @@ namespace Velrirex.Robot.Service.Worker
         private static readonly VelrirexLogger _logger = VelrirexLogger.GetLogger<ServiceCenter>();
         private readonly IContainer _container;
         private readonly string _sid;
+        private readonly UserContext _userContext;
 
         public ServiceCenter(string sid, UserContext userContext, ServiceConfig config)
         {
             _sid = sid;
+            _userContext = userContext;
             var builder = new ContainerBuilder();
             builder.RegisterInstance(this).As<IServiceCenter>();
             builder.RegisterInstance(userContext);
@@ -31,6 +34,8 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterType<Service.LocalPackages.LocalPackageService>().As<ILocalPackageService>().SingleInstance();
             builder.RegisterType<LicenseService>().As<ILicenseService>().SingleInstance();
             builder.RegisterType<ActivateService>().As<IActivateService>().SingleInstance();
+            builder.RegisterType<Service.Scheduler.SchedulerService>().As<ISchedulerService>().SingleInstance();
+            builder.RegisterType<Service.Scheduler.ShortcutService>().As<IShortcutService>().SingleInstance();
             _container = builder.Build();
         }
 
@@ -48,7 +53,7 @@ namespace Velrirex.Robot.Service.Worker
 
         /// <summary>
         /// Initialises every registered service in turn, then starts those with an async start
-        /// without waiting for them.
+        /// without waiting for them, and registers the daily internal jobs from now on.
         /// </summary>
         public void Start()
         {
@@ -61,6 +66,9 @@ namespace Velrirex.Robot.Service.Worker
             {
                 service.Start().ContinueWith(t => _logger.Error(t.Exception, "service start error"), TaskContinuationOptions.OnlyOnFaulted);
             }
+            SchedulerService?.AddDailyInternalTask(nameof(ClearJobRecordJob), c => new ClearJobRecordJob(nameof(ClearJobRecordJob), c).Execute(), DateTimeOffset.Now);
+            SchedulerService?.AddDailyInternalTask(nameof(ClearLogVideoJob), c => new ClearLogVideoJob(_userContext, nameof(ClearLogVideoJob), c, _sid).Execute(), DateTimeOffset.Now);
+            SchedulerService?.AddDailyInternalTask(nameof(JobDbLogCleaner), c => new JobDbLogCleaner(_userContext, nameof(JobDbLogCleaner), c, _sid).Execute(), DateTimeOffset.Now);
         }
     }
 }

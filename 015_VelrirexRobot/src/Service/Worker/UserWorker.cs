@@ -48,10 +48,19 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual ActivateType GetActivateType() => ServiceCenter.ActivateService?.ActivateType ?? ActivateType.None;
 
+        /// <summary>
+        /// The task schedulers run their jobs through this worker's licence check, and a change of
+        /// them pushes the next one to the monitors.
+        /// </summary>
         public virtual void Start()
         {
             ServiceCenter.Start();
             ServiceCenter.JobService?.Start(_callerResolver);
+            if (ServiceCenter.SchedulerService is Service.Scheduler.SchedulerService scheduler)
+            {
+                scheduler.RunJob = RunScheduledJob;
+                scheduler.OnTaskSchedulerChanged = (_, _) => MonitorHeartbeat();
+            }
         }
 
         #region Robot, config, monitor
@@ -175,6 +184,17 @@ namespace Velrirex.Robot.Service.Worker
         public virtual List<TaskScheduler> QueryTaskSchedulers() => ServiceCenter.SchedulerService.Query();
 
         public virtual Task<TaskScheduler> SaveTaskScheduler(TaskScheduler taskScheduler) => ServiceCenter.SchedulerService.Save(taskScheduler);
+
+        public virtual TaskScheduler GetTaskScheduler(long id) => ServiceCenter.SchedulerService.Get(id);
+
+        public virtual Task DeleteTaskScheduler(long id) => ServiceCenter.SchedulerService.Delete(id);
+
+        [Authorize]
+        public virtual string RunScheduledJob(BaseInternalJob job)
+        {
+            ServiceCenter.JobService.Add(job);
+            return job.JobId;
+        }
 
         public virtual Task<Shortcut> SaveShortcutAsync(SaveShortcutRequest req) => ServiceCenter.ShortcutService.SaveAsync(req);
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using SharedResources;
 using Velrirex.Robot.Common;
+using Velrirex.Robot.Platform.Factory;
 using Velrirex.Robot.Service.Worker.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Newtonsoft.Json;
@@ -243,12 +244,11 @@ public sealed class ClearLogVideoJob : WorkerJobBase
     }
 
     /// <summary>
-    /// The out value is always null, so this always returns false and Execute always stops before
-    /// any cleanup.
+    /// The user's job log folder, which holds the logs, screenshots and videos of every run.
     /// </summary>
     private bool TryGetLogPath(string sid, out string log)
     {
-        log = null;
+        log = Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), PathInfos.RelativeJobLogPath);
         return log != null;
     }
 }
