@@ -22,18 +22,18 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
 {
     private static readonly DateTime Now = new(2025, 1, 15, 10, 0, 0); // a Wednesday
 
-    private static Entity.TaskScheduler Task(Entity.TriggerType type, string start, Trigger trigger = null, string end = null) =>
+    private static Entity.TaskScheduler Scheduler(Entity.TriggerType type, string start, Trigger trigger = null, string end = null) =>
         new() { TriggerType = type, StartTime = DateTime.Parse(start), EndTime = end == null ? null : DateTime.Parse(end), Trigger = trigger };
 
     public static TheoryData<Entity.TaskScheduler, DateTime?> Triggers => new()
     {
-        { Task(Entity.TriggerType.Once, "2025-01-15 10:00:30"), new DateTime(2025, 1, 15, 10, 0, 30) },
-        { Task(Entity.TriggerType.Daily, "2025-01-10 09:00", new Trigger { Interval = 2 }), new DateTime(2025, 1, 16, 9, 0, 0) },
-        { Task(Entity.TriggerType.Weekly, "2025-01-01 07:00", new Trigger { Interval = 2, ExecuteTime = TimeSpan.FromHours(8), Weekly = new() { DayOfWeeks = [DayOfWeek.Monday] } }), new DateTime(2025, 1, 27, 8, 0, 0) },
-        { Task(Entity.TriggerType.Monthly, "2025-01-01 07:00", new Trigger { Monthly = new() { LoopType = Trigger.MonthlyTriggerModel.EnumLoopType.Daily, Nth = 3 } }), new DateTime(2025, 2, 3, 7, 0, 0) },
-        { Task(Entity.TriggerType.Monthly, "2024-12-01 07:00", new Trigger { Monthly = new() { LoopType = Trigger.MonthlyTriggerModel.EnumLoopType.Weekly, Nth = 2, DayOfWeek = DayOfWeek.Tuesday } }), new DateTime(2025, 2, 11, 7, 0, 0) },
-        { Task(Entity.TriggerType.Cron, "2025-01-01", new Trigger { Cron = new() { CronExpression = "0 30 9 * * ?" } }), new DateTime(2025, 1, 16, 9, 30, 0) },
-        { Task(Entity.TriggerType.Daily, "2025-01-01 09:00", end: "2025-01-15 09:30"), null },
+        { Scheduler(Entity.TriggerType.Once, "2025-01-15 10:00:30"), new DateTime(2025, 1, 15, 10, 0, 30) },
+        { Scheduler(Entity.TriggerType.Daily, "2025-01-10 09:00", new Trigger { Interval = 2 }), new DateTime(2025, 1, 16, 9, 0, 0) },
+        { Scheduler(Entity.TriggerType.Weekly, "2025-01-01 07:00", new Trigger { Interval = 2, ExecuteTime = TimeSpan.FromHours(8), Weekly = new() { DayOfWeeks = [DayOfWeek.Monday] } }), new DateTime(2025, 1, 27, 8, 0, 0) },
+        { Scheduler(Entity.TriggerType.Monthly, "2025-01-01 07:00", new Trigger { Monthly = new() { LoopType = Trigger.MonthlyTriggerModel.EnumLoopType.Daily, Nth = 3 } }), new DateTime(2025, 2, 3, 7, 0, 0) },
+        { Scheduler(Entity.TriggerType.Monthly, "2024-12-01 07:00", new Trigger { Monthly = new() { LoopType = Trigger.MonthlyTriggerModel.EnumLoopType.Weekly, Nth = 2, DayOfWeek = DayOfWeek.Tuesday } }), new DateTime(2025, 2, 11, 7, 0, 0) },
+        { Scheduler(Entity.TriggerType.Cron, "2025-01-01", new Trigger { Cron = new() { CronExpression = "0 30 9 * * ?" } }), new DateTime(2025, 1, 16, 9, 30, 0) },
+        { Scheduler(Entity.TriggerType.Daily, "2025-01-01 09:00", end: "2025-01-15 09:30"), null },
     };
 
     [Theory]
@@ -54,7 +54,7 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
         DateTime? Next() => service.Call(HttpMethod.Get, "taskschedulers").Result.Body.GetProperty("result").EnumerateArray()
             .Single(p => p.GetProperty("id").GetInt64() == id).TryGetProperty("nextRunTime", out var next) ? next.GetDateTime() : null;
         Assert.Equal(at, Next());
-        for (var i = 0; i < 50 && Next() != null; i++) await System.Threading.Tasks.Task.Delay(200);
+        for (var i = 0; i < 50 && Next() != null; i++) await Task.Delay(200);
         Assert.Null(Next());
     }
 
@@ -98,7 +98,7 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
 
         new ClearLogVideoJob(new UserContext(Environment.UserName), "k", center, null).Execute();
         new JobDbLogCleaner(new UserContext(Environment.UserName), "k", center, null).Execute();
-        for (var i = 0; i < 50 && gone.Any(File.Exists); i++) await System.Threading.Tasks.Task.Delay(100);
+        for (var i = 0; i < 50 && gone.Any(File.Exists); i++) await Task.Delay(100);
         Assert.All(gone, p => Assert.False(File.Exists(p), p));
         Assert.All(kept, p => Assert.True(File.Exists(p), p));
     }

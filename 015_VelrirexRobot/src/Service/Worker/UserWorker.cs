@@ -189,6 +189,9 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual Task DeleteTaskScheduler(long id) => ServiceCenter.SchedulerService.Delete(id);
 
+        /// <summary>
+        /// A task scheduler's job is queued only past the licence check, like any other run.
+        /// </summary>
         [Authorize]
         public virtual string RunScheduledJob(BaseInternalJob job)
         {
