@@ -144,7 +144,8 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
         {
             try
             {
-                _license = BelretecLicenseHelper.GetLicenseInfo(license);
+                // An empty licence gives no licence info; it is no licence.
+                _license = BelretecLicenseHelper.GetLicenseInfo(license) ?? throw new ArgumentException("invalid license");
                 Log.Info("[gw]the license is valid");
                 return Task.FromResult(true);
             }

@@ -205,6 +205,15 @@ namespace Velrirex.Robot.ConsoleAPI.V4
             IsBound = true;
             RobotId = _connectionConfig.ClientId;
 
+            // A console that answered no SKU while the robot connected has unbound it, as the SKU
+            // handler below does once the robot is bound.
+            if (_consoleAdapter?.ServerLicensedSku?.Length == 0 && !IsLocalActivated)
+            {
+                Log.Info("Console has unbound the robot, local unbinding...");
+                Unbind();
+                return;
+            }
+
             //开启心跳
             StartHeartbeat();
         }
@@ -1785,7 +1794,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 }
             }
 
-            this.GetSessionState().GetAwaiter().GetResult();
+            GetClientSessionState().GetAwaiter().GetResult();
             UpdateCurrentJobId();
         }
 

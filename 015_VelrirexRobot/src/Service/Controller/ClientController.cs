@@ -22,6 +22,8 @@ using MonitorInitRequest = BraleVex.DataContract.Robot.MonitorInitRequest;
 using GetLocalPackagesRequest = BraleVex.DataContract.Robot.GetLocalPackagesRequest;
 using GetLocalPackageMaxVersionRequest = BraleVex.DataContract.Robot.GetLocalPackageMaxVersionRequest;
 using DeleteLocalPackageVersionRequest = BraleVex.DataContract.Robot.DeleteLocalPackageVersionRequest;
+using GetConsolePackagesRequest = BraleVex.DataContract.Robot.GetConsolePackagesRequest;
+using GetConsolePackageVersionsRequest = BraleVex.DataContract.Robot.GetConsolePackageVersionsRequest;
 
 namespace Velrirex.Robot.Service.Controller
 {
@@ -64,6 +66,10 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnImportLocalPackageEvent += ImportLocalPackage;
             _proxy.OnDeleteLocalPackageVersionEvent += DeleteLocalPackageVersion;
             _proxy.OnActivateV2Event += ActivateV2;
+            _proxy.OnBindV2Event += BindV2;
+            _proxy.OnUnbindV2Event += UnbindV2;
+            _proxy.OnGetConsolePackagesEvent += GetConsolePackages;
+            _proxy.OnGetConsolePackageVersionsEvent += GetConsolePackageVersions;
             _proxy.Start();
         }
 
@@ -204,6 +210,53 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.SetActivateType(connectionId, (ActivateTypes)info.ActivateType);
             _proxy.NoticeActivateFinish(connectionId);
             return response;
+        }
+
+        /// <summary>
+        /// Binds the asking monitor's user to the console of the connection string, without
+        /// activating; a refused bind answers its error. Either way the bind config then goes to the
+        /// asking monitor and the bind state to the user's monitors.
+        /// </summary>
+        private BaseResponse BindV2(string connectionId, RobotBindConfigDto dto)
+        {
+            var user = GetUser(connectionId);
+            var response = new BaseResponse();
+            try
+            {
+                _robotService.BindToConsole(new BindToConsoleRequest(user.UserName, user.Uid) { ConsoleApiUrl = dto.ConsoleUrl, RobotId = dto.Guid, ConnectionString = dto.ConnectionString, Properties = dto.Properties });
+            }
+            catch (WorkerException ex)
+            {
+                response.Failed((int)ex.ErrorCode, ex.Message);
+            }
+            var info = _robotService.ProcessRequest(new GetLocalLicenseInfoRequest(user.UserName, user.Uid), w => Task.FromResult(w.GetActivateInfo())).Result;
+            _proxy.SetRobotBindConfig(connectionId, info.BindConsoleConfig?.To<RobotBindConfigDto>());
+            _robotService.MonitorHeartbeat(new MonitorHeartbeatRequest(user.UserName, user.Uid));
+            return response;
+        }
+
+        /// <summary>
+        /// The user's monitors hear of the unbinding from the worker.
+        /// </summary>
+        private BaseResponse UnbindV2(string connectionId)
+        {
+            var user = GetUser(connectionId);
+            _robotService.UnbindToConsole(new UnbindToConsoleRequest(user.UserName, user.Uid));
+            return new BaseResponse();
+        }
+
+        private Task<BaseResponse<List<WorkflowPackageDto>>> GetConsolePackages(string connectionId, GetConsolePackagesRequest req)
+        {
+            var user = GetUser(connectionId);
+            var packages = _robotService.GetConsolePackages(new Abstractions.Service.Dto.GetConsolePackagesRequest(user.UserName, user.Uid) { SearchKey = req.SearchKey });
+            return Task.FromResult(new BaseResponse<List<WorkflowPackageDto>>(packages.Select(p => new WorkflowPackageDto { Id = p.Id, Name = p.Name }).ToList()));
+        }
+
+        private Task<BaseResponse<List<WorkflowPackageVersionDto>>> GetConsolePackageVersions(string connectionId, GetConsolePackageVersionsRequest req)
+        {
+            var user = GetUser(connectionId);
+            var versions = _robotService.GetConsolePackageVersions(new Abstractions.Service.Dto.GetConsolePackageVersionsRequest(user.UserName, user.Uid) { Id = req.Id });
+            return Task.FromResult(new BaseResponse<List<WorkflowPackageVersionDto>>(versions.Select(p => new WorkflowPackageVersionDto { Id = p.Id, Version = p.Version, Remark = p.Remark, Parameters = p.Parameters }).ToList()));
         }
     }
 }

@@ -31,6 +31,7 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterType<Service.LocalPackages.LocalPackageService>().As<ILocalPackageService>().SingleInstance();
             builder.RegisterType<LicenseService>().As<ILicenseService>().SingleInstance();
             builder.RegisterType<ActivateService>().As<IActivateService>().SingleInstance();
+            builder.RegisterType<Service.Console.ConsoleCommunicationService>().As<IConsoleCommunicationService>().SingleInstance();
             _container = builder.Build();
         }
 

@@ -6,6 +6,7 @@ using Velrirex.Robot.Config;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.Model;
+using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
@@ -48,8 +49,29 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual ActivateType GetActivateType() => ServiceCenter.ActivateService?.ActivateType ?? ActivateType.None;
 
+        /// <summary>
+        /// Hands the console link what it asks of the worker and tells the monitors when it
+        /// connects or the robot is unbound, then starts the services.
+        /// </summary>
         public virtual void Start()
         {
+            var console = ServiceCenter.ConsoleCommunicationService;
+            if (console != null)
+            {
+                console.GetWindowsUsers = _getWindowsUsers;
+                console.RunJob = req => Task.Run(() => RunConsolePackage(new RunConsolePackageRequest(UserContext.WindowsUserName, null) { PackageId = req.PackageId, PackageVersionId = req.PackageVersionId, PackageVersion = req.PackageVersion }));
+                console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId, UserName = req.Operator }));
+                console.OnConnected += (s, e) =>
+                {
+                    console.UpdateWindowsUser();
+                    MonitorHeartbeat();
+                };
+                console.OnUnbindEvent += (s, e) =>
+                {
+                    _callerResolver().SendActivateResult(GetActivateInfo());
+                    MonitorHeartbeat();
+                };
+            }
             ServiceCenter.Start();
             ServiceCenter.JobService?.Start(_callerResolver);
         }
@@ -202,11 +224,27 @@ namespace Velrirex.Robot.Service.Worker
                 IsLocalActivated = GetActivateType() == ActivateType.Local,
                 ActivateType = GetActivateType(),
                 License = license == null ? null : new Abstractions.Controller.Client.Dto.LicenseInfoDto { ActivateDate = license.ActivateTime, ExpireDate = license.ExpireTime, Raw = ServiceCenter.LicenseService.LicenseText },
-                Sku = ServiceCenter.ActivateService?.Sku
+                Sku = ServiceCenter.ActivateService?.Sku,
+                BindConsoleConfig = ServiceCenter.ConsoleCommunicationService?.IsBound == true ? new BindConfigDto
+                {
+                    ConnectionString = ServiceCenter.ConsoleCommunicationService.ConnectionString,
+                    ConsoleVersion = ServiceCenter.ConsoleCommunicationService.ConsoleVersion.Value,
+                    RobotId = ServiceCenter.ConsoleCommunicationService.RobotId,
+                    Properties = ServiceCenter.ConsoleCommunicationService.RobotConsoleProperties
+                } : null
             };
         }
 
-        public virtual void BindToConsole(BindToConsoleRequest req) => throw new NotImplementedException();
+        /// <summary>
+        /// Binds without activating, to the console version this build expects for the sku.
+        /// </summary>
+        public virtual void BindToConsole(BindToConsoleRequest req) => ServiceCenter.ConsoleCommunicationService.Bind(new BindRequest
+        {
+            BindKey = req.ConnectionString,
+            Sku = req.Sku,
+            Version = req.Sku == Sku.Community ? ConsoleVersionHelper.CommunityVersion : ConsoleVersionHelper.EnterpriseVersion,
+            Properties = req.Properties
+        });
 
         public virtual void UnbindToConsole() => ServiceCenter.ConsoleCommunicationService.Unbind();
 
