@@ -6,7 +6,6 @@ using BraleVex.DataContract.Robot.Enums;
 using Microsoft.Extensions.DependencyInjection;
 using Velrirex.Console.Stub;
 using Velrirex.Robot.Common;
-using Velrirex.Robot.Platform.IPCMigration;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using GetRobotInfoRequest = Velrirex.Robot.Service.Abstractions.Service.Dto.GetRobotInfoRequest;

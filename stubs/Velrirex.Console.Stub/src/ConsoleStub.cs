@@ -38,7 +38,7 @@ namespace Velrirex.Console.Stub
         private readonly ConcurrentDictionary<Guid, string> _hubConnections = new();
         private readonly ConcurrentDictionary<Guid, WebSocket> _sockets = new();
         private readonly string _supplierCode = Guid.NewGuid().ToString("N");
-        private readonly string _supplierKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(24));
+        private readonly string _supplierKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
 
         public string Url { get; private set; }
         public int ReportIntervalSeconds { get; }
@@ -90,7 +90,7 @@ namespace Velrirex.Console.Stub
         public Robot CreateRobot()
         {
             var id = Guid.NewGuid();
-            var secret = Convert.ToBase64String(RandomNumberGenerator.GetBytes(24));
+            var secret = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
             var robot = new Robot(id, secret, $"robot {_robots.Count + 1}",
                 $"AuthenticationUrl={Url}/connect/token;ClientId={id};ClientSecret={secret};HubUrl={Url}/v2/robothub",
                 $"Api={Url}/;Id={id};SupplierCode={_supplierCode};SupplierKey={_supplierKey}");

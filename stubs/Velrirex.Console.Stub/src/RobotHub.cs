@@ -2,7 +2,6 @@
 // robot hub. Each method is named and takes its arguments as the robot's SDK sends them; those
 // called with a cancellation token get one more, empty, argument.
 using System.Text.Json;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.SignalR;
 using Velrirex.Console.ClusterServices.PackageService;
 using Velrirex.Console.ClusterServices.RobotService.DTO;
