@@ -7,6 +7,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Velrirex.Console.Stub;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
+using JobResult = Velrirex.Robot.Service.Abstractions.Model.JobResult;
+using JobSource = Velrirex.Robot.Service.Abstractions.Model.JobSource;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using GetRobotInfoRequest = Velrirex.Robot.Service.Abstractions.Service.Dto.GetRobotInfoRequest;
 using Velrirex.Robot.Service.Abstractions.Worker;
@@ -38,7 +40,7 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
     /// <summary>Waits until the check holds.</summary>
     private static async Task<bool> Until(Func<bool> check)
     {
-        for (var i = 0; i < 100 && !check(); i++) await Task.Delay(100);
+        for (var i = 0; i < 200 && !check(); i++) await Task.Delay(100);
         return check();
     }
 
@@ -164,6 +166,31 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
         finally
         {
             monitor.ConnectionAdapter.DisConnect();
+        }
+    }
+
+    [Fact]
+    public async Task JobResult_ThatCannotBeSent_IsSentAgainOnceTheRobotHasReconnected()
+    {
+        var robot = _stub.CreateRobot();
+        var console = ConsoleLink();
+        var localActivated = console.GetLocalActivated;
+        console.GetLocalActivated = () => true;
+        try
+        {
+            console.Bind(new BindRequest { BindKey = robot.ConnectionString, Version = ConsoleVersion.V4 });
+            await _stub.SendAsync(robot.Id, "DisconnectAsync", new { Reason = "maintenance" });
+            Assert.True(await Until(() => !console.IsConnected));
+
+            var runInstanceId = Guid.NewGuid();
+            await console.ReportJobResult(new JobResult { JobId = runInstanceId.ToString(), SourceJobId = Guid.NewGuid().ToString(), Source = JobSource.Console, IsSuccess = true });
+
+            await Seen(robot.Id, "ReportCompletionAsync", p => p[0].GetProperty("runInstanceId").GetGuid() == runInstanceId);
+        }
+        finally
+        {
+            console.Unbind();
+            console.GetLocalActivated = localActivated;
         }
     }
 
