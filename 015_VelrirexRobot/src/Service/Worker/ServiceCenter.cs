@@ -36,6 +36,7 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterType<ActivateService>().As<IActivateService>().SingleInstance();
             builder.RegisterType<Service.Scheduler.SchedulerService>().As<ISchedulerService>().SingleInstance();
             builder.RegisterType<Service.Scheduler.ShortcutService>().As<IShortcutService>().SingleInstance();
+            builder.RegisterType<Service.Console.ConsoleCommunicationService>().As<IConsoleCommunicationService>().SingleInstance();
             _container = builder.Build();
         }
 
