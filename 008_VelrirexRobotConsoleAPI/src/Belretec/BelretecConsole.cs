@@ -863,7 +863,7 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
 
         public override bool IsLicensed()
         {
-            return true;
+            return _license != null;
         }
 
         public override void Dispose()

@@ -23,6 +23,10 @@ namespace Velrirex.Robot.Service.Abstractions.Worker
         ConsoleUser ConsoleUser { get; }
         string RobotName { get; }
         bool IsBound { get; }
+        /// <summary>
+        /// The console has granted this robot a licence.
+        /// </summary>
+        bool IsLicensed { get; }
         Guid PackagesKey { get; }
         string RobotId { get; }
         Dictionary<string, string> RobotConsoleProperties { get; }

@@ -10,7 +10,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Activate
     /// How the robot is activated: Local by a licence text (held by the licence service) or
     /// Console by binding to a console. The activation is kept in the user's common config file
     /// Consts.LicenseSettingFileName and read again at start; a Local one counts while its licence
-    /// is valid, a Console one while the robot is bound to the console.
+    /// is valid, a Console one while the robot is bound to a console that licenses it.
     /// </summary>
     public class ActivateService : ServiceBase, IActivateService
     {
@@ -42,7 +42,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Activate
                 var activated = model?.ActivateType switch
                 {
                     Common.Enums.ActivateType.Local => ServiceCenter.LicenseService.VerifyLicense(),
-                    Common.Enums.ActivateType.Console => ServiceCenter.ConsoleCommunicationService?.IsBound == true,
+                    Common.Enums.ActivateType.Console => ServiceCenter.ConsoleCommunicationService is { IsBound: true, IsLicensed: true },
                     _ => false
                 };
                 return activated ? model : null;

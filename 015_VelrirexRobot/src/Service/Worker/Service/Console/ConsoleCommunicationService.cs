@@ -123,6 +123,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
         public ConsoleUser ConsoleUser => _consoleUser;
         public string RobotName => _proxy?.RobotName;
         public bool IsBound => _proxy?.IsBound == true;
+        public bool IsLicensed => _proxy?.IsLicensed() == true;
         public Guid PackagesKey { get; private set; } = Guid.NewGuid();
         public string RobotId => _proxy?.RobotId;
         public Dictionary<string, string> RobotConsoleProperties => _proxy?.Properties;
