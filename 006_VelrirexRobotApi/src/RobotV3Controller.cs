@@ -108,7 +108,7 @@ namespace Velrirex.Robot.Api
         /// /api/v3/packages/b035ce49-e739-4eed-9e7f-0d41387b16de/db9f07daf5a24e48a551654e5864ba9a/execute
         /// </summary>
         [HttpPost("packages/{packageId}/{packageVersionId}/execute")]
-        public async Task<IActionResult> ExecuteFromPackageIdWithArgs([FromQuery] string packageId, [FromQuery] string packageVersionId, [FromBody] WebApiExecuteLocalPackageRequest req)
+        public async Task<IActionResult> ExecuteFromPackageIdWithArgs([FromRoute] string packageId, [FromRoute] string packageVersionId, [FromBody] WebApiExecuteLocalPackageRequest req)
         {
             var res = await Process(async () =>
             {
@@ -177,11 +177,11 @@ namespace Velrirex.Robot.Api
         /// /api/v3/jobs/{jobId}/logs
         /// </summary>
         [HttpGet("jobs/{jobId}/logs")]
-        public async Task<IActionResult> GetJobLogsAsync([FromQuery] string jobId, [FromQuery] WebApiGetJobLogsRequest req)
+        public async Task<IActionResult> GetJobLogsAsync([FromRoute] string jobId, [FromQuery] WebApiGetJobLogsRequest req)
         {
             var res = await Process(async () =>
             {
-                if (ExecuteDgsFile is null) throw new NotImplementedException();
+                if (GetJobLogs is null) throw new NotImplementedException();
 
                 #region Check Params
 

@@ -4,9 +4,17 @@ namespace Velrirex.Robot.Platform.Linux;
 
 public class ProcessHelper
 {
+    /// <summary>
+    /// Only a run as the user this process runs as is started here, directly; any other user is
+    /// not supported on Linux.
+    /// </summary>
     public static int CreateProcessAsUser(string targetUserName, string exePath, string args, bool runAsAdmin, uint? targetSessionId, bool isPipExecute, uint localSessionId, uint currentPipSessionId)
     {
-        throw new NotImplementedException();
+        if (!string.Equals(targetUserName, UserManager.InternalGetCurrent().UserName, StringComparison.OrdinalIgnoreCase))
+        {
+            throw new NotImplementedException();
+        }
+        return System.Diagnostics.Process.Start(exePath, args).Id;
     }
 
     public static bool TryCreateProcessUnElevated(string exePath, string args, out int proId)

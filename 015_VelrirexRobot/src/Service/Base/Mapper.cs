@@ -212,6 +212,11 @@ public static class Mapper
         // 将Robot.WorkflowResultDto转换为任务结果对象
         config.CreateMap<WorkflowResultDto, JobExecuteResult>(MemberList.Source);
 
+        // The executor's step results and the console markets it is given have the same members on
+        // both sides.
+        config.CreateMap<StepResultDto, Velrirex.Robot.Service.Abstractions.CommonDto.JobStepResultDto>();
+        config.CreateMap<ConsoleMarketModel, ConsoleMarketURL>();
+
         // Windows user, Sid and worker selection are excluded from validation and are not copied
         // to the stored shortcut.
         config.CreateMap<SaveShortcutRequest, Shortcut>(MemberList.Source)

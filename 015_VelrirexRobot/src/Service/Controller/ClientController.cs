@@ -15,11 +15,23 @@ using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Interface;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
+using Velrirex.Robot.Service.Abstractions.Entity;
+using Velrirex.Robot.Service.Abstractions.CommonDto;
+using Velrirex.Robot.Config;
 using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.Worker;
 using ActivateRequest = BraleVex.DataContract.Robot.ActivateRequest;
 using MonitorInitDto = BraleVex.DataContract.Robot.MonitorInitDto;
 using MonitorInitRequest = BraleVex.DataContract.Robot.MonitorInitRequest;
+using GetJobRecordsRequest = BraleVex.DataContract.Robot.GetJobRecordsRequest;
+using GetJobStatusRequest = BraleVex.DataContract.Robot.GetJobStatusRequest;
+using StopJobRequest = BraleVex.DataContract.Robot.StopJobRequest;
+using PauseJobRequest = BraleVex.DataContract.Robot.PauseJobRequest;
+using ResumeJobRequest = BraleVex.DataContract.Robot.ResumeJobRequest;
+using DataContractJobSource = BraleVex.DataContract.Robot.Enums.JobSource;
+using DataContractJobStatus = BraleVex.DataContract.Robot.Enums.JobStatus;
+using JobStatus = Velrirex.Robot.Service.Abstractions.Model.JobStatus;
 using GetLocalPackagesRequest = BraleVex.DataContract.Robot.GetLocalPackagesRequest;
 using GetLocalPackageMaxVersionRequest = BraleVex.DataContract.Robot.GetLocalPackageMaxVersionRequest;
 using DeleteLocalPackageVersionRequest = BraleVex.DataContract.Robot.DeleteLocalPackageVersionRequest;
@@ -32,12 +44,14 @@ namespace Velrirex.Robot.Service.Controller
     /// Serves the monitor over net.tcp (013's RobotServiceProxy on the address of the ProxyServer
     /// setting) and hands its calls to the robot service. The monitor runs as the user this service
     /// runs as; each monitor connection is kept under that user so that the user's caller can push
-    /// to it.
+    /// to it. Each executor connection is kept under the user whose job it runs, so that what it
+    /// reports reaches that user's worker; a connection this controller did not start is ignored.
     /// </summary>
     public class ClientController : IClientController<UserWorker>
     {
         private readonly IConfiguration _configuration;
         private readonly ConcurrentDictionary<string, UserContext> _monitors = new();
+        private readonly ConcurrentDictionary<string, UserContext> _executors = new();
         private IRobotServiceProxy _proxy;
         private IRobotService<UserWorker> _robotService;
 
@@ -53,6 +67,10 @@ namespace Velrirex.Robot.Service.Controller
             _configuration.GetSection(nameof(ProxyServer)).Bind(proxyServer);
             var proxyConfig = new RobotProxyConfig();
             _configuration.GetSection(nameof(RobotProxyConfig)).Bind(proxyConfig);
+            // Programs named by a relative path are found beside the service.
+            proxyConfig.ExecutorPath = GlobalConfig.ExecutorPath = Path.Combine(AppContext.BaseDirectory, proxyConfig.ExecutorPath ?? Common.Consts.ExecutorExecutionFileName);
+            GlobalConfig.AgentPath = Path.Combine(AppContext.BaseDirectory, _configuration["AgentPath"] ?? Common.Consts.AgentExecutionFileName);
+            GlobalConfig.FfmpegPath = _configuration["FfmpegPath"];
             _proxy = new RobotServiceProxy(proxyServer, new WcfNetTcpServerAdapter(proxyServer), proxyConfig);
 
             _proxy.OnMonitorInitV3Event += MonitorInitV3;
@@ -61,6 +79,38 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnAddWindowsUserEvent += AddWindowsUser;
             _proxy.OnDelWindowsUserEvent += DelWindowsUser;
             _proxy.OnSendTelemetryLogEvent += SendTelemetryLog;
+            _proxy.OnRunJobV2Event += RunJobV2;
+            _proxy.OnGetJobStatusEvent += GetJobStatus;
+            _proxy.OnGetJobRecordsEvent += GetJobRecords;
+            _proxy.OnStopJobEvent += StopJob;
+            _proxy.OnPauseJobEvent += PauseJob;
+            _proxy.OnResumeJobEvent += ResumeJob;
+            _proxy.OnProxyBatchCancelJobsEvent += ProxyBatchCancelJobs;
+
+            _proxy.ClientConnectedSucceedEvent += id => Executor(id, user => _robotService.ReportJobStart(new ReportJobStartRequest(user) { JobId = id }));
+            _proxy.LogReceivedEvent += (id, log) => Executor(id, user => _robotService.ReportJobLog(new ReportJobLogRequest(user) { JobId = id, Log = log.To<JobLog>() }));
+            _proxy.ReportReceivedEvent += (id, report) => Executor(id, user => _robotService.ProcessRequest(new UserRequestBase(user, null), w =>
+            {
+                var model = report.To<ReportModel>();
+                model.JobId = id;
+                w.ReportExecutingStatus(model);
+            }));
+            _proxy.UpdateStepResultEvent += (id, result) => Executor(id, user =>
+            {
+                var req = new ReportJobStepResultRequest(user) { JobId = id, StepResult = result.To<JobStepResultDto>() };
+                _robotService.ProcessRequest(req, w => w.ReportJobStepResult(req));
+            });
+            _proxy.OnScreenshotReceivedEvent += (id, fileName) => Executor(id, user => _robotService.ReportJobScreenshot(new ReportJobScreenshotRequest(user, null, id, fileName)));
+            _proxy.OnSendWorkflowResultEvent += (id, result) => Executor(id, user =>
+            {
+                var req = new ReportJobExecuteResultRequest(user, null, id, result.To<JobExecuteResult>());
+                _robotService.ProcessRequest(req, w => w.ReportJobExecuteResult(req));
+            });
+            _proxy.OnExecutingHeartbeatEvent += (id, jobId) => Executor(id, user =>
+            {
+                var req = new ExecutorHeartbeatRequest(user) { JobId = jobId, ConnectionId = id };
+                _robotService.ProcessRequest(req, w => w.ExecutingHeartbeat(req));
+            });
             _proxy.OnGetLocalPackagesV2Event += GetLocalPackagesV2;
             _proxy.OnGetLocalPackageCountEvent += GetLocalPackageCount;
             _proxy.OnGetLocalPackageMaxVersionEvent += GetLocalPackageMaxVersion;
@@ -81,7 +131,15 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.Start();
         }
 
-        public IClientControllerCaller GenerateCaller(UserContext context) => new ClientControllerCaller(context, _proxy, _monitors);
+        public IClientControllerCaller GenerateCaller(UserContext context) => new ClientControllerCaller(context, _proxy, _monitors, _executors);
+
+        private void Executor(string connectionId, Action<string> report)
+        {
+            if (_executors.TryGetValue(connectionId, out var user))
+            {
+                report(user.WindowsUserName);
+            }
+        }
 
         private UserSystemIdentityModel GetUser(string connectionId)
         {
@@ -142,6 +200,132 @@ namespace Velrirex.Robot.Service.Controller
             var user = GetUser(connectionId);
             var req = new SendTelemetryLogRequest(user.UserName, user.Uid) { Types = log.Type.ToString(), OuterData = log.Data };
             _robotService.ProcessRequest(req, w => w.SendTelemetryLog(req));
+        }
+
+        /// <summary>
+        /// A refused run answers its error code and message.
+        /// </summary>
+        private Task<BaseResponse<RunJobDto>> RunJobV2(string connectionId, RunJobRequest req)
+        {
+            var user = GetUser(connectionId);
+            var res = new BaseResponse<RunJobDto>();
+            try
+            {
+                res.Result = new RunJobDto { JobId = RunJob(user, req) };
+            }
+            catch (WorkerException ex)
+            {
+                res.Failed((int)ex.ErrorCode, ex.Message);
+            }
+            catch (Exception ex)
+            {
+                res.Failed(ex.Message);
+            }
+            return Task.FromResult(res);
+        }
+
+        /// <summary>
+        /// Runs what the source names: a local package by version id (or name and version), a
+        /// project folder or a .dgs file at ProjectPath, a marketplace package saved at ProjectPath,
+        /// or a console package.
+        /// </summary>
+        private string RunJob(UserSystemIdentityModel user, RunJobRequest req)
+        {
+            var options = req.Option?.To<RunJobOptions>();
+            T With<T>(T run) where T : BaseRunJobRequest
+            {
+                run.TriggeredBy = Common.Enums.JobTriggeredType.Monitor;
+                run.Arguments = options?.Arguments;
+                run.EnableRecordVideo = options?.VideoRecordOption?.EnableRecord == true;
+                run.VideoRecordType = options?.VideoRecordOption?.RecordType ?? default;
+                run.RunAsAdmin = options?.RunAsAdmin;
+                run.Timeout = options?.Timeout;
+                run.IsNeedScreenshot = options?.IsNeedScreenshot == true;
+                run.RunInLocalRdpSession = options?.RunInLocalRdpSession == true;
+                run.LocalRdpSessionId = req.Option?.LocalRdpSessionId ?? 0;
+                run.TargetSessionId = req.TargetSessionId;
+                return run;
+            }
+            return req.Source switch
+            {
+                DataContractJobSource.LocalDgs => _robotService.RunLocalPackage(With(new RunLocalPackageRequest(user.UserName, user.Uid)
+                {
+                    IdRequest = string.IsNullOrEmpty(req.VersionId) ? null : new RunLocalPackageRequest.VersionIdRequest { PackageVersionId = req.VersionId },
+                    NameVersion = new RunLocalPackageRequest.NameVersionRequest { PackageName = req.PackageName, PackageVersion = req.PackageVersion }
+                })),
+                DataContractJobSource.ProjectFolder => _robotService.RunLocalProject(With(new RunProjectRequest(user.UserName, user.Uid) { ProjectPath = req.ProjectPath })),
+                DataContractJobSource.DgsFile => _robotService.RunDgsFile(With(new RunDgsFileRequest(user.UserName, user.Uid) { DgsPath = req.ProjectPath })),
+                DataContractJobSource.Marketplace => _robotService.RunMarketplacePackage(With(new RunMarketplacePackageRequest(user.UserName, user.Uid)
+                {
+                    PackageId = req.PackageId,
+                    PackageName = req.PackageName,
+                    PackageVersion = req.PackageVersion,
+                    DgsPath = req.ProjectPath
+                })),
+                _ => _robotService.RunConsolePackage(With(new RunConsolePackageRequest(user.UserName, user.Uid)
+                {
+                    PackageId = req.PackageId,
+                    PackageVersionId = req.VersionId,
+                    PackageName = req.PackageName,
+                    PackageVersion = req.PackageVersion
+                }))
+            };
+        }
+
+        private Task<BaseResponse<JobStatusDto>> GetJobStatus(string connectionId, GetJobStatusRequest req)
+        {
+            var user = GetUser(connectionId);
+            var status = _robotService.GetJobStatus(new Abstractions.Service.Dto.GetJobStatusRequest(user.UserName, user.Uid) { JobId = req.JobId });
+            return Task.FromResult(new BaseResponse<JobStatusDto>(status == null ? null : new JobStatusDto { Status = (DataContractJobStatus)status }));
+        }
+
+        private BaseResponse<List<JobRecordDto>> GetJobRecords(string connectionId, GetJobRecordsRequest req)
+        {
+            var user = GetUser(connectionId);
+            var records = _robotService.GetJobRecords(new Abstractions.Service.Dto.GetJobRecordsRequest(user.UserName, user.Uid)
+            {
+                JobId = req.JobId,
+                Count = req.Count,
+                MaxId = req.MaxId,
+                Statuses = req.Statuses?.Select(p => (JobStatus)p).ToList(),
+                StatusExcluded = req.StatusExcluded?.Select(p => (JobStatus)p).ToList(),
+                OrderByField = req.OrderByField,
+                OrderByDescending = req.OrderByDescending,
+                JobSources = req.JobSources?.Select(p => (Abstractions.Model.JobSource)p).ToList(),
+                WorkflowName = req.WorkflowName,
+                Status = (JobStatus)req.Status,
+                StartDateTime = req.StartDateTime,
+                EndDateTime = req.EndDateTime,
+                PackageId = req.PackageId,
+                PackageVersionId = req.PackageVersionId
+            });
+            return new BaseResponse<List<JobRecordDto>>(records.To<JobRecordDto>().ToList());
+        }
+
+        private void StopJob(string connectionId, StopJobRequest req)
+        {
+            var user = GetUser(connectionId);
+            _robotService.StopJob(new Abstractions.Service.Dto.StopJobRequest(user.UserName, user.Uid) { JobId = req.JobId, UserName = req.UserName });
+        }
+
+        private void PauseJob(string connectionId, PauseJobRequest req)
+        {
+            var user = GetUser(connectionId);
+            _robotService.PauseJob(new Abstractions.Service.Dto.PauseJobRequest(user.UserName, user.Uid) { JobId = req.JobId });
+        }
+
+        private void ResumeJob(string connectionId, ResumeJobRequest req)
+        {
+            var user = GetUser(connectionId);
+            _robotService.ResumeJob(new Abstractions.Service.Dto.ResumeJobRequest(user.UserName, user.Uid) { JobId = req.JobId });
+        }
+
+        private async Task<BaseResponse<ProxyBatchCancelJobsResult>> ProxyBatchCancelJobs(string connectionId, ProxyBatchCancelJobsRequest req)
+        {
+            var user = GetUser(connectionId);
+            var cancel = new BatchCancelJobRequest(user.UserName, user.Uid) { Status = req.Status?.Select(p => (JobStatus)p).ToList() };
+            await _robotService.ProcessRequest(cancel, w => w.BatchCancelJobs(cancel));
+            return new BaseResponse<ProxyBatchCancelJobsResult>(new ProxyBatchCancelJobsResult());
         }
 
         /// <summary>

@@ -23,11 +23,13 @@ namespace Velrirex.Robot.Service.Controller
     {
         private readonly IRobotServiceProxy _proxy;
         private readonly ConcurrentDictionary<string, UserContext> _monitors;
+        private readonly ConcurrentDictionary<string, UserContext> _executors;
 
-        public ClientControllerCaller(UserContext context, IRobotServiceProxy proxy, ConcurrentDictionary<string, UserContext> monitors) : base(context)
+        public ClientControllerCaller(UserContext context, IRobotServiceProxy proxy, ConcurrentDictionary<string, UserContext> monitors, ConcurrentDictionary<string, UserContext> executors) : base(context)
         {
             _proxy = proxy;
             _monitors = monitors;
+            _executors = executors;
         }
 
         private void Push(Action<string> push)
@@ -75,7 +77,46 @@ namespace Velrirex.Robot.Service.Controller
 
         public void SendActivateResult(ActivateInfo info) => Push(id => _proxy.SendActivateInfo(id, info.To<ActivateInfoDto>()));
 
-        public Task<ExecutorProcessInfo> RunJob(ExecutorStartInfo startInfo, Func<string, Task<int>> executorStartFunc) => throw new NotImplementedException();
+        /// <summary>
+        /// Starts the executor through the proxy; the executor's connection is kept under this
+        /// caller's user until its process exits, so that what it reports reaches this user's jobs.
+        /// </summary>
+        public async Task<ExecutorProcessInfo> RunJob(ExecutorStartInfo startInfo, Func<string, Task<int>> executorStartFunc)
+        {
+            _executors[startInfo.ConnectionId] = UserContext;
+            try
+            {
+                var res = await _proxy.RunWorkflowAsyncV4(new RunWorkflowDto
+                {
+                    JobId = startInfo.ConnectionId,
+                    UserName = startInfo.UserName,
+                    ProjectPath = startInfo.ProjectPath,
+                    ProjectName = startInfo.ProjectName,
+                    CultureLang = startInfo.CultureLang,
+                    Arguments = startInfo.Arguments,
+                    LargeArgumentsFilePath = startInfo.LargeArgumentsFile,
+                    FfmpegPath = startInfo.FfmpegPath,
+                    EnableVideoSubtitleCollect = startInfo.EnableSubtitleCollect,
+                    SubtitleFilePath = startInfo.SubtitlePath,
+                    RunAsAdmin = startInfo.RunAsAdmin,
+                    DefaultLogLevel = (BraleVex.DataContract.Robot.LogLevel)startInfo.DefaultLogLevel,
+                    IsNeedScreenshot = startInfo.IsNeedScreenshot,
+                    ResultFileName = Common.Consts.Job.OutputResultFileName,
+                    RunInLocalRdpSession = startInfo.RunInLocalRdpSession,
+                    LocalRdpSessionId = startInfo.LocalRdpSessionId,
+                    RobotVersion = Common.Helpers.VersionHelper.GetCurrentVersion()?.ProductVersion,
+                    EnableErrorLogScreenshot = startInfo.EnableErrorLogScreenshot,
+                    ConsoleMarketURLList = startInfo.ConsoleMarkets?.To<ConsoleMarketURL>().ToList()
+                }, executorStartFunc);
+                res.ProcessWaitTask.ContinueWith(t => _executors.TryRemove(startInfo.ConnectionId, out _));
+                return new ExecutorProcessInfo { ProcessId = res.ProcessId, ProcessWaitTask = res.ProcessWaitTask };
+            }
+            catch
+            {
+                _executors.TryRemove(startInfo.ConnectionId, out _);
+                throw;
+            }
+        }
 
         public void StopExecutor(string executorConnectionString) => _proxy.TerminateWorkflow(executorConnectionString);
 

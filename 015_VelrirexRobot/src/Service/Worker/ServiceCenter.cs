@@ -37,6 +37,8 @@ namespace Velrirex.Robot.Service.Worker
             builder.RegisterType<Service.Scheduler.SchedulerService>().As<ISchedulerService>().SingleInstance();
             builder.RegisterType<Service.Scheduler.ShortcutService>().As<IShortcutService>().SingleInstance();
             builder.RegisterType<Service.Console.ConsoleCommunicationService>().As<IConsoleCommunicationService>().SingleInstance();
+            builder.RegisterType<Service.Job.Records.JobRecordService>().As<IJobRecordService>().SingleInstance();
+            builder.RegisterType<Service.Job.JobService>().As<IJobService>().SingleInstance();
             _container = builder.Build();
         }
 

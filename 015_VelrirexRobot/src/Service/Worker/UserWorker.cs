@@ -12,6 +12,7 @@ using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
 using Velrirex.Robot.Service.Base;
+using Velrirex.Robot.Service.BL;
 using Velrirex.Robot.Service.Manager;
 using Velrirex.Robot.Service.Worker.Attributes;
 using TaskScheduler = Velrirex.Robot.Service.Abstractions.Entity.TaskScheduler;
@@ -162,20 +163,56 @@ namespace Velrirex.Robot.Service.Worker
         #endregion
 
         #region Jobs
+        /// <summary>
+        /// The local package version asked for, by id or by name and version; one that does not
+        /// exist starts nothing.
+        /// </summary>
         [Authorize]
-        public virtual string RunLocalPackage(RunLocalPackageRequest req) => throw new NotImplementedException();
+        public virtual string RunLocalPackage(RunLocalPackageRequest req)
+        {
+            var package = (req.IdRequest != null
+                ? ServiceCenter.LocalPackageService.GetById(req.IdRequest.PackageVersionId)
+                : ServiceCenter.LocalPackageService.GetByNameAndVersion(req.NameVersion?.PackageName, req.NameVersion?.PackageVersion))
+                ?? throw new ArgumentException("package not found");
+            return AddJob(new InternalJob(req) { Source = JobSource.LocalDgs, PackageVersionId = package.Id, PackageName = package.Name, PackageVersion = package.Version, PackageType = package.Type, RunAsAdmin = req.RunAsAdmin ?? package.IsRunAsAdminV2 });
+        }
 
         [Authorize]
-        public virtual string RunLocalProject(RunProjectRequest req) => throw new NotImplementedException();
+        public virtual string RunLocalProject(RunProjectRequest req) => AddJob(new InternalJob(req) { Source = JobSource.ProjectFolder, WorkflowPath = req.ProjectPath });
 
         [Authorize]
-        public virtual string RunMarketplacePackage(RunMarketplacePackageRequest req) => throw new NotImplementedException();
+        public virtual string RunMarketplacePackage(RunMarketplacePackageRequest req) => AddJob(new InternalJob(req)
+        {
+            Source = JobSource.Marketplace,
+            PackageId = req.PackageId,
+            PackageName = req.PackageName,
+            PackageVersion = req.PackageVersion,
+            PackageFilePath = req.DgsPath,
+            IsNeedLogBack = req.IsNeedLogBack
+        });
 
+        /// <summary>
+        /// The job downloads the console's package when it starts.
+        /// </summary>
         [Authorize(true)]
-        public virtual string RunConsolePackage(RunConsolePackageRequest req) => throw new NotImplementedException();
+        public virtual string RunConsolePackage(RunConsolePackageRequest req) => AddJob(new InternalJob(req)
+        {
+            Source = JobSource.OnlineDgs,
+            PackageId = req.PackageId,
+            PackageVersionId = req.PackageVersionId,
+            PackageName = req.PackageName,
+            PackageVersion = req.PackageVersion,
+            IsNeedLogBack = req.IsNeedLogBack
+        });
 
         [Authorize]
-        public virtual string RunDgsFile(RunDgsFileRequest req) => throw new NotImplementedException();
+        public virtual string RunDgsFile(RunDgsFileRequest req) => AddJob(new InternalJob(req) { Source = JobSource.DgsFile, PackageFilePath = req.DgsPath });
+
+        private string AddJob(InternalJob job)
+        {
+            ServiceCenter.JobService.Add(job);
+            return job.JobId;
+        }
 
         public virtual void StopJob(StopJobRequest req) => ServiceCenter.JobService.Abort(req.JobId, abortBy: req.UserName);
 
@@ -197,7 +234,25 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual void ReportJobStart(ReportJobStartRequest req) => ServiceCenter.ConsoleCommunicationService?.ReportJobStart(ServiceCenter.JobService.Get(req.JobId)).Wait();
 
-        public virtual void ReportJobScreenshot(ReportJobScreenshotRequest req) => throw new NotImplementedException();
+        public virtual void ReportJobScreenshot(ReportJobScreenshotRequest req) => ServiceCenter.JobService.WriteJobLog(ServiceCenter.JobService.Get(req.JobId), new JobLog { Level = LogLevel.Info, Content = req.FileName, ScreenshotPath = req.FileName });
+
+        public virtual void ReportJobStepResult(ReportJobStepResultRequest req) => ServiceCenter.JobService.ReportJobStepResult(req.JobId, req.StepResult);
+
+        public virtual void ReportJobExecuteResult(ReportJobExecuteResultRequest req) => ServiceCenter.JobService.SetJobExecuteResult(req.JobId, req.OutputResult);
+
+        public virtual void ReportExecutingStatus(ReportModel report) => ServiceCenter.JobService.ReportExecutingStatus(report);
+
+        /// <summary>
+        /// An executor still beating for a job that is gone or stopped is told again to end.
+        /// </summary>
+        public virtual void ExecutingHeartbeat(ExecutorHeartbeatRequest req)
+        {
+            var job = ServiceCenter.JobService.Get(req.JobId);
+            if (job == null || job.Abort)
+            {
+                _callerResolver().StopExecutor(req.ConnectionId);
+            }
+        }
         #endregion
 
         #region Task schedulers and shortcuts
