@@ -1,8 +1,9 @@
 // Plain stand-in for the management console (a server that commands robots; it is not rebuilt): what
 // the robot's console link calls on this machine. For a V4 console: the token endpoint, the SignalR
-// robot hub, package downloads and file uploads; for a Belretec gateway: its websocket and the same
-// HTTP calls. It keeps what robots report and sends them commands. It grants no licence: no SKU, no
-// floating quota, no Belretec licence.
+// robot hub, package downloads and file uploads, and its users' sign-in and REST API
+// (ConsoleStub.Users.cs); for a Belretec gateway: its websocket and the same HTTP calls. It keeps
+// what robots report and sends them commands. It grants no licence: no SKU, no floating quota, no
+// Belretec licence.
 using System.Collections.Concurrent;
 using System.Net.WebSockets;
 using System.Security.Cryptography;
@@ -27,7 +28,7 @@ namespace Velrirex.Console.Stub
     /// <summary>A package version served from the packages folder: Packages/name/version.ext.</summary>
     public record PackageFile(Guid PackageId, string Name, Guid VersionId, string Version, string Path);
 
-    public sealed class ConsoleStub : IAsyncDisposable
+    public sealed partial class ConsoleStub : IAsyncDisposable
     {
         public const string ApiVersion = "1.8";
         private WebApplication _app;
@@ -45,24 +46,29 @@ namespace Velrirex.Console.Stub
         public ConcurrentQueue<Call> Calls { get; } = new();
         public event Action<Call> Called;
 
-        private ConsoleStub(string packages, int reportIntervalSeconds)
+        private ConsoleStub(string packages, int reportIntervalSeconds, IDictionary<string, string> users)
         {
             _packages = Path.GetFullPath(packages);
+            _users = new Dictionary<string, string>(users ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             ReportIntervalSeconds = reportIntervalSeconds;
         }
 
-        /// <summary>Starts the stand-in on loopback at the port (0 for a free one).</summary>
-        public static async Task<ConsoleStub> StartAsync(int port, string packages, int reportIntervalSeconds)
+        /// <summary>
+        /// Starts the stand-in on loopback at the port (0 for a free one), with the users (account
+        /// and password) who sign in to it.
+        /// </summary>
+        public static async Task<ConsoleStub> StartAsync(int port, string packages, int reportIntervalSeconds, IDictionary<string, string> users = null)
         {
             var builder = WebApplication.CreateBuilder();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
             builder.Logging.ClearProviders();
             builder.Services.AddSignalR();
-            var stub = new ConsoleStub(packages, reportIntervalSeconds);
+            var stub = new ConsoleStub(packages, reportIntervalSeconds, users);
             builder.Services.AddSingleton(stub);
             var app = stub._app = builder.Build();
             app.UseWebSockets();
             app.MapPost("/connect/token", stub.Token);
+            stub.MapUserApi(app);
             app.MapHub<RobotHub>("/v2/robothub");
             app.MapHub<RobotHub>("/v2/robothublongpolling");
             app.MapPost("/robots", () => Results.Json(stub.CreateRobot()));
@@ -87,11 +93,11 @@ namespace Velrirex.Console.Stub
         }
 
         /// <summary>A new robot with its V4 and Belretec connection strings.</summary>
-        public Robot CreateRobot()
+        public Robot CreateRobot(string name = null)
         {
             var id = Guid.NewGuid();
             var secret = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
-            var robot = new Robot(id, secret, $"robot {_robots.Count + 1}",
+            var robot = new Robot(id, secret, name ?? $"robot {_robots.Count + 1}",
                 $"AuthenticationUrl={Url}/connect/token;ClientId={id};ClientSecret={secret};HubUrl={Url}/v2/robothub",
                 $"Api={Url}/;Id={id};SupplierCode={_supplierCode};SupplierKey={_supplierKey}");
             _robots[id] = robot;
@@ -111,6 +117,10 @@ namespace Velrirex.Console.Stub
         private async Task<IResult> Token(HttpRequest request)
         {
             var form = await request.ReadFormAsync();
+            if (form["grant_type"] == "password" || form["grant_type"] == "refresh_token")
+            {
+                return UserToken(form);
+            }
             if (form["grant_type"] != "client_credentials" || !Guid.TryParse(form["client_id"], out var id) || GetRobot(id)?.Secret != form["client_secret"])
             {
                 return Results.Json(new { error = "invalid_client" }, statusCode: StatusCodes.Status400BadRequest);

@@ -9,12 +9,14 @@ namespace Velrirex.Console.Stub
         /// <summary>
         /// Settings (command line --name value): Port (0 picks a free one), Packages (the folder of
         /// packages it serves, one folder per package holding one file per version, named after
-        /// the version) and ReportIntervalSeconds (the heartbeat interval it asks of robots).
+        /// the version), ReportIntervalSeconds (the heartbeat interval it asks of robots) and Users
+        /// (the users who sign in, as --Users:account password).
         /// </summary>
         public static async Task Main(string[] args)
         {
             var config = new ConfigurationBuilder().AddCommandLine(args).Build();
-            await using var stub = await ConsoleStub.StartAsync(config.GetValue("Port", 5100), config.GetValue("Packages", "packages"), config.GetValue("ReportIntervalSeconds", 30));
+            await using var stub = await ConsoleStub.StartAsync(config.GetValue("Port", 5100), config.GetValue("Packages", "packages"), config.GetValue("ReportIntervalSeconds", 30),
+                config.GetSection("Users").GetChildren().ToDictionary(p => p.Key, p => p.Value));
             var robot = stub.CreateRobot();
             System.Console.WriteLine($"console stand-in on {stub.Url}");
             System.Console.WriteLine($"V4 connection string:       {robot.ConnectionString}");
