@@ -3,6 +3,7 @@ using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
 using Microsoft.Extensions.Configuration;
 using Velrirex.Robot.Common.Models;
+using Velrirex.Robot.ConsoleAPI.Exceptions;
 using Velrirex.Robot.Platform.Factory;
 using Velrirex.Robot.Platform.IPCMigration;
 using Velrirex.Robot.Platform.IPCMigration.Adapter;
@@ -18,6 +19,8 @@ using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
 using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.CommonDto;
+using Velrirex.Robot.Service.Abstractions.ConsoleProxy.Dto;
+using Velrirex.Robot.Service.Abstractions.Worker.Console.Dto;
 using Velrirex.Robot.Config;
 using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.Worker;
@@ -128,6 +131,13 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnUnbindV2Event += UnbindV2;
             _proxy.OnGetConsolePackagesEvent += GetConsolePackages;
             _proxy.OnGetConsolePackageVersionsEvent += GetConsolePackageVersions;
+            _proxy.OnProxyConsoleLoginAsyncEvent += ProxyConsoleLoginAsync;
+            _proxy.OnProxyConsoleThirdLoginEvent += ProxyConsoleThirdLogin;
+            _proxy.OnProxyQueryConsoleDataAsyncEvent += ProxyQueryConsoleDataAsync;
+            _proxy.OnProxySendConsoleOperationEvent += ProxySendConsoleOperation;
+            _proxy.OnProxyConsoleLogoutAsyncEvent += ProxyConsoleLogoutAsync;
+            _proxy.OnProxyRefreshConsoleUserInfoAsyncEvent += ProxyRefreshConsoleUserInfoAsync;
+            _proxy.OnProxyQueryGlobalTaskSchedulerEvent += ProxyQueryGlobalTaskScheduler;
             _proxy.Start();
         }
 
@@ -521,5 +531,117 @@ namespace Velrirex.Robot.Service.Controller
             var versions = _robotService.GetConsolePackageVersions(new Abstractions.Service.Dto.GetConsolePackageVersionsRequest(user.UserName, user.Uid) { Id = req.Id });
             return Task.FromResult(new BaseResponse<List<WorkflowPackageVersionDto>>(versions.Select(p => new WorkflowPackageVersionDto { Id = p.Id, Version = p.Version, Remark = p.Remark, Parameters = p.Parameters }).ToList()));
         }
+
+        /// <summary>
+        /// Hands a console call of the asking monitor to its user's console link; a failed call
+        /// answers its error, a console's error by the name of its ConsoleErrorCode.
+        /// </summary>
+        private async Task<T> ConsoleRelay<T>(string connectionId, Func<UserSystemIdentityModel, IConsoleCommunicationService, Task<T>> call) where T : BaseResponse, new()
+        {
+            var user = GetUser(connectionId);
+            try
+            {
+                return await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => call(user, w.ServiceCenter.ConsoleCommunicationService));
+            }
+            catch (ConsoleException ex)
+            {
+                return (T)new T().Failed(ex.ErrorCode.ToString());
+            }
+            catch (Exception ex)
+            {
+                return (T)new T().Failed(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The console version the monitor names (V4 or 4); none means the one this build expects.
+        /// </summary>
+        private static Common.ConsoleVersion ConsoleVersion(string version) =>
+            Enum.TryParse<Common.ConsoleVersion>(version, true, out var consoleVersion) ? consoleVersion : Common.ConsoleVersionHelper.EnterpriseVersion;
+
+        /// <summary>
+        /// Signs in at the console's SSO and API addresses the monitor gives; the user then goes to
+        /// the user's monitors.
+        /// </summary>
+        private Task<BaseResponse> ProxyConsoleLoginAsync(string connectionId, ProxyConsoleLoginRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+        {
+            await console.Login(new ConsoleLoginRequest(user.UserName, user.Uid)
+            {
+                ApiUrl = req.ApiUrl,
+                AuthenticationUrl = req.AuthenticationUrl,
+                Account = req.Account,
+                Password = req.Password,
+                SavePassword = req.SavePassword,
+                Properties = req.Properties,
+                ConsoleVersion = ConsoleVersion(req.ConsoleVersion),
+                SessionId = req.SessionId
+            });
+            return new BaseResponse();
+        });
+
+        private BaseResponse ProxyConsoleThirdLogin(string connectionId, ProxyConsoleThirdLoginRequest req) => ConsoleRelay(connectionId, (user, console) =>
+        {
+            console.ThirdLogin(new ConsoleLoginRequest(user.UserName, user.Uid)
+            {
+                ApiUrl = req.ApiUrl,
+                AuthenticationUrl = req.AuthenticationUrl,
+                Account = req.Account,
+                SavePassword = req.SavePassword,
+                Properties = req.Properties,
+                ConsoleVersion = ConsoleVersion(req.ConsoleVersion),
+                SessionId = req.SessionId
+            }, new LoginResponse
+            {
+                Account = req.Account,
+                Password = req.SavePassword ? req.Password : null,
+                Token = req.Token,
+                RefreshToken = req.RefreshToken,
+                TokenExpireIn = req.TokenExpireIn,
+                TokenType = req.TokenType,
+                Properties = req.Properties
+            });
+            return Task.FromResult(new BaseResponse());
+        }).GetAwaiter().GetResult();
+
+        private Task<BaseResponse<ProxyQueryConsoleDataDto>> ProxyQueryConsoleDataAsync(string connectionId, ProxyQueryConsoleDataRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+            new BaseResponse<ProxyQueryConsoleDataDto>(new ProxyQueryConsoleDataDto
+            {
+                JsonData = await console.QueryConsoleData(req.DataType, new QueryConsoleDataRequest { PageIndex = req.PageIndex, PageSize = req.PageSize, Properties = req.Properties }, req.SessionId)
+            }));
+
+        private Task<BaseResponse<ProxyConsoleOperationDto>> ProxySendConsoleOperation(string connectionId, ProxyConsoleOperationRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+            new BaseResponse<ProxyConsoleOperationDto>(new ProxyConsoleOperationDto
+            {
+                JsonData = await console.SendConsoleOperation(req.OperationType, new SendConsoleOperationRequest { OperationData = req.OperationData, Properties = req.Properties }, req.SessionId)
+            }));
+
+        private Task<BaseResponse> ProxyConsoleLogoutAsync(string connectionId, ProxyConsoleLogoutRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+        {
+            await console.Logout();
+            return new BaseResponse();
+        });
+
+        /// <summary>
+        /// The signed-in user gets a new token and goes to the user's monitors; with none signed
+        /// in, the user signed in last goes to them.
+        /// </summary>
+        private Task<BaseResponse> ProxyRefreshConsoleUserInfoAsync(string connectionId, ProxyRefreshConsoleUserInfoRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+        {
+            if (console.ConsoleUser != null)
+            {
+                await console.RefreshConsoleUser();
+            }
+            else
+            {
+                GenerateCaller(new UserContext(user.UserName)).SendLastConsoleUser(await console.GetLastUser());
+            }
+            return new BaseResponse();
+        });
+
+        /// <summary>
+        /// The console's task schedulers that run from MinTime on.
+        /// </summary>
+        private Task<BaseResponse<List<GlobalTaskSchedulerDto>>> ProxyQueryGlobalTaskScheduler(string connectionId, ProxyQueryGlobalTaskSchedulerRequest req) => ConsoleRelay(connectionId, async (user, console) =>
+            new BaseResponse<List<GlobalTaskSchedulerDto>>((await console.QueryConsoleTaskScheduler())?.Where(p => req.MinTime == null || p.NextRunTime >= req.MinTime).To<GlobalTaskSchedulerDto>().ToList()));
     }
 }

@@ -52,9 +52,9 @@ namespace Velrirex.Robot.Service.Worker
 
         /// <summary>
         /// Hands the console link what it asks of the worker and tells the monitors when it
-        /// connects or the robot is unbound, then starts the services. The task schedulers run
-        /// their jobs through this worker's licence check, and a change of them pushes the next one
-        /// to the monitors.
+        /// connects, the robot is unbound or the console user changes, then starts the services.
+        /// The task schedulers run their jobs through this worker's licence check, and a change of
+        /// them pushes the next one to the monitors.
         /// </summary>
         public virtual void Start()
         {
@@ -69,6 +69,7 @@ namespace Velrirex.Robot.Service.Worker
                     console.UpdateWindowsUser();
                     MonitorHeartbeat();
                 };
+                console.ConsoleUserUpdated += (s, user) => _callerResolver().SendConsoleUser(user);
                 console.OnUnbindEvent += (s, e) =>
                 {
                     _callerResolver().SendActivateResult(GetActivateInfo());
