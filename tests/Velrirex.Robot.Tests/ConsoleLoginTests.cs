@@ -54,6 +54,7 @@ public class ConsoleLoginTests(ServiceFixture service) : IClassFixture<ServiceFi
             Assert.Contains(robot.Id, Ids(robots));
 
             Assert.Equal(0, (await monitor.ProxyConsoleLogoutAsync(id, new ProxyConsoleLogoutRequest())).ErrorCode);
+            Assert.Equal("User_NotLogin", (await monitor.ProxyQueryConsoleDataAsync(id, new ProxyQueryConsoleDataRequest { DataType = "robot" })).Message);
             // Signed out, the monitor is given the user signed in last.
             Assert.Equal(0, (await monitor.ProxyRefreshConsoleUserInfoAsync(id, new ProxyRefreshConsoleUserInfoRequest())).ErrorCode);
             Assert.Equal("alice", (await lastUser.Task.WaitAsync(TimeSpan.FromSeconds(10))).Account);

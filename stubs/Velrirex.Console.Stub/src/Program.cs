@@ -1,5 +1,6 @@
 // Plain stand-in for the management console (a server that commands robots; it is not rebuilt):
-// the program. It listens on loopback, creates one robot and prints its connection strings.
+// the program. It listens on loopback, creates one robot and prints its connection strings and the
+// id of the company its users and robots belong to.
 using Microsoft.Extensions.Configuration;
 
 namespace Velrirex.Console.Stub
@@ -21,6 +22,7 @@ namespace Velrirex.Console.Stub
             System.Console.WriteLine($"console stand-in on {stub.Url}");
             System.Console.WriteLine($"V4 connection string:       {robot.ConnectionString}");
             System.Console.WriteLine($"Belretec connection string: {robot.BelretecConnectionString}");
+            System.Console.WriteLine($"company id:                 {stub.CompanyId}");
             stub.Called += call => System.Console.WriteLine($"{call.RobotId} {call.Method} {string.Join(" ", call.Args)}");
             await stub.WaitForShutdownAsync();
         }

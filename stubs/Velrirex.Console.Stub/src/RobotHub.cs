@@ -50,7 +50,7 @@ namespace Velrirex.Console.Stub
         public RobotRegisterResponseDTO RobotRegisterAsync(JsonElement req, JsonElement _)
         {
             stub.Record(RobotId, nameof(RobotRegisterAsync), req);
-            return new RobotRegisterResponseDTO { Name = stub.GetRobot(RobotId).Name, ApiVersion = ConsoleStub.ApiVersion };
+            return new RobotRegisterResponseDTO { Name = stub.GetRobot(RobotId).Name, ApiVersion = ConsoleStub.ApiVersion, CompanyId = stub.CompanyId, DepartmentId = stub.DepartmentId };
         }
 
         /// <summary>A robot without a licence has an empty SKU.</summary>
@@ -60,6 +60,8 @@ namespace Velrirex.Console.Stub
             return new RobotHeartbeatReply
             {
                 RobotName = stub.GetRobot(RobotId).Name,
+                CompanyId = stub.CompanyId,
+                DepartmentId = stub.DepartmentId,
                 ReportIntervalSeconds = stub.ReportIntervalSeconds,
                 ServerSku = string.Empty,
                 ConsoleManagement = RobotManagedStatus.Managed,

@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using SharedResources;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.ConsoleAPI;
+using Velrirex.Robot.ConsoleAPI.Exceptions;
 using Velrirex.Robot.Service.Abstractions.CommonDto;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy.Dto;
@@ -456,7 +457,10 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
         #endregion
 
         #region console users
-        private ConsoleApiBase GetApi(ConsoleUser user) =>
+        /// <summary>
+        /// The console API of the signed-in user; without one the console answers not signed in.
+        /// </summary>
+        private ConsoleApiBase GetApi(ConsoleUser user) => user == null ? throw new ConsoleException(ConsoleErrorCode.User_NotLogin) :
             _api ??= ConsoleProvider.CreateApiInstance(ConsoleVersion ?? _config?.Version ?? ConsoleVersionHelper.EnterpriseVersion, user.ApiUrl, user.AuthenticationUrl);
 
         public async Task Login(ConsoleLoginRequest req, CancellationToken token = default)
