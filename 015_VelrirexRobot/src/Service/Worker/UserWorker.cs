@@ -62,7 +62,7 @@ namespace Velrirex.Robot.Service.Worker
             if (console != null)
             {
                 console.GetWindowsUsers = _getWindowsUsers;
-                console.RunJob = req => Task.Run(() => RunConsolePackage(new RunConsolePackageRequest(UserContext.WindowsUserName, null) { PackageId = req.PackageId, PackageVersionId = req.PackageVersionId, PackageVersion = req.PackageVersion }));
+                console.RunJob = req => Task.Run(() => RunConsoleJob(req));
                 console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId, UserName = req.Operator }));
                 console.OnConnected += (s, e) =>
                 {
@@ -203,6 +203,26 @@ namespace Velrirex.Robot.Service.Worker
             PackageName = req.PackageName,
             PackageVersion = req.PackageVersion,
             IsNeedLogBack = req.IsNeedLogBack
+        });
+
+        /// <summary>
+        /// A run the console triggers is its run instance: the job takes the instance's id and the
+        /// console job's, downloads the console's package when it starts, carries the run's custom
+        /// properties and video report mode, and sends its logs back.
+        /// </summary>
+        [Authorize(true)]
+        public virtual string RunConsoleJob(RunConsoleJobRequest req) => AddJob(new InternalJob(req)
+        {
+            JobId = req.ConsoleRunInstanceId,
+            SourceJobId = req.ConsoleJobId,
+            Source = JobSource.Console,
+            WorkflowName = req.WorkflowName,
+            PackageId = req.PackageId,
+            PackageVersionId = req.PackageVersionId,
+            PackageVersion = req.PackageVersion,
+            CustomProperties = req.CustomProperties,
+            VideoReportMode = req.ReportMode,
+            IsNeedLogBack = true
         });
 
         [Authorize]

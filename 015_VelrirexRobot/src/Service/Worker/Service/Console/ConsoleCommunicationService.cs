@@ -91,6 +91,8 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
             proxy.GetRunningJob = () => GetRunningJob?.Invoke();
             proxy.RunJob = p => RunJob(p);
             proxy.StopJob = p => StopJob(p);
+            proxy.PauseJob = p => Task.Run(() => ServiceCenter.JobService.Pause(p.JobId));
+            proxy.ResumeJob = p => Task.Run(() => ServiceCenter.JobService.Resume(p.JobId));
             proxy.SetPriority = p => SetPriority?.Invoke(p);
             proxy.PrepareRemoteDesktop = p => PrepareRemoteDesktop(p);
             proxy.SyncConfigReceived = p => SyncConfigReceived(p);
@@ -311,9 +313,21 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
         /// </summary>
         public async Task<string> UploadVideoFile(string jobId, string videoPath)
         {
+            if (_proxy == null)
+            {
+                return null;
+            }
             var model = new UploadFileModel { FileFullName = videoPath, JobId = jobId };
-            var videoId = _proxy == null ? null : await _proxy.UploadVideoFile(model);
-            if (videoId == null && _proxy != null)
+            string videoId = null;
+            try
+            {
+                videoId = await _proxy.UploadVideoFile(model);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "upload video failed, it waits to be sent again");
+            }
+            if (videoId == null)
             {
                 AddRequestRecord(ConsoleRetryApi.UploadVideo, model);
             }

@@ -10,6 +10,7 @@ using Velrirex.Robot.Service.Abstractions.CommonDto;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Dto;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Velrirex.Robot.Service.Abstractions.Model;
+using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Console.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker.Job;
@@ -60,6 +61,13 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
         {
             _callerResolver = resolver;
             OnJobStatusChangedEvent += (job, _, _) => Notify(p => p.ReportJobStatus(new ReportJobStatusRequest { JobModel = job.To<JobModel>() }));
+            OnRunJobFinallyEvent += job =>
+            {
+                if (job.IsConsolePackage && ServiceCenter.ConsoleCommunicationService != null)
+                {
+                    ReportJobEndToConsole(job).ContinueWith(t => _logger.Error(t.Exception, "report job end to console error"), TaskContinuationOptions.OnlyOnFaulted);
+                }
+            };
             if (ServiceCenter.JobRecordService != null)
             {
                 ServiceCenter.JobRecordService.OnJobRecordUpdatedEvent += () => Notify(p => p.NoticeJobRecordUpdated());
@@ -170,12 +178,18 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
         private async Task Execute(BaseInternalJob job)
         {
             var folder = Path.Combine(PlatformFactory.UserManager.GetTempJobPath(Sid), job.JobId);
+            var quota = false;
             try
             {
                 job.TrySetJobStartTime(DateTime.Now);
                 ServiceCenter.JobRecordService?.UpsertRecord(job);
                 OnJobStatusChangedEvent?.Invoke(job, JobStatus.InWaitingQueue, JobStatus.Preparing);
                 OnJobPreparingEvent?.Invoke(job);
+                // A robot activated by a console runs only on the floating licence it is granted.
+                if (!(quota = await ServiceCenter.ActivateService.AcquireQuota(CancellationToken.None)))
+                {
+                    throw new InvalidOperationException(ErrorCode.NoAvailableFloatingLicense.ToString());
+                }
                 var runner = await Prepare(job, folder);
                 if (job.Abort)
                 {
@@ -214,6 +228,10 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
             }
             finally
             {
+                if (quota)
+                {
+                    await ServiceCenter.ActivateService.ReleaseQuota(CancellationToken.None);
+                }
                 Remove(job);
                 _runners.TryRemove(job.JobId, out _);
                 try
@@ -284,6 +302,35 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
             {
                 File.Delete(job.RecordVideoPath);
             }
+        }
+
+        /// <summary>
+        /// A console job's end goes back to the console: its video where the run's report mode
+        /// asks for it (uploaded before the result, or after it to a console that takes the
+        /// video's id later), its result and its log files.
+        /// </summary>
+        private async Task ReportJobEndToConsole(BaseInternalJob job)
+        {
+            var console = ServiceCenter.ConsoleCommunicationService;
+            var video = File.Exists(job.RecordVideoPath) && job.VideoReportMode switch
+            {
+                VideoReportMode.Never => false,
+                VideoReportMode.Success => job.ExecutionState == JobStatus.Completed,
+                VideoReportMode.Failure => job.ExecutionState == JobStatus.Failed,
+                VideoReportMode.Abort => job.ExecutionState is JobStatus.Aborted or JobStatus.Cancelled,
+                _ => true
+            };
+            var videoLater = console.SupportUploadVideoAsync;
+            if (video && !videoLater)
+            {
+                job.VideoFileId = await console.UploadVideoFile(job.JobId, job.RecordVideoPath);
+            }
+            await console.ReportJobResult(new JobResult(job));
+            if (video && videoLater && await console.UploadVideoFile(job.JobId, job.RecordVideoPath) is { } videoId)
+            {
+                await console.UpdateJobVideoResultAsync(job.JobId, videoId);
+            }
+            console.TriggerJobLogFileUpload(Sid, job);
         }
 
         public void SetJobStatus(BaseInternalJob job, JobStatus jobStatus, bool updateDb = false)
