@@ -96,6 +96,11 @@ public class ConsoleRunTests(JobFixture service) : IClassFixture<JobFixture>, IA
         Assert.True(new FileInfo(_stub.FilePath($"{id}/{video[1].GetString()}")).Length > 0);
         await Seen("SetRunInstanceLogUploaded", id);
         Assert.NotEmpty(Directory.GetFiles(_stub.FilePath($"{id}/logs")));
+
+        var query = Guid.NewGuid();
+        await _stub.SendAsync(_robot.Id, "QueryJobLogsAsync", query, new { runInstanceId = id, count = 50, logType = "LogActivity" });
+        var page = await Seen("ReportLogsQueryResultAsync", query);
+        Assert.Equal(new[] { "arg0 = hello", "arg1 = world" }, page[1].EnumerateArray().Select(p => p.GetProperty("message").GetString()));
     }
 
     [Fact]

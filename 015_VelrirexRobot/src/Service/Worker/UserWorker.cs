@@ -64,6 +64,7 @@ namespace Velrirex.Robot.Service.Worker
                 console.GetWindowsUsers = _getWindowsUsers;
                 console.RunJob = req => Task.Run(() => RunConsoleJob(req));
                 console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId, UserName = req.Operator }));
+                console.OnQueryJobLogsRequested = (requestId, query) => console.ReportLogsQueryResult(requestId, QueryJobLogs(query));
                 console.OnConnected += (s, e) =>
                 {
                     console.UpdateWindowsUser();
@@ -247,6 +248,30 @@ namespace Velrirex.Robot.Service.Worker
         public virtual JobOutputResult GetJobOutputResult(GetJobOutputResuleRequest req) => ServiceCenter.JobService.GetJobOutputResult(req.JobId);
 
         public virtual List<string> GetJobLogs(GetJobLogsRequest req) => ServiceCenter.JobService.GetJobLogs(req.JobId, req.MaxLineCount, req.SkipLineCount, req.LogType);
+
+        /// <summary>
+        /// A page of a job's log for the console: the lines of the log type after the offset (the
+        /// number of lines of the pages before), read back into entries of the levels asked for.
+        /// </summary>
+        private JobLogQueryResultDto QueryJobLogs(JobLogQueryDto query)
+        {
+            var skip = int.TryParse(query.Offset, out var offset) ? offset : 0;
+            var type = Enum.TryParse<LogType>(query.LogType, out var logType) ? logType : (LogType?)null;
+            var lines = ServiceCenter.JobService.GetJobLogs(query.RunInstanceId.ToString(), query.Count > 0 ? (int)query.Count : null, skip, type);
+            var logs = lines.Select(line => line.Split(' ', 4)).Where(p => p.Length == 4 && Enum.TryParse<LogLevel>(p[2].Trim('[', ']'), out _)).Select(p => new JobLog
+            {
+                JobId = query.RunInstanceId.ToString(),
+                Timestamp = DateTime.Parse(p[0] + " " + p[1], CultureInfo.InvariantCulture),
+                Level = Enum.Parse<LogLevel>(p[2].Trim('[', ']')),
+                Type = type ?? LogType.System,
+                Content = p[3]
+            });
+            return new JobLogQueryResultDto
+            {
+                Entities = logs.Where(p => query.LogLevels?.Any() != true || query.LogLevels.Contains(p.Level.ToString(), StringComparer.OrdinalIgnoreCase)).ToList(),
+                NextOffset = (skip + lines.Count).ToString()
+            };
+        }
 
         public virtual List<JobRecord> GetJobRecords(GetJobRecordsRequest req) => ServiceCenter.JobRecordService.Query(req);
 
