@@ -104,11 +104,11 @@ public class ConsoleRunTests(JobFixture service) : IClassFixture<JobFixture>, IA
     }
 
     [Fact]
-    public async Task PauseResumeAndStopFromTheConsole_ReachTheRun_AreAnswered_AndTheRunEndsCancelled()
+    public async Task PauseResumeAndStopFromTheConsole_ReachTheRun_AndTheRunEndsCancelled()
     {
         var id = await Start(Enumerable.Repeat("step", 20).ToArray());
         await Seen("ReportStartAsync", id);
-        var (pause, stop) = (Guid.NewGuid(), Guid.NewGuid());
+        var pause = Guid.NewGuid();
 
         await _stub.SendAsync(_robot.Id, "PauseRunInstanceSync", new { runInstanceId = id, messageId = pause });
         Assert.True((await Seen("ReportPauseResultSync", pause))[0].GetProperty("success").GetBoolean());
@@ -117,8 +117,8 @@ public class ConsoleRunTests(JobFixture service) : IClassFixture<JobFixture>, IA
         await _stub.SendAsync(_robot.Id, "ResumeRunInstanceAsync", new { runInstanceId = id });
         await Seen("ReportResumedAsync", id);
 
-        await _stub.SendAsync(_robot.Id, "StopRunInstanceSync", new { runInstanceId = id, messageId = stop });
-        Assert.True((await Seen("ReportCancelResultSync", stop))[0].GetProperty("success").GetBoolean());
+        // A stop that names no run instance stops the current one.
+        await _stub.SendAsync(_robot.Id, "StopRunInstanceAsync", new { isOnlyStopConsoleJob = true });
         Assert.NotEqual(0, (await Seen("ReportCompletionAsync", id))[0].GetProperty("status").GetInt32());
         Assert.Equal(JobStatus.Cancelled, Status(id));
     }
