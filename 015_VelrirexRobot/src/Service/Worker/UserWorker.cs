@@ -218,6 +218,8 @@ namespace Velrirex.Robot.Service.Worker
             JobId = req.ConsoleRunInstanceId,
             SourceJobId = req.ConsoleJobId,
             Source = JobSource.Console,
+            TriggeredType = JobTriggeredType.Console,
+            ExecuteWindowsUserName = req.ExecuteUserName,
             WorkflowName = req.WorkflowName,
             PackageId = req.PackageId,
             PackageVersionId = req.PackageVersionId,
