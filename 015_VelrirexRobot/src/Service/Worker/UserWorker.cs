@@ -63,7 +63,8 @@ namespace Velrirex.Robot.Service.Worker
             {
                 console.GetWindowsUsers = _getWindowsUsers;
                 console.RunJob = req => Task.Run(() => RunConsoleJob(req));
-                // A stop without a job id (the gateway's, or one at the end of a floating licence) stops the current job.
+                // A stop without a job id (the gateway's, or one at the end of a floating licence)
+                // stops the current job.
                 console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId ?? ServiceCenter.JobService.GetCurrentJob()?.JobId, UserName = req.Operator }));
                 console.OnQueryJobLogsRequested = (requestId, query) => console.ReportLogsQueryResult(requestId, QueryJobLogs(query));
                 console.OnConnected += (s, e) =>
