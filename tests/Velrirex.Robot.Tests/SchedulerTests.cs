@@ -6,8 +6,10 @@ using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Worker;
 using Velrirex.Robot.Service.Worker.ScheduleJob;
+using Velrirex.Robot.Service.Worker.Service.Job.Records;
 using Velrirex.Robot.Service.Worker.Service.Scheduler;
 using Xunit;
+using JobStatus = Velrirex.Robot.Service.Abstractions.Model.JobStatus;
 using Entity = Velrirex.Robot.Service.Abstractions.Entity;
 using Trigger = Velrirex.Robot.Service.Abstractions.Entity.TaskScheduler.TriggerModel;
 
@@ -43,19 +45,29 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
         Assert.Equal(next, SchedulerService.GetNextRunTime(task, Now));
     }
 
+    /// <summary>
+    /// At its time the task's run meets the licence check, which refuses it: the refusal is the
+    /// job record of a failed run under the task's name.
+    /// </summary>
     [Fact]
-    public async Task WebApi_OnceTaskScheduler_IsListedWithItsNextRunTimeAndEndsAfterItsRun()
+    public async Task WebApi_OnceTaskScheduler_IsListedWithItsNextRunTime_RunsBehindTheLicenceCheckAndEnds()
     {
-        var at = DateTime.Now.AddSeconds(2);
-        var (status, body) = await service.Call(HttpMethod.Post, "taskschedulers", JsonSerializer.Serialize(new { name = "once", packageVersionId = "v1", packageSource = 1, triggerType = 1, startTime = at, enabled = true }));
+        var at = DateTime.Now.AddSeconds(3);
+        var (status, body) = await service.Call(HttpMethod.Post, "taskschedulers", JsonSerializer.Serialize(new { name = "once", packageName = "flow", packageVersionId = "v1", packageSource = 1, triggerType = 1, startTime = at, enabled = true }));
         Assert.Equal(HttpStatusCode.OK, status);
         var id = body.GetProperty("result").GetProperty("id").GetInt64();
 
         DateTime? Next() => service.Call(HttpMethod.Get, "taskschedulers").Result.Body.GetProperty("result").EnumerateArray()
             .Single(p => p.GetProperty("id").GetInt64() == id).TryGetProperty("nextRunTime", out var next) ? next.GetDateTime() : null;
+        JsonElement Record() => service.Call(HttpMethod.Get, "jobs?limit=50").Result.Body.GetProperty("result").EnumerateArray()
+            .FirstOrDefault(p => p.GetProperty("taskSchedulerId").GetInt64() == id);
         Assert.Equal(at, Next());
-        for (var i = 0; i < 50 && Next() != null; i++) await Task.Delay(200);
+        for (var i = 0; i < 50 && Record().ValueKind != JsonValueKind.Object; i++) await Task.Delay(200);
         Assert.Null(Next());
+        var record = Record();
+        Assert.Equal(("once", (int)JobStatus.Failed), (record.GetProperty("taskSchedulerName").GetString(), record.GetProperty("status").GetInt32()));
+        var logs = await service.Call(HttpMethod.Get, $"jobs/{record.GetProperty("jobId").GetString()}/logs");
+        Assert.Contains("The robot is not activated yet.", logs.Body.GetProperty("result").GetString());
     }
 
     [Fact]
@@ -86,15 +98,24 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
     }
 
     [Fact]
-    public async Task DailyJobs_DeleteLogsVideosAndDbLogsPastTheirAge()
+    public async Task DailyJobs_ClearRecordsOverTheLimit_AndDeleteLogsVideosAndDbLogsPastTheirAge()
     {
         var center = new ServiceCenter(null, new UserContext(Environment.UserName), null);
+        await center.JobRecordService.Init();
+        using var records = new JobRecordContext($"Data Source={center.ConfigService.GetUserDbPath(null, Consts.Database.JobRecordDbFileName)}");
+        records.JobRecords.AddRange(Enumerable.Range(0, Consts.MaxJobRecordCount).Select(i => new Entity.JobRecord { JobId = "old" + i, ExecutorExitCode = 0, TaskSchedulerId = 0 }));
+        records.SaveChanges();
         center.ConfigService.SaveUserConfig(new UserConfigModel { EnableLogStorageByDay = true, EnableVideoStorageByDay = true, LogStorageMaxDay = 3, VideoStorageMaxDay = 3 });
         var logs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), PathInfos.RelativeUserRobotPath, PathInfos.RelativeJobLogPath, "local", "flow");
         var uploader = Path.Combine(Environment.GetEnvironmentVariable("HOME"), PathInfos.RelativeUserRobotPath, Consts.UploaderFolder);
         string[] gone = [OldFile(Path.Combine(logs, "1", "job.log"), 4), OldFile(Path.Combine(logs, "1", "job.mp4"), 4), OldFile(Path.Combine(uploader, "a", "log.dat"), 31), OldFile(Path.Combine(uploader, "b", "log.dat"), 0)];
         OldFile(Path.Combine(uploader, "b", "uploaded"), 0);
         string[] kept = [OldFile(Path.Combine(logs, "2", "job.log"), 2), OldFile(Path.Combine(logs, "2", "job.mp4"), 2), OldFile(Path.Combine(uploader, "c", "log.dat"), 29)];
+
+        new ClearJobRecordJob("k", center).Execute();
+        Assert.Equal(Consts.JobRecordCountThreshold, records.JobRecords.Count());
+        var (oldest, newest) = ("old" + (Consts.JobRecordLimitCleanCount - 1), "old" + (Consts.MaxJobRecordCount - 1));
+        Assert.Equal((null, newest), (center.JobRecordService.Get(oldest)?.JobId, center.JobRecordService.Get(newest)?.JobId));
 
         new ClearLogVideoJob(new UserContext(Environment.UserName), "k", center, null).Execute();
         new JobDbLogCleaner(new UserContext(Environment.UserName), "k", center, null).Execute();

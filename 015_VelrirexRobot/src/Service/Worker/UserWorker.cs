@@ -75,13 +75,13 @@ namespace Velrirex.Robot.Service.Worker
                     MonitorHeartbeat();
                 };
             }
-            ServiceCenter.Start();
-            ServiceCenter.JobService?.Start(_callerResolver);
             if (ServiceCenter.SchedulerService is Service.Scheduler.SchedulerService scheduler)
             {
                 scheduler.RunJob = RunScheduledJob;
                 scheduler.OnTaskSchedulerChanged = (_, _) => MonitorHeartbeat();
             }
+            ServiceCenter.Start();
+            ServiceCenter.JobService?.Start(_callerResolver);
         }
 
         #region Robot, config, monitor
