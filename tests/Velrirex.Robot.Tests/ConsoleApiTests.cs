@@ -15,6 +15,7 @@ namespace Velrirex.Robot.Tests;
 /// Drives the V4 console proxy as the robot service does (ConsoleProvider, Startup, Bind) against
 /// the loopback test console of <see cref="ConsoleRobotClientTests"/>.
 /// </summary>
+[Collection("net.tcp")]
 public class ConsoleApiTests
 {
     /// <summary>Machine metrics that are all zero or empty.</summary>

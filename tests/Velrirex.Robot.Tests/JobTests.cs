@@ -56,7 +56,11 @@ public sealed class JobFixture : IDisposable
         catch (AggregateException) { return false; }
     }
 
-    public void Dispose() => Directory.Delete(Home, true);
+    public void Dispose()
+    {
+        ServiceFixture.ReleaseNetTcpEvents();
+        Directory.Delete(Home, true);
+    }
 }
 
 [Collection("net.tcp")]

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using BraleVex.DataContract.Robot;
@@ -8,6 +9,7 @@ using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
 using Velrirex.Robot.Platform.IPCMigration;
 using Velrirex.Robot.Platform.IPCMigration.Adapter;
+using Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp;
 using Velrirex.Robot.Platform.IPCMigration.Models;
 using Xunit;
 
@@ -67,12 +69,32 @@ public sealed class ServiceFixture : IDisposable
         return port;
     }
 
+    /// <summary>
+    /// 013's net.tcp service raises static events, as there is one server to a process: a host
+    /// that is done lets go of them, so that it does not answer the next host's calls.
+    /// </summary>
+    internal static void ReleaseNetTcpEvents()
+    {
+        foreach (var field in typeof(WcfNetTcpService).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(p => typeof(Delegate).IsAssignableFrom(p.FieldType)))
+        {
+            field.SetValue(null, null);
+        }
+    }
+
     public void Dispose()
     {
         Host.StopAsync().Wait();
+        ReleaseNetTcpEvents();
         Directory.Delete(_home, true);
     }
 }
+
+/// <summary>
+/// The service hosts share the process's HOME and 013's static events, and their tests and the
+/// console tests wait on timings: they run one at a time, with no other test beside them.
+/// </summary>
+[CollectionDefinition("net.tcp", DisableParallelization = true)]
+public class NetTcpCollection;
 
 [Collection("net.tcp")]
 public class ServiceTests(ServiceFixture service) : IClassFixture<ServiceFixture>
