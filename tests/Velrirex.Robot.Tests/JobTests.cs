@@ -64,7 +64,7 @@ public sealed class JobFixture : IDisposable
 }
 
 [Collection("net.tcp")]
-public class JobTests(JobFixture service) : IClassFixture<JobFixture>
+public partial class JobTests(JobFixture service) : IClassFixture<JobFixture>
 {
     private async Task<(HttpStatusCode Status, JsonElement Body)> Call(HttpMethod method, string path, string json = null)
     {

@@ -3,6 +3,7 @@ using System.Text.Json;
 using BraleVex.DataContract.Robot;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Service.Abstractions.Model;
+using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Worker;
 using Velrirex.Robot.Service.Worker.ScheduleJob;
@@ -122,5 +123,20 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
         for (var i = 0; i < 50 && gone.Any(File.Exists); i++) await Task.Delay(100);
         Assert.All(gone, p => Assert.False(File.Exists(p), p));
         Assert.All(kept, p => Assert.True(File.Exists(p), p));
+    }
+}
+
+/// <summary>Shortcuts past the licence check, on the running service of the job tests.</summary>
+public partial class JobTests
+{
+    [Fact]
+    public async Task Shortcut_PastTheLicenceCheck_RunsItsPackageVersionToCompleted()
+    {
+        var publish = JsonSerializer.Serialize(new { name = "short", version = "1.0.0", filePath = Dgs("short"), publishUser = "tester" });
+        var versionId = (await Call(HttpMethod.Post, "packages", publish)).Body.GetProperty("result").GetString();
+        var saved = await service.Worker.SaveShortcutAsync(new SaveShortcutRequest(service.User, null) { Name = "short", PackageName = "short", PackageVersionId = versionId, PackageVersion = "1.0.0", PackageSource = Entity.PackageSource.Local });
+
+        var jobId = await service.Worker.ExecuteShortcutAsync(new ExecuteShortcutRequest(service.User, null) { Id = saved.Id });
+        Assert.Equal("short", (await Record(jobId, JobStatus.Completed)).GetProperty("name").GetString());
     }
 }
