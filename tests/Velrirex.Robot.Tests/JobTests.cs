@@ -56,11 +56,15 @@ public sealed class JobFixture : IDisposable
         catch (AggregateException) { return false; }
     }
 
-    public void Dispose() => Directory.Delete(Home, true);
+    public void Dispose()
+    {
+        ServiceFixture.ReleaseNetTcpEvents();
+        Directory.Delete(Home, true);
+    }
 }
 
 [Collection("net.tcp")]
-public class JobTests(JobFixture service) : IClassFixture<JobFixture>
+public partial class JobTests(JobFixture service) : IClassFixture<JobFixture>
 {
     private async Task<(HttpStatusCode Status, JsonElement Body)> Call(HttpMethod method, string path, string json = null)
     {
