@@ -53,10 +53,15 @@ namespace Velrirex.Console.Stub
             return new RobotRegisterResponseDTO { Name = stub.GetRobot(RobotId).Name, ApiVersion = ConsoleStub.ApiVersion };
         }
 
-        /// <summary>A robot without a licence has an empty SKU.</summary>
+        /// <summary>
+        /// A robot without a licence has an empty SKU. A robot whose config differs from the one
+        /// it last synced (or that has synced none) is asked to sync it again.
+        /// </summary>
         public RobotHeartbeatReply ReportStatusAsync(JsonElement req)
         {
             stub.Record(RobotId, nameof(ReportStatusAsync), req);
+            var config = stub.Calls.LastOrDefault(p => p.RobotId == RobotId && p.Method == nameof(SyncConfigurationAsync))?.Args[0];
+            var held = req.TryGetProperty("configInfo", out var info) && info.ValueKind == JsonValueKind.Object ? info : default;
             return new RobotHeartbeatReply
             {
                 RobotName = stub.GetRobot(RobotId).Name,
@@ -64,7 +69,10 @@ namespace Velrirex.Console.Stub
                 ServerSku = string.Empty,
                 ConsoleManagement = RobotManagedStatus.Managed,
                 ApiVersion = ConsoleStub.ApiVersion,
-                ConsolePackagesRefreshKey = stub.PackagesKey()
+                ConsolePackagesRefreshKey = stub.PackagesKey(),
+                NeedResyncConfig = held.ValueKind == JsonValueKind.Object && (config == null
+                    || config.Value.GetProperty("configId").GetString() != held.GetProperty("configId").GetString()
+                    || config.Value.GetProperty("lastModifiedAtUTC").GetDateTimeOffset() != held.GetProperty("lastUpdatedTimeUTC").GetDateTimeOffset())
             };
         }
 
@@ -80,6 +88,13 @@ namespace Velrirex.Console.Stub
         }
 
         public void ReleaseLicenseQuotaAsync(JsonElement _) => Reply(nameof(ReleaseLicenseQuotaAsync));
+
+        /// <summary>A token for an hour to act as the user who started the run.</summary>
+        public object AcquireImpersonationToken(JsonElement req, JsonElement _)
+        {
+            stub.Record(RobotId, nameof(AcquireImpersonationToken), req);
+            return new { ImpersonationToken = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(32)), ExpiresIn = 3600, ExpireTime = DateTimeOffset.UtcNow.AddHours(1) };
+        }
 
         #region packages
         public PagedListResponseDTO<PackageV2DTO> GetPackagesAsync(QueryPackageRequestV2DTO req)
@@ -132,7 +147,7 @@ namespace Velrirex.Console.Stub
         }
         #endregion
 
-        #region task schedulers and config: the console has none of its own
+        #region task schedulers and config: the console keeps what the robot syncs and has no task schedulers of its own
         public List<RobotTaskSchedulerDTO> QueryConsoleTaskSchedulers(JsonElement req, JsonElement _)
         {
             stub.Record(RobotId, nameof(QueryConsoleTaskSchedulers), req);

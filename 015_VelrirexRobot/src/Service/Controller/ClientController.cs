@@ -128,6 +128,10 @@ namespace Velrirex.Robot.Service.Controller
             _proxy.OnUnbindV2Event += UnbindV2;
             _proxy.OnGetConsolePackagesEvent += GetConsolePackages;
             _proxy.OnGetConsolePackageVersionsEvent += GetConsolePackageVersions;
+            _proxy.OnProxyQueryGlobalTaskSchedulerEvent += ProxyQueryGlobalTaskScheduler;
+            _proxy.OnCheckVersionV2Event += CheckVersionV2;
+            _proxy.OnUpgradeEvent += Upgrade;
+            _proxy.RequestConsoleAgentEvent += RequestConsoleAgent;
             _proxy.Start();
         }
 
@@ -432,6 +436,13 @@ namespace Velrirex.Robot.Service.Controller
             return new BaseResponse();
         }
 
+        private async Task<BaseResponse<List<GlobalTaskSchedulerDto>>> ProxyQueryGlobalTaskScheduler(string connectionId, ProxyQueryGlobalTaskSchedulerRequest req)
+        {
+            var user = GetUser(connectionId);
+            var tasks = await _robotService.ProcessRequest(new UserRequestBase(user.UserName, user.Uid), w => w.QueryGlobalTaskSchedulers(req.MinTime));
+            return new BaseResponse<List<GlobalTaskSchedulerDto>>(tasks.To<GlobalTaskSchedulerDto>().ToList());
+        }
+
         private async Task<BaseResponse<ProxyShortcutDto>> SaveShortcutAsync(string connectionId, ProxySaveShortcutRequest req)
         {
             var user = GetUser(connectionId);
@@ -520,6 +531,49 @@ namespace Velrirex.Robot.Service.Controller
             var user = GetUser(connectionId);
             var versions = _robotService.GetConsolePackageVersions(new Abstractions.Service.Dto.GetConsolePackageVersionsRequest(user.UserName, user.Uid) { Id = req.Id });
             return Task.FromResult(new BaseResponse<List<WorkflowPackageVersionDto>>(versions.Select(p => new WorkflowPackageVersionDto { Id = p.Id, Version = p.Version, Remark = p.Remark, Parameters = p.Parameters }).ToList()));
+        }
+
+        private async Task<BaseResponse<BraleVex.DataContract.Robot.CheckVersionDto>> CheckVersionV2(string connectionId)
+        {
+            var user = GetUser(connectionId);
+            var dto = await _robotService.CheckVersion(new CheckVersionRequest(user.UserName, user.Uid));
+            return new BaseResponse<BraleVex.DataContract.Robot.CheckVersionDto>(dto.To<BraleVex.DataContract.Robot.CheckVersionDto>());
+        }
+
+        /// <summary>
+        /// Answers by pushes to the asking monitor: where the console serves the newest installer,
+        /// when it serves one, then the result.
+        /// </summary>
+        private void Upgrade(string connectionId, UpgradeRequestDto req)
+        {
+            var user = GetUser(connectionId);
+            var dto = _robotService.UpgradeAsync(new UpgradeRequest(user.UserName, user.Uid)).Result;
+            if (dto.OtherInfo != null)
+            {
+                _proxy.UpgradeNotify(connectionId, dto.OtherInfo);
+            }
+            _proxy.SendUpgradeResult(connectionId, dto.To<BraleVex.DataContract.Robot.UpgradeDto>());
+        }
+
+        /// <summary>
+        /// An executor's console call is made by the worker of the user whose job it runs.
+        /// </summary>
+        private Velrirex.DataType.Console.ConsoleResult RequestConsoleAgent(string connectionId, Velrirex.DataType.Console.ConsoleRequest request)
+        {
+            Velrirex.DataType.Console.ConsoleResult result = null;
+            Executor(connectionId, user => result = _robotService.RequestConsoleAgent(new ConsoleAgentRequest(user, null)
+            {
+                RouteUrl = request.RouteUrl,
+                RequestType = (ConsoleRequestType)request.RequestType,
+                Headers = request.Headers,
+                Bodies = request.Bodies,
+                Parameters = request.Parameters,
+                Files = request.Files,
+                Extends = request.Extends,
+                Queries = request.Queries,
+                ActivityType = (ActivityType)request.ActivityType
+            }).To<Velrirex.DataType.Console.ConsoleResult>());
+            return result;
         }
     }
 }

@@ -3,6 +3,7 @@ using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
 using Velrirex.Robot.Common.Helpers;
 using Velrirex.Robot.Config;
+using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.Model;
@@ -10,6 +11,7 @@ using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Scheduler.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Abstractions.Worker.Console.Model;
 using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
 using Velrirex.Robot.Service.Base;
 using Velrirex.Robot.Service.BL;
@@ -64,10 +66,18 @@ namespace Velrirex.Robot.Service.Worker
                 console.GetWindowsUsers = _getWindowsUsers;
                 console.RunJob = req => Task.Run(() => RunConsolePackage(new RunConsolePackageRequest(UserContext.WindowsUserName, null) { PackageId = req.PackageId, PackageVersionId = req.PackageVersionId, PackageVersion = req.PackageVersion }));
                 console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId, UserName = req.Operator }));
+                console.SyncConfigReceived = req => Task.Run(() => SaveConsoleConfig(req));
+                console.ResyncConfigReceived = () => console.SyncConfig(new UserConfigModel(GetUserConfig()));
+                ServiceCenter.ConfigService.OnUserConfigChanged += (s, e) => console.SyncConfig(new UserConfigModel(e.Current));
                 console.OnConnected += (s, e) =>
                 {
                     console.UpdateWindowsUser();
-                    MonitorHeartbeat();
+                    Task.Run(async () =>
+                    {
+                        await console.SyncTaskScheduler();
+                        await console.RefreshConsoleTaskScheduler();
+                        MonitorHeartbeat();
+                    });
                 };
                 console.OnUnbindEvent += (s, e) =>
                 {
@@ -80,7 +90,11 @@ namespace Velrirex.Robot.Service.Worker
             if (ServiceCenter.SchedulerService is Service.Scheduler.SchedulerService scheduler)
             {
                 scheduler.RunJob = RunScheduledJob;
-                scheduler.OnTaskSchedulerChanged = (_, _) => MonitorHeartbeat();
+                scheduler.OnTaskSchedulerChanged = (_, _) =>
+                {
+                    MonitorHeartbeat();
+                    console?.SyncTaskScheduler();
+                };
             }
         }
 
@@ -102,6 +116,33 @@ namespace Velrirex.Robot.Service.Worker
 
         public virtual void SaveUserConfig(UserConfigModel config) => ServiceCenter.ConfigService.SaveUserConfig(config);
 
+        /// <summary>
+        /// The settings a config from the console carries replace the user's, under the console's
+        /// config id, and the config goes to the user's monitors.
+        /// </summary>
+        private void SaveConsoleConfig(Abstractions.Worker.Console.Dto.SycnConfigReceivedReq req)
+        {
+            var config = new UserConfigModel(GetUserConfig());
+            config.EnableLogStorageByDay = req.EnableLogCleaning ?? config.EnableLogStorageByDay;
+            config.LogStorageMaxDay = req.LogRetainDays ?? config.LogStorageMaxDay;
+            config.EnableVideoStorageByDay = req.EnableVideoCleaningByDays ?? config.EnableVideoStorageByDay;
+            config.VideoStorageMaxDay = req.VideoRetainDays ?? config.VideoStorageMaxDay;
+            config.EnableVideoStorageBySize = req.EnableVideoCleaningBySize ?? config.EnableVideoStorageBySize;
+            config.VideoStorageMaxG = req.VideoRetainSize ?? config.VideoStorageMaxG;
+            config.STARTUP = req.RunOnStartup ?? config.STARTUP;
+            config.MinimizeWhenExecuting = req.MinimizeWhenExecuting ?? config.MinimizeWhenExecuting;
+            config.EnableErrorLogScreenshot = req.EnableErrorLogScreenshot ?? config.EnableErrorLogScreenshot;
+            config.EnablePipShareClipboard = req.EnablePipShareClipboard ?? config.EnablePipShareClipboard;
+            config.EnableProgressNotice = req.EnableProgressNotice ?? config.EnableProgressNotice;
+            config.RdpSessionHold = req.RdpSessionHold ?? config.RdpSessionHold;
+            config.ConsoleSessionHold = req.UnlockScreenWhenExecuting ?? config.ConsoleSessionHold;
+            config.UnlockUserName = req.UnlockUserName ?? config.UnlockUserName;
+            config.PrimaryScreenResolution = req.PrimaryScreenResolution ?? config.PrimaryScreenResolution;
+            config.ConfigId = req.ConfigId ?? config.ConfigId;
+            SaveUserConfig(config);
+            _callerResolver().SetRobotConfiguration(GetUserConfig());
+        }
+
         public virtual MonitorInitDto MonitorInit() => new MonitorInitDto
         {
             UserConfig = GetUserConfig(),
@@ -121,7 +162,7 @@ namespace Velrirex.Robot.Service.Worker
                 WindowsUsers = _getWindowsUsers(),
                 PerPackageVersionJobs = ServiceCenter.JobService?.GetRunningList().Select(p => p.To<JobModel>()).ToList() ?? new List<JobModel>(),
                 IsBoundToConsole = console?.IsBound == true,
-                NextTaskScheduler = ServiceCenter.SchedulerService?.GetNext()?.ToGlobalModel(),
+                NextTaskScheduler = new[] { ServiceCenter.SchedulerService?.GetNext()?.ToGlobalModel(), console?.GetNextConsoleTaskScheduler(null) }.Where(p => p != null).MinBy(p => p.NextRunTime),
                 LocalPackagesRefreshKey = ServiceCenter.LocalPackageService?.PackagesKey.ToString(),
                 ConsolePackagesRefreshKey = console?.PackagesKey.ToString()
             });
@@ -265,6 +306,18 @@ namespace Velrirex.Robot.Service.Worker
         public virtual Task DeleteTaskScheduler(long id) => ServiceCenter.SchedulerService.Delete(id);
 
         /// <summary>
+        /// The robot's task schedulers that will run and the console's, by next run time, from
+        /// minTime on.
+        /// </summary>
+        public virtual async Task<List<GlobalTaskSchedulerModel>> QueryGlobalTaskSchedulers(DateTime? minTime)
+        {
+            var console = ServiceCenter.ConsoleCommunicationService == null ? null : await ServiceCenter.ConsoleCommunicationService.QueryConsoleTaskScheduler(true);
+            return QueryTaskSchedulers().Where(p => p.Enabled && p.NextRunTime != null).Select(p => p.ToGlobalModel())
+                .Concat(console ?? new List<GlobalTaskSchedulerModel>())
+                .Where(p => minTime == null || p.NextRunTime >= minTime).OrderBy(p => p.NextRunTime).ToList();
+        }
+
+        /// <summary>
         /// A task scheduler's job is queued only past the licence check, like any other run.
         /// </summary>
         [Authorize]
@@ -330,11 +383,46 @@ namespace Velrirex.Robot.Service.Worker
         public virtual List<ConsolePackageVersionDto> GetConsolePackageVersions(GetConsolePackageVersionsRequest req) => ServiceCenter.ConsoleCommunicationService.GetPackageVersions(req.Id)
             .Select(p => new ConsolePackageVersionDto { Id = p.Id, Version = p.Version, Remark = p.Remark }).ToList();
 
-        public virtual ConsoleAgentResultDto RequestConsoleAgent(ConsoleAgentRequest req) => throw new NotImplementedException();
+        /// <summary>
+        /// An executor's call of the console API, sent to the bound console with the robot's token
+        /// and, while a job of the console runs, the impersonation token of the user who started
+        /// it; the answer is the console's.
+        /// </summary>
+        public virtual ConsoleAgentResultDto RequestConsoleAgent(ConsoleAgentRequest req)
+        {
+            var console = ServiceCenter.ConsoleCommunicationService;
+            var job = ServiceCenter.JobService?.GetCurrentJob();
+            var token = job?.GetProperty(ConsoleConsts.CustomProperty.TriggeredByUserId) != null
+                ? console.AcquireTokenForJob(job).GetAwaiter().GetResult()
+                : new JobTokenModel { Token = console.GetRobotTokenAsync().GetAwaiter().GetResult() };
+            var query = string.Join("&", (req.Queries ?? new Dictionary<string, object>()).Select(p => $"{Uri.EscapeDataString(p.Key)}={Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture))}"));
+            var message = new HttpRequestMessage(new HttpMethod(req.RequestType.ToString().ToUpperInvariant()), console.ApiBaseUrl + req.RouteUrl + (query.Length == 0 ? "" : "?" + query));
+            message.Headers.TryAddWithoutValidation("authorization", token.Token);
+            if (!string.IsNullOrWhiteSpace(token.ImpersonationToken?.Token))
+            {
+                message.Headers.Add("ImpersonationToken", token.ImpersonationToken.Token);
+            }
+            foreach (var header in req.Headers ?? new Dictionary<string, string>())
+            {
+                message.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            if (req.Bodies != null)
+            {
+                message.Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(req.Bodies), System.Text.Encoding.UTF8, "application/json");
+            }
+            using var http = new HttpClient();
+            using var res = http.Send(message);
+            var bytes = res.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+            return new ConsoleAgentResultDto { IsSuccessful = res.IsSuccessStatusCode, Data = System.Text.Encoding.UTF8.GetString(bytes), RawBytes = bytes, ErrorMessage = res.IsSuccessStatusCode ? null : res.ReasonPhrase };
+        }
 
         public virtual CheckVersionDto CheckVersion() => new CheckVersionDto { HasNewVersion = ServiceCenter.ConsoleCommunicationService.CheckVersion() };
 
-        public virtual UpgradeDto Upgrade() => throw new NotImplementedException();
+        /// <summary>
+        /// The service installs nothing itself: the monitor is told where the console serves the
+        /// newest installer (OtherInfo), when the robot is bound.
+        /// </summary>
+        public virtual UpgradeDto Upgrade() => new UpgradeDto { OtherInfo = ServiceCenter.ConsoleCommunicationService?.GetNewVersionDownloadUrl() };
         #endregion
     }
 }
