@@ -9,9 +9,11 @@ using Velrirex.DataType.Console;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Platform.IPCMigration.Adapter;
 using Velrirex.Robot.Platform.IPCMigration.Models;
+using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.BL;
 using Velrirex.Robot.Service.Controller;
 using Velrirex.Robot.Service.Worker;
 using Xunit;
@@ -141,6 +143,15 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
         {
             monitor.ConnectionAdapter.DisConnect();
         }
+    }
+
+    [Fact]
+    public async Task QueryConsoleMarkets_ForAJobOfTheConsole_GoesWithTheTokenOfTheUserWhoStartedIt()
+    {
+        var job = new InternalJob { JobId = Guid.NewGuid().ToString() };
+        job.SetProperty(ConsoleConsts.CustomProperty.TriggeredByUserId, Guid.NewGuid().ToString());
+        Assert.Empty(await Console.QueryConsoleMarkets(job));
+        await Seen("AcquireImpersonationToken", p => p[0].GetProperty("runInstanceId").GetString() == job.JobId);
     }
 
     [Fact]

@@ -69,6 +69,9 @@ namespace Velrirex.Console.Stub
             app.MapPost("/robots/{id:guid}/commands/{method}", (Guid id, string method, JsonElement[] args) => stub.SendAsync(id, method, args.Cast<object>().ToArray()));
             app.MapGet("/packages/{versionId:guid}", (Guid versionId) =>
                 stub.GetPackages().FirstOrDefault(p => p.VersionId == versionId) is { } file ? Results.File(file.Path) : Results.NotFound());
+            // The package markets of the console, for a robot's token: this console has none.
+            app.MapGet("/v2/marketplace", (HttpRequest request) =>
+                stub.TokenOwner(request.Headers.Authorization.ToString().Replace("Bearer ", "")) == null ? Results.Unauthorized() : Results.Json(Array.Empty<object>()));
             app.MapPut("/files/{**path}", stub.SaveFile);
             app.MapPost("/files", stub.SaveMultipartFile);
             app.Map("/{robotId:guid}", stub.BelretecSocket);
