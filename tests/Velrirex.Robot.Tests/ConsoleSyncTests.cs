@@ -11,6 +11,7 @@ using Velrirex.Robot.Platform.IPCMigration.Adapter;
 using Velrirex.Robot.Platform.IPCMigration.Models;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
 using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
+using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.BL;
@@ -102,14 +103,14 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
     [Fact]
     public async Task Config_SavedOnTheRobot_GoesToTheConsole_AndOneFromTheConsole_IsSavedAndPushedToTheMonitor()
     {
+        // Saved by this service's worker: every service started in this process hears a monitor's save.
+        Worker().SaveUserConfig(new UserConfigModel(Worker().GetUserConfig()) { LogStorageMaxDay = 23 });
+        await Seen("SyncConfigurationAsync", p => p[0].GetProperty("logRetainDays").GetInt32() == 23);
+
         var monitor = service.Monitor(out var id);
         try
         {
-            var config = (await monitor.MonitorInitV3(id, new MonitorInitRequest())).Result.Config;
-            config.LogStorageMaxDay = 17;
-            monitor.SaveConfiguration(id, new RobotConfigurationPerUserDto { Config = config });
-            await Seen("SyncConfigurationAsync", p => p[0].GetProperty("logRetainDays").GetInt32() == 17);
-
+            await monitor.MonitorInitV3(id, new MonitorInitRequest());
             var pushed = new TaskCompletionSource<RobotConfigurationDto>();
             monitor.OnSetRobotConfigurationEvent += p => { if (p.LogStorageMaxDay == 5) pushed.TrySetResult(p); };
             await _stub.SendAsync(_robot.Id, "SyncConfigurationAsync", new { LogRetainDays = 5, RunOnStartup = false, ConfigId = "console-config", LastModifiedAtUTC = DateTimeOffset.UtcNow });

@@ -70,7 +70,9 @@ public sealed class ServiceFixture : IDisposable
     public void Dispose()
     {
         Host.StopAsync().Wait();
-        Directory.Delete(_home, true);
+        // The service's workers still hear the calls of monitors that later tests connect, so its
+        // data stays until the tests end.
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(_home, true);
     }
 }
 

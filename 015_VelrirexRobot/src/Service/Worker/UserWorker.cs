@@ -72,12 +72,9 @@ namespace Velrirex.Robot.Service.Worker
                 console.OnConnected += (s, e) =>
                 {
                     console.UpdateWindowsUser();
-                    Task.Run(async () =>
-                    {
-                        await console.SyncTaskScheduler();
-                        await console.RefreshConsoleTaskScheduler();
-                        MonitorHeartbeat();
-                    });
+                    console.SyncTaskScheduler();
+                    console.RefreshConsoleTaskScheduler();
+                    MonitorHeartbeat();
                 };
                 console.OnUnbindEvent += (s, e) =>
                 {
