@@ -1,19 +1,14 @@
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text.Json;
 using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
-using Microsoft.Extensions.DependencyInjection;
 using Velrirex.Console.Stub;
 using Velrirex.Robot.Common;
-using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using JobResult = Velrirex.Robot.Service.Abstractions.Model.JobResult;
 using JobSource = Velrirex.Robot.Service.Abstractions.Model.JobSource;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
-using GetRobotInfoRequest = Velrirex.Robot.Service.Abstractions.Service.Dto.GetRobotInfoRequest;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Console.Dto;
-using Velrirex.Robot.Service.Controller;
 using Velrirex.Robot.Service.Worker;
 using Xunit;
 
@@ -56,12 +51,7 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
     }
 
     /// <summary>The worker of the monitor's user.</summary>
-    private UserWorker Worker()
-    {
-        var controller = service.Host.Services.GetRequiredService<IClientController<UserWorker>>();
-        var robot = (Service.RobotService)typeof(ClientController).GetField("_robotService", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(controller)!;
-        return robot.ProcessRequest(new GetRobotInfoRequest(Environment.UserName), Task.FromResult).Result;
-    }
+    private UserWorker Worker() => service.Worker();
 
     private IConsoleCommunicationService ConsoleLink() => Worker().ServiceCenter.ConsoleCommunicationService;
 

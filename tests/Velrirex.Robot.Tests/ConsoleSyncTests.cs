@@ -18,7 +18,6 @@ using Velrirex.Robot.Service.BL;
 using Velrirex.Robot.Service.Controller;
 using Velrirex.Robot.Service.Worker;
 using Xunit;
-using GetRobotInfoRequest = Velrirex.Robot.Service.Abstractions.Service.Dto.GetRobotInfoRequest;
 
 namespace Velrirex.Robot.Tests;
 
@@ -37,11 +36,7 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
 
     private IClientController<UserWorker> Controller => service.Host.Services.GetRequiredService<IClientController<UserWorker>>();
 
-    private UserWorker Worker()
-    {
-        var robot = (Service.RobotService)typeof(ClientController).GetField("_robotService", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Controller)!;
-        return robot.ProcessRequest(new GetRobotInfoRequest(Environment.UserName), Task.FromResult).Result;
-    }
+    private UserWorker Worker() => service.Worker();
 
     private IConsoleCommunicationService Console => Worker().ServiceCenter.ConsoleCommunicationService;
 

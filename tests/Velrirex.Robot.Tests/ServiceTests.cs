@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using BraleVex.DataContract.Robot;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
@@ -11,6 +12,7 @@ using Velrirex.Robot.Platform.IPCMigration;
 using Velrirex.Robot.Platform.IPCMigration.Adapter;
 using Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp;
 using Velrirex.Robot.Platform.IPCMigration.Models;
+using Velrirex.Robot.Service.Abstractions.Controller.Client.Interface;
 using Xunit;
 
 namespace Velrirex.Robot.Tests;
@@ -79,6 +81,14 @@ public sealed class ServiceFixture : IDisposable
         {
             field.SetValue(null, null);
         }
+    }
+
+    /// <summary>The worker of the monitor's user.</summary>
+    public Service.Worker.UserWorker Worker()
+    {
+        var controller = Host.Services.GetRequiredService<IClientController<Service.Worker.UserWorker>>();
+        var robot = (Service.RobotService)typeof(Service.Controller.ClientController).GetField("_robotService", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(controller)!;
+        return robot.ProcessRequest(new Service.Abstractions.Service.Dto.GetRobotInfoRequest(Environment.UserName), Task.FromResult).Result;
     }
 
     public void Dispose()
