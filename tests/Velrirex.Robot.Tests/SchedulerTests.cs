@@ -48,11 +48,19 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
 
     /// <summary>
     /// At its time the task's run meets the licence check, which refuses it: the refusal is the
-    /// job record of a failed run under the task's name.
+    /// job record of a failed run under the task's name, pushed to the user's monitor with the
+    /// next task scheduler, which the task is no longer.
     /// </summary>
     [Fact]
     public async Task WebApi_OnceTaskScheduler_IsListedWithItsNextRunTime_RunsBehindTheLicenceCheckAndEnds()
     {
+        var monitor = service.Monitor(out var monitorId);
+        await monitor.MonitorInitV3(monitorId, new MonitorInitRequest());
+        var pushes = new List<string>();
+        void Pushed(string push) { lock (pushes) pushes.Add(push); }
+        monitor.OnReportJobStatusEvent += p => Pushed("status " + p.JobRecord?.Status);
+        monitor.OnJobRecordUpdateReceivedEvent += () => Pushed("record");
+        monitor.OnProxySetNextRunTaskSchedulerEvent += p => Pushed("next " + p?.Name);
         var at = DateTime.Now.AddSeconds(3);
         var (status, body) = await service.Call(HttpMethod.Post, "taskschedulers", JsonSerializer.Serialize(new { name = "once", packageName = "flow", packageVersionId = "v1", packageSource = 1, triggerType = 1, startTime = at, enabled = true }));
         Assert.Equal(HttpStatusCode.OK, status);
@@ -69,6 +77,10 @@ public class SchedulerTests(ServiceFixture service) : IClassFixture<ServiceFixtu
         Assert.Equal(("once", (int)JobStatus.Failed), (record.GetProperty("taskSchedulerName").GetString(), record.GetProperty("status").GetInt32()));
         var logs = await service.Call(HttpMethod.Get, $"jobs/{record.GetProperty("jobId").GetString()}/logs");
         Assert.Contains("The robot is not activated yet.", logs.Body.GetProperty("result").GetString());
+        bool Seen() { lock (pushes) return new[] { "status Failed", "record", "next once", "next " }.All(pushes.Contains); }
+        for (var i = 0; i < 50 && !Seen(); i++) await Task.Delay(100);
+        monitor.ConnectionAdapter.DisConnect();
+        Assert.True(Seen(), string.Join(", ", pushes));
     }
 
     [Fact]

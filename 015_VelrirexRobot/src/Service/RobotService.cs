@@ -27,6 +27,7 @@ public class RobotService : IRobotService<UserWorker>
     private static readonly ProxyGenerator ProxyGenerator = new();
     private readonly IServiceProvider _serviceProvider;
     private readonly ConcurrentDictionary<UserContext, UserWorker> _workers = new();
+    private readonly Dictionary<string, IServiceCenter> _centers = new();
     private IClientController<UserWorker> _clientController;
     private UserWorker _defaultWorker;
 
@@ -36,29 +37,47 @@ public class RobotService : IRobotService<UserWorker>
     }
 
     /// <summary>
-    /// Creates the default worker and one worker per user profile of this machine, then starts the
+    /// Creates one worker per user profile of this machine and the default worker, then starts the
     /// controllers.
     /// </summary>
     public void Start()
     {
         Base.Mapper.Init();
         _clientController = _serviceProvider.GetRequiredService<IClientController<UserWorker>>();
-        _defaultWorker = CreateWorker(new WindowsUser { Name = Consts.DefaultUserWorkerName }, PlatformFactory.UserManager.GetCurrent().Uid);
         foreach (var profile in PlatformFactory.SystemManager.GetAllProfilePath())
         {
             AddWorker(new WindowsUser { Name = profile.UserName });
         }
+        _defaultWorker = CreateWorker(new WindowsUser { Name = Consts.DefaultUserWorkerName }, PlatformFactory.UserManager.GetCurrent().Uid);
         _clientController.Start(this);
         _serviceProvider.GetRequiredService<IApiController<UserWorker>>().Start(this);
     }
 
+    /// <summary>
+    /// One service center serves each robot data store and is started by the first worker of that
+    /// store, so its schedules, daily jobs and console link run once and push to that user's
+    /// monitors; a later worker of the same store (the default worker among them) shares it.
+    /// </summary>
     private UserWorker CreateWorker(WindowsUser user, string sid)
     {
         var context = new UserContext(user.Name);
+        var store = PlatformFactory.UserManager.GetRobotDataPath(sid);
+        IServiceCenter center;
+        bool isNew;
+        lock (_centers)
+        {
+            if (isNew = !_centers.TryGetValue(store, out center))
+            {
+                _centers[store] = center = new ServiceCenter(sid, context, null);
+            }
+        }
         var worker = (UserWorker)ProxyGenerator.CreateClassProxy(typeof(UserWorker),
-            new object[] { context, user, new ServiceCenter(sid, context, null), (Func<IClientControllerCaller>)(() => _clientController.GenerateCaller(context)), (Func<List<string>>)(() => GetWindowsUsers().Select(p => p.Name).ToList()) },
+            new object[] { context, user, center, (Func<IClientControllerCaller>)(() => _clientController.GenerateCaller(context)), (Func<List<string>>)(() => GetWindowsUsers().Select(p => p.Name).ToList()) },
             new ExceptionInterceptor().ToInterceptor(), new AuthorizeInterceptor());
-        worker.Start();
+        if (isNew)
+        {
+            worker.Start();
+        }
         return worker;
     }
 
