@@ -41,7 +41,7 @@ public sealed class JobFixture : IDisposable
         Environment.SetEnvironmentVariable("HOME", Home);
         Consts.CurrentModule = RobotModule.Console;
         var webPort = ServiceFixture.FreePort();
-        Host = Service.Program.CreateHostBuilder(new[] { "--p", webPort.ToString(), "--ProxyServer:ServerAddress", ServerAddress, "--RobotProxyConfig:ExecutorPath", "executor/Velrirex.Executor" }).Build();
+        Host = Service.Program.CreateHostBuilder(new[] { "--p", webPort.ToString(), "--ProxyServer:ServerAddress", ServerAddress, "--RobotProxyConfig:ExecutorPath", "executor/Velrirex.Executor", "--AgentPath", "Velrirex.Robot.Agent" }).Build();
         var robot = new RobotService(Host.Services);
         robot.Start();
         var worker = robot.ProcessRequest(new UserRequestBase(User, null), w => Task.FromResult(w)).Result;
