@@ -205,4 +205,27 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
             console.Unbind();
         }
     }
+
+    [Fact]
+    public async Task Belretec_ARefusedRegister_IsNotSentAgainAtOnce_NorAfterUnbind()
+    {
+        var robot = _stub.CreateRobot();
+        var console = ConsoleLink();
+        int Registers() => _stub.Calls.Count(p => p.RobotId == robot.Id && p.Method == "Register");
+        try
+        {
+            // The stand-in closes the socket on a wrong supplier key; the heartbeat retries.
+            console.Bind(new BindRequest { BindKey = robot.BelretecConnectionString.Replace("SupplierKey=", "SupplierKey=0"), Version = ConsoleVersion.Belretec });
+            await Seen(robot.Id, "Register");
+            await Task.Delay(3000);
+            Assert.InRange(Registers(), 1, 2);
+        }
+        finally
+        {
+            console.Unbind();
+        }
+        var registers = Registers();
+        await Task.Delay(2000);
+        Assert.Equal(registers, Registers());
+    }
 }

@@ -69,6 +69,9 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
             _registerCode = registerCode;
             _registerKey = registerKey;
             _client = new WebsocketClient(_websocketUri, (Func<ClientWebSocket>)null);
+            // The client does not reconnect on its own: a refused register would be sent again at
+            // once. BelretecConsole's heartbeat reconnects, and stops with Unbind.
+            _client.IsReconnectionEnabled = false;
             // Subscriptions are made once here, so reconnects of the same client reuse these
             // handlers.
             _client.MessageReceived.Subscribe(msg => OnMessage(msg));
