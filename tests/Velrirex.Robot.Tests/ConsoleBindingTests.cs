@@ -4,8 +4,10 @@ using BraleVex.DataContract.Robot;
 using BraleVex.DataContract.Robot.Enums;
 using Velrirex.Console.Stub;
 using Velrirex.Robot.Common;
+using Velrirex.Robot.Platform.Factory;
 using JobResult = Velrirex.Robot.Service.Abstractions.Model.JobResult;
 using JobSource = Velrirex.Robot.Service.Abstractions.Model.JobSource;
+using ConsoleConfigModel = Velrirex.Robot.Service.Abstractions.Model.ConsoleConfigModel;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using Velrirex.Robot.Service.Abstractions.Worker.Console.Dto;
@@ -58,7 +60,7 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
     private static async Task<T> Pushed<T>(TaskCompletionSource<T> push) => await push.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
     [Fact]
-    public async Task BindV2_TheConsolesAnswerOfNoSku_EndsTheBinding_AndTheMonitorIsTold()
+    public async Task BindV2_TheConsolesAnswerOfNoSku_EndsTheBinding_LeavesNoSavedBinding_AndTheMonitorIsTold()
     {
         var robot = _stub.CreateRobot();
         var monitor = service.Monitor(out var id);
@@ -73,6 +75,8 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
             await Seen(robot.Id, "ReportStatusAsync");
             await Pushed(unbound);
             Assert.True(await Until(() => !ConsoleLink().IsBound));
+            // Nothing is left to bind again from at the next start.
+            Assert.Null(Worker().ServiceCenter.ConfigService.GetUserCommonConfig<ConsoleConfigModel>(PlatformFactory.UserManager.GetCurrent().Uid, Consts.ConsoleSettingFileName));
         }
         finally
         {

@@ -96,6 +96,26 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
     }
 
     [Fact]
+    public async Task UpgradeAsync_FromTheConsole_TellsTheMonitorWhereTheConsoleServesTheInstaller_ThenTheResult()
+    {
+        var monitor = service.Monitor(out var id);
+        try
+        {
+            await monitor.MonitorInitV3(id, new MonitorInitRequest());
+            var pushes = new ConcurrentQueue<string>();
+            monitor.OnUpgradeNotifyEvent += p => pushes.Enqueue(p);
+            monitor.OnSendUpgradeResultEvent += p => pushes.Enqueue("result");
+            await _stub.SendAsync(_robot.Id, "UpgradeAsync");
+            Assert.True(await Until(() => pushes.Count == 2));
+            Assert.Equal(new[] { $"{_stub.Url}/v2/installations/Robot/Enterprise/latestVersion", "result" }, pushes);
+        }
+        finally
+        {
+            monitor.ConnectionAdapter.DisConnect();
+        }
+    }
+
+    [Fact]
     public async Task Config_SavedOnTheRobot_GoesToTheConsole_AndOneFromTheConsole_IsSavedAndPushedToTheMonitor()
     {
         // Saved by this service's worker: every service started in this process hears a monitor's save.

@@ -74,6 +74,7 @@ namespace Velrirex.Robot.Service.Abstractions.Worker
         /// </summary>
         Func<string> GetMachineCode { get; set; }
         Func<PrepareRemoteDesktopRequest, Task> PrepareRemoteDesktop { get; set; }
+        Func<CancellationToken, Task> UpgradeAsync { get; set; }
         Func<List<string>> GetWindowsUsers { get; set; }
         Func<License> GetLocalLicense { get; set; }
         Func<bool> GetLocalActivated { get; set; }

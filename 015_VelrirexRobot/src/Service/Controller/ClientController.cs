@@ -662,12 +662,7 @@ namespace Velrirex.Robot.Service.Controller
         private void Upgrade(string connectionId, UpgradeRequestDto req)
         {
             var user = GetUser(connectionId);
-            var dto = _robotService.UpgradeAsync(new UpgradeRequest(user.UserName, user.Uid)).Result;
-            if (dto.OtherInfo != null)
-            {
-                _proxy.UpgradeNotify(connectionId, dto.OtherInfo);
-            }
-            _proxy.SendUpgradeResult(connectionId, dto.To<BraleVex.DataContract.Robot.UpgradeDto>());
+            ClientControllerCaller.SendUpgradeResult(_proxy, connectionId, _robotService.UpgradeAsync(new UpgradeRequest(user.UserName, user.Uid)).Result);
         }
 
         /// <summary>

@@ -77,6 +77,20 @@ namespace Velrirex.Robot.Service.Controller
 
         public void SendActivateResult(ActivateInfo info) => Push(id => _proxy.SendActivateInfo(id, info.To<ActivateInfoDto>()));
 
+        public void SendUpgradeResult(Abstractions.Service.Dto.UpgradeDto dto) => Push(id => SendUpgradeResult(_proxy, id, dto));
+
+        /// <summary>
+        /// Where the console serves the newest installer, when it serves one, then the result.
+        /// </summary>
+        internal static void SendUpgradeResult(IRobotServiceProxy proxy, string connectionId, Abstractions.Service.Dto.UpgradeDto dto)
+        {
+            if (dto.OtherInfo != null)
+            {
+                proxy.UpgradeNotify(connectionId, dto.OtherInfo);
+            }
+            proxy.SendUpgradeResult(connectionId, dto.To<BraleVex.DataContract.Robot.UpgradeDto>());
+        }
+
         /// <summary>
         /// Starts the executor through the proxy; the executor's connection is kept under this
         /// caller's user until its process exits, so that what it reports reaches this user's jobs.

@@ -71,6 +71,8 @@ namespace Velrirex.Robot.Service.Worker
                 console.OnQueryJobLogsRequested = (requestId, query) => console.ReportLogsQueryResult(requestId, QueryJobLogs(query));
                 console.SyncConfigReceived = req => Task.Run(() => SaveConsoleConfig(req));
                 console.ResyncConfigReceived = () => console.SyncConfig(new UserConfigModel(GetUserConfig()));
+                // The console's upgrade command is answered to the monitors as the monitor's Upgrade.
+                console.UpgradeAsync = token => Task.Run(() => _callerResolver().SendUpgradeResult(Upgrade()));
                 ServiceCenter.ConfigService.OnUserConfigChanged += (s, e) => console.SyncConfig(new UserConfigModel(e.Current));
                 console.OnConnected += (s, e) =>
                 {

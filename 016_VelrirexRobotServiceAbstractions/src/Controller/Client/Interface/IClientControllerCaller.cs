@@ -29,6 +29,7 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Client.Interface
         void ReportJobStatus(ReportJobStatusRequest req);
         void NoticeJobRecordUpdated();
         void SendActivateResult(ActivateInfo info);
+        void SendUpgradeResult(UpgradeDto dto);
         void SendConsoleUser(ConsoleUser consoleUser);
         void SendLastConsoleUser(HistoryConsoleUser historyConsoleUser);
         void Resume(string executorConnectionString);

@@ -96,6 +96,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
             proxy.ResumeJob = p => Task.Run(() => ServiceCenter.JobService.Resume(p.JobId));
             proxy.SetPriority = p => SetPriority?.Invoke(p);
             proxy.PrepareRemoteDesktop = p => PrepareRemoteDesktop(p);
+            proxy.UpgradeAsync = token => UpgradeAsync(token);
             proxy.SyncConfigReceived = p => SyncConfigReceived(p);
             proxy.ResyncConfigReceived = () => ResyncConfigReceived();
             proxy.QueryJobLogs = (id, query) => OnQueryJobLogsRequested(id, query);
@@ -147,6 +148,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
         public EventHandler<ConsoleUser> ConsoleUserUpdated { get; set; }
         public Func<string> GetMachineCode { get; set; }
         public Func<PrepareRemoteDesktopRequest, Task> PrepareRemoteDesktop { get; set; }
+        public Func<CancellationToken, Task> UpgradeAsync { get; set; }
         public Func<List<string>> GetWindowsUsers { get; set; }
         public Func<License> GetLocalLicense { get; set; }
         public Func<bool> GetLocalActivated { get; set; }
@@ -183,6 +185,11 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
                     ApiUrl = _proxy.ApiBaseUrl,
                     AuthenticationUrl = _proxy.SSOUrl
                 });
+                // A binding that ended while it was saved (its unbind cleaned first) is not kept.
+                if (!_proxy.IsBound)
+                {
+                    CleanConfig();
+                }
             }
         }
 
@@ -190,6 +197,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Console
 
         public void DisposeProxy()
         {
+            _proxy?.Stop();
             _proxy?.Dispose();
             _proxy = null;
         }
