@@ -2,10 +2,12 @@ using System.Text.Json;
 using Velrirex.Console.Stub;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Common.Enums;
+using Velrirex.Robot.Service.Abstractions.Entity;
 using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Service.ConsoleCommunication.Dto;
 using Velrirex.Robot.Service.Abstractions.Service.Dto;
 using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Abstractions.Worker.Job.Dto;
 using Xunit;
 
 namespace Velrirex.Robot.Tests;
@@ -104,7 +106,7 @@ public class ConsoleRunTests(JobFixture service) : IClassFixture<JobFixture>, IA
     }
 
     [Fact]
-    public async Task PauseResumeAndStopFromTheConsole_ReachTheRun_AndTheRunEndsCancelled()
+    public async Task PauseResumeAndStopFromTheConsole_ReachTheRun_AndTheRunEndsAborted()
     {
         var id = await Start(Enumerable.Repeat("step", 20).ToArray());
         await Seen("ReportStartAsync", id);
@@ -119,8 +121,21 @@ public class ConsoleRunTests(JobFixture service) : IClassFixture<JobFixture>, IA
 
         // A stop that names no run instance stops the current one.
         await _stub.SendAsync(_robot.Id, "StopRunInstanceAsync", new { isOnlyStopConsoleJob = true });
-        Assert.NotEqual(0, (await Seen("ReportCompletionAsync", id))[0].GetProperty("status").GetInt32());
-        Assert.Equal(JobStatus.Cancelled, Status(id));
+        Assert.Equal(3, (await Seen("ReportCompletionAsync", id))[0].GetProperty("status").GetInt32());
+        Assert.Equal(JobStatus.Aborted, Status(id));
+    }
+
+    [Fact]
+    public async Task StopOfConsoleRunsOnly_ThatNamesNoRun_LeavesALocalRunGoing()
+    {
+        var dgs = WorkflowPackageTests.MakePackage(service.Home, "local.dgs", ("project.json", "{\"ProjectName\":\"local\"}"));
+        var jobId = service.Worker.RunDgsFile(new RunDgsFileRequest(service.User) { DgsPath = dgs, Arguments = Enumerable.Range(0, 10).Select(i => new Argument { Name = "arg" + i, Value = "step", Type = "String" }).ToList() });
+        JobStatus? Local() => service.Worker.ServiceCenter.JobService.Get(jobId, true)?.ExecutionState;
+        Assert.True(await Until(() => Local() == JobStatus.Running));
+
+        await _stub.SendAsync(_robot.Id, "StopRunInstanceAsync", new { isOnlyStopConsoleJob = true });
+        Assert.True(await Until(() => Local() is JobStatus.Completed or JobStatus.Aborted));
+        Assert.Equal(JobStatus.Completed, Local());
     }
 
     [Fact]

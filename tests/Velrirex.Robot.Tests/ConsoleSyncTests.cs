@@ -171,7 +171,7 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
     }
 
     [Fact]
-    public void RequestConsoleAgent_FromAnExecutor_IsAnsweredByTheConsole()
+    public void RequestConsoleAgent_FromAnExecutor_IsAnsweredByTheConsole_AndSendsItsFiles()
     {
         var file = Path.Combine(_packages, "Demo", "1.0.0.dgs");
         Directory.CreateDirectory(Path.GetDirectoryName(file)!);
@@ -186,6 +186,11 @@ public class ConsoleSyncTests(ServiceFixture service) : IClassFixture<ServiceFix
             var result = executor.RequestConsoleAgent(new ConsoleRequest { RouteUrl = $"/packages/{_stub.GetPackages()[0].VersionId}", RequestType = ConsoleRequestType.Get });
             Assert.True(result.IsSuccessful);
             Assert.Equal(File.ReadAllBytes(file), result.RawBytes);
+
+            var upload = executor.RequestConsoleAgent(new ConsoleRequest { RouteUrl = "/files", RequestType = ConsoleRequestType.Post, Files = new() { file }, Parameters = new() { ["kind"] = "dgs" } });
+            Assert.True(upload.IsSuccessful);
+            var fileId = JsonDocument.Parse(upload.Data).RootElement.GetProperty("resultValue").GetProperty("fileId").GetString();
+            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(_stub.FilePath(fileId!)));
         }
         finally
         {

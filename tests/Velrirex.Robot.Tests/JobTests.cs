@@ -183,7 +183,7 @@ public partial class JobTests(JobFixture service) : IClassFixture<JobFixture>
     }
 
     [Fact]
-    public async Task StoppedRun_EndsCancelled()
+    public async Task StoppedRun_EndsAborted()
     {
         var monitor = await Monitor("stop");
         var pushed = Pushed(monitor);
@@ -191,7 +191,7 @@ public partial class JobTests(JobFixture service) : IClassFixture<JobFixture>
         await Until(() => { lock (pushed) return pushed.Count > 0; });
 
         monitor.StopJob("stop", new StopJobRequest { JobId = jobId, UserName = "tester" });
-        await Record(jobId, JobStatus.Cancelled);
+        await Record(jobId, JobStatus.Aborted);
         Assert.DoesNotContain("arg19 = step", await Logs(jobId));
         monitor.ConnectionAdapter.DisConnect();
     }

@@ -66,8 +66,8 @@ namespace Velrirex.Robot.Service.Worker
                 console.GetWindowsUsers = _getWindowsUsers;
                 console.RunJob = req => Task.Run(() => RunConsoleJob(req));
                 // A stop without a job id (the gateway's, or one at the end of a floating licence)
-                // stops the current job.
-                console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId ?? ServiceCenter.JobService.GetCurrentJob()?.JobId, UserName = req.Operator }));
+                // stops the current job, or only a console's one when the console asks so.
+                console.StopJob = req => Task.Run(() => StopJob(new StopJobRequest(UserContext.WindowsUserName, null) { JobId = req.JobId ?? (ServiceCenter.JobService.GetCurrentJob() is { } current && (!req.IsOnlyStopConsoleJob || current.Source == JobSource.Console) ? current.JobId : null), UserName = req.Operator }));
                 console.OnQueryJobLogsRequested = (requestId, query) => console.ReportLogsQueryResult(requestId, QueryJobLogs(query));
                 console.SyncConfigReceived = req => Task.Run(() => SaveConsoleConfig(req));
                 console.ResyncConfigReceived = () => console.SyncConfig(new UserConfigModel(GetUserConfig()));
@@ -445,7 +445,7 @@ namespace Velrirex.Robot.Service.Worker
                 ? console.AcquireTokenForJob(job).GetAwaiter().GetResult()
                 : new JobTokenModel { Token = console.GetRobotTokenAsync().GetAwaiter().GetResult() };
             var query = string.Join("&", (req.Queries ?? new Dictionary<string, object>()).Select(p => $"{Uri.EscapeDataString(p.Key)}={Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture))}"));
-            var message = new HttpRequestMessage(new HttpMethod(req.RequestType.ToString().ToUpperInvariant()), console.ApiBaseUrl + req.RouteUrl + (query.Length == 0 ? "" : "?" + query));
+            using var message = new HttpRequestMessage(new HttpMethod(req.RequestType.ToString().ToUpperInvariant()), console.ApiBaseUrl + req.RouteUrl + (query.Length == 0 ? "" : "?" + query));
             message.Headers.TryAddWithoutValidation("authorization", token.Token);
             if (!string.IsNullOrWhiteSpace(token.ImpersonationToken?.Token))
             {
@@ -455,7 +455,21 @@ namespace Velrirex.Robot.Service.Worker
             {
                 message.Headers.TryAddWithoutValidation(header.Key, header.Value);
             }
-            if (req.Bodies != null)
+            if (req.Files?.Count > 0)
+            {
+                // Files go as a multipart form, as the console takes an upload, with the parameters beside them.
+                var form = new MultipartFormDataContent();
+                foreach (var file in req.Files)
+                {
+                    form.Add(new StreamContent(File.OpenRead(file)), "file", Path.GetFileName(file));
+                }
+                foreach (var parameter in req.Parameters ?? new Dictionary<string, object>())
+                {
+                    form.Add(new StringContent(Convert.ToString(parameter.Value, CultureInfo.InvariantCulture)), parameter.Key);
+                }
+                message.Content = form;
+            }
+            else if (req.Bodies != null)
             {
                 message.Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(req.Bodies), System.Text.Encoding.UTF8, "application/json");
             }

@@ -172,7 +172,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
         #region Run
         /// <summary>
         /// Exports the package into the job's temporary folder, starts the executor and follows it
-        /// to its end: a stopped job ends cancelled, one past its timeout aborted, and otherwise
+        /// to its end: a stopped job, or one past its timeout, ends aborted, and otherwise
         /// the exit code of the workflow result (or of the executor) tells success from failure.
         /// </summary>
         private async Task Execute(BaseInternalJob job)
@@ -216,14 +216,14 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
                 }
                 await KeepVideo(job, runner);
                 OnRunJobCompletingEvent?.Invoke(job);
-                SetJobStatus(job, timedOut ? JobStatus.Aborted : job.Abort ? JobStatus.Cancelled : job.ExecutorExitCode == 0 ? JobStatus.Completed : JobStatus.Failed, true);
+                SetJobStatus(job, timedOut || job.Abort ? JobStatus.Aborted : job.ExecutorExitCode == 0 ? JobStatus.Completed : JobStatus.Failed, true);
                 OnRunJobCompletedEvent?.Invoke(job);
             }
             catch (Exception ex)
             {
                 _logger.Error(ex, "run job error");
                 WriteJobLog(job, LogLevel.Error, ex.Message);
-                SetJobStatus(job, job.Abort ? JobStatus.Cancelled : JobStatus.Failed, true);
+                SetJobStatus(job, job.Abort ? JobStatus.Aborted : JobStatus.Failed, true);
                 OnRunJobExceptionEvent?.Invoke(job, ex);
             }
             finally
