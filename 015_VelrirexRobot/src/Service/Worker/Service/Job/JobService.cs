@@ -216,7 +216,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Job
                 }
                 await KeepVideo(job, runner);
                 OnRunJobCompletingEvent?.Invoke(job);
-                SetJobStatus(job, timedOut || job.Abort ? JobStatus.Aborted : job.ExecutorExitCode == 0 ? JobStatus.Completed : JobStatus.Failed, true);
+                SetJobStatus(job, job.Abort ? JobStatus.Aborted : job.ExecutorExitCode == 0 ? JobStatus.Completed : JobStatus.Failed, true);
                 OnRunJobCompletedEvent?.Invoke(job);
             }
             catch (Exception ex)
