@@ -84,26 +84,32 @@ namespace Velrirex.Console.ClusterServices.RobotClient
         public event Func<RobotHubException, Task> ClientException;
 
         /// <summary>
-        /// These events forward to the current _connection. A subscription attaches to whichever
-        /// connection exists when it is added.
+        /// These events forward to the current _connection. Subscriptions are also kept here and
+        /// attached again whenever the connection is rebuilt.
         /// </summary>
         public event Func<Exception, Task> Closed
         {
-            add => this._connection.Closed += value;
-            remove => this._connection.Closed -= value;
+            add { this.closedHandlers += value; this._connection.Closed += value; }
+            remove { this.closedHandlers -= value; this._connection.Closed -= value; }
         }
 
         public event Func<string, Task> Reconnected
         {
-            add => this._connection.Reconnected += value;
-            remove => this._connection.Reconnected -= value;
+            add { this.reconnectedHandlers += value; this._connection.Reconnected += value; }
+            remove { this.reconnectedHandlers -= value; this._connection.Reconnected -= value; }
         }
 
         public event Func<Exception, Task> Reconnecting
         {
-            add => this._connection.Reconnecting += value;
-            remove => this._connection.Reconnecting -= value;
+            add { this.reconnectingHandlers += value; this._connection.Reconnecting += value; }
+            remove { this.reconnectingHandlers -= value; this._connection.Reconnecting -= value; }
         }
+
+        private Func<Exception, Task> closedHandlers;
+
+        private Func<string, Task> reconnectedHandlers;
+
+        private Func<Exception, Task> reconnectingHandlers;
 
         public HubConnectionState State => this._connection.State;
 
@@ -133,6 +139,12 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             if (this.logConfigurer != null)
                 s.ConfigureLogging(this.logConfigurer);
             this._connection = s.Build();
+            if (this.closedHandlers != null)
+                this._connection.Closed += this.closedHandlers;
+            if (this.reconnectedHandlers != null)
+                this._connection.Reconnected += this.reconnectedHandlers;
+            if (this.reconnectingHandlers != null)
+                this._connection.Reconnecting += this.reconnectingHandlers;
 
             // These handlers block the receive callback until the robot task completes, while the
             // async handlers below await it instead.
@@ -352,7 +364,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
                         throw new RobotHubException(RobotHubExceptionCode.ServerDoesNotSupportLongPolling, (Exception)ex);
 
                     // This builds a new HubConnection. Handlers added earlier through Closed,
-                    // Reconnected or Reconnecting stay on the previous connection object.
+                    // Reconnected or Reconnecting are attached to the new connection as well.
                     this.InitHubConnection(this.options, HttpTransportType.LongPolling);
                     await this.StartAsync(req, token);
                 }
