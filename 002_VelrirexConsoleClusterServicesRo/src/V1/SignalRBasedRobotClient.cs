@@ -27,6 +27,9 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
         private readonly Action<ILoggingBuilder> logConfigurer;
 
         private HubConnection _connection;
+        private Func<Exception, Task> _closedHandlers;
+        private Func<string, Task> _reconnectedHandlers;
+        private Func<Exception, Task> _reconnectingHandlers;
         private AccessTokenResult _accessTokenResult;
         private HttpTransportType _httpTransportType;
         private CancellationToken baseToken;
@@ -60,8 +63,8 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
         /// </summary>
         public event Func<Exception, Task> Closed
         {
-            add => _connection.Closed += value;
-            remove => _connection.Closed -= value;
+            add { _closedHandlers += value; _connection.Closed += value; }
+            remove { _closedHandlers -= value; _connection.Closed -= value; }
         }
 
         /// <summary>
@@ -69,8 +72,8 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
         /// </summary>
         public event Func<string, Task> Reconnected
         {
-            add => _connection.Reconnected += value;
-            remove => _connection.Reconnected -= value;
+            add { _reconnectedHandlers += value; _connection.Reconnected += value; }
+            remove { _reconnectedHandlers -= value; _connection.Reconnected -= value; }
         }
 
         /// <summary>
@@ -78,8 +81,8 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
         /// </summary>
         public event Func<Exception, Task> Reconnecting
         {
-            add => _connection.Reconnecting += value;
-            remove => _connection.Reconnecting -= value;
+            add { _reconnectingHandlers += value; _connection.Reconnecting += value; }
+            remove { _reconnectingHandlers -= value; _connection.Reconnecting -= value; }
         }
 
         public HubConnectionState State => _connection.State;
@@ -109,6 +112,9 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
             }
 
             _connection = builder.Build();
+            if (_closedHandlers != null) _connection.Closed += _closedHandlers;
+            if (_reconnectedHandlers != null) _connection.Reconnected += _reconnectedHandlers;
+            if (_reconnectingHandlers != null) _connection.Reconnecting += _reconnectingHandlers;
 
             _connection.On<RunInstance, CancellationToken>("StartRunInstanceAsync", (instance, t) =>
             {
