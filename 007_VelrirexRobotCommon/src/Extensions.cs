@@ -13,14 +13,14 @@ namespace Velrirex.Robot.Common
         /// <returns></returns>
         public static long ToTimeStamp(this DateTime date, bool withMilliseconds = true)
         {
-            // DateTime.Kind is ignored, so a local time gives an epoch offset that is shifted by
-            // the UTC offset. Convert.ToInt64 rounds instead of truncating, so 1.5 s becomes 2.
-            TimeSpan ts = date - new DateTime(1970, 1, 1);
+            // The date is converted to UTC before the epoch offset is taken, and the result is
+            // truncated, so 1.5 s becomes 1.
+            TimeSpan ts = date.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             if (withMilliseconds)
             {
-                return Convert.ToInt64(ts.TotalMilliseconds);
+                return (long)ts.TotalMilliseconds;
             }
-            return Convert.ToInt64(ts.TotalSeconds);
+            return (long)ts.TotalSeconds;
         }
     }
 }
