@@ -51,9 +51,8 @@ namespace Velrirex.Robot.Common
         {
         }
         /// <summary>
-        /// Copies every setting except CULTURE_NAME, which keeps the default culture name rather
-        /// than the source's value. A copy of a config with a non-default culture therefore fails
-        /// Equals against its source.
+        /// Copies every setting, CULTURE_NAME included. A copy of a config therefore compares
+        /// equal to its source.
         /// </summary>
         public UserConfig(UserConfig config)
         {
@@ -74,6 +73,7 @@ namespace Velrirex.Robot.Common
             this.ConsoleSessionHold = config.ConsoleSessionHold;
             this.UnlockUserName = config.UnlockUserName;
             this.ConfigId = config.ConfigId;
+            this.CULTURE_NAME = config.CULTURE_NAME;
         }
         /// <summary>
         /// Compares by value, including CULTURE_NAME and ConfigId, but leaves out UnlockUserName
