@@ -47,8 +47,9 @@ namespace Velrirex.Robot.Common
         }
         /// <summary>
         /// Copies sPath into dPath, overwriting files that already exist. Each subfolder is also
-        /// copied by the recursive call, so its files are copied twice. Replace swaps every
-        /// occurrence of sPath, so a path where sPath text appears again further down is mangled.
+        /// copied by the recursive call, so its files are copied twice. File targets are built with
+        /// Replace, which swaps every occurrence of the folder path, so a file path where that text
+        /// appears again further down is mangled.
         /// </summary>
         public static void DeepCopyDirectory(string sPath, string dPath)
         {
@@ -70,7 +71,7 @@ namespace Velrirex.Robot.Common
                 foreach (DirectoryInfo fileDir in Directoryinfos)
                 {
                     string strFullDir = fileDir.FullName;                       //原文件夹 path
-                    string strDesDir = strFullDir.Replace(sPath, dPath);        // 新文件夹path
+                    string strDesDir = Path.Combine(dPath, fileDir.Name);       // 新文件夹path
                     // 判断新目录是否存在，如果不在则创建新的目录。
                     if (!Directory.Exists(strDesDir))
                     {
