@@ -421,11 +421,11 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
                     throw new Exception("[GW]connection string is empty");
                 }
 
-                var list = id.Split(';').Select(p =>
+                var list = id.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p =>
                 {
-                    var pn = p.Split('=');
-                    // Only the first two parts of a segment are read. For "a=b=c" the value is
-                    // "b".
+                    var pn = p.Split(new[] { '=' }, 2);
+                    // Only the first '=' of a segment separates key and value. For "a=b=c" the
+                    // value is "b=c".
                     return new { Key = pn[0], Value = pn[1] };
                 }).ToDictionary(p => p.Key, p => p.Value);
                 if (!list.ContainsKey("Api") || !list.ContainsKey("Id") || !list.ContainsKey("SupplierCode") ||
