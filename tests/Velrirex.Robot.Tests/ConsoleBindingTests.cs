@@ -211,6 +211,20 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
     }
 
     [Fact]
+    public void Belretec_BindToAGatewayThatDoesNotAnswer_IsRefused()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var closed = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
+        listener.Stop();
+        var console = ConsoleLink();
+        var bindKey = _stub.CreateRobot().BelretecConnectionString.Replace(_stub.Url, closed);
+
+        Assert.Throws<Velrirex.Robot.ConsoleAPI.Exceptions.ConnectionInvalidException>(() => console.Bind(new BindRequest { BindKey = bindKey, Version = ConsoleVersion.Belretec }));
+        Assert.False(console.IsBound);
+    }
+
+    [Fact]
     public async Task Belretec_ARefusedRegister_IsNotSentAgainAtOnce_NorAfterUnbind()
     {
         var robot = _stub.CreateRobot();

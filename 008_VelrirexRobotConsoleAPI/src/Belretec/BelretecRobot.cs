@@ -111,22 +111,21 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
             _isLicensed = isLicensed;
         }
 
-        public Task Connect()
+        public async Task Connect()
         {
             try
             {
                 var status = _client?.IsRunning ?? false;
                 // Calling this again on a running client returns at once without starting a second
                 // connection.
-                if (status) { _logger.Debug("already connected, won't retry"); return Task.CompletedTask; }
-                _client?.StartOrFail();
+                if (status) { _logger.Debug("already connected, won't retry"); return; }
+                if (_client != null) { await _client.StartOrFail(); }
             }
             catch
             {
                 _logger.Error($"uri:{_websocketUri} connect failed");
                 throw;
             }
-            return Task.CompletedTask;
         }
 
         public async Task Stop(string reason = null)
