@@ -61,6 +61,11 @@ public class IpcTests
             server.SetRobotName("SECOND", "robot-2");
             Assert.Equal("robot-1", await firstName.Task.WaitAsync(TimeSpan.FromSeconds(10)));
             Assert.Equal("robot-2", await secondName.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+
+            // A client that disconnected can connect again.
+            first.DisConnect();
+            Assert.True(first.TryConnect());
+            Assert.Equal("first:s2", (await first.GetShortcutAsync("first", new ProxyGetShortcutRequest { Id = "s2" })).Result.Id);
         }
         finally
         {

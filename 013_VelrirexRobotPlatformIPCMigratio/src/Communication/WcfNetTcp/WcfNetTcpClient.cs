@@ -248,8 +248,8 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
 
         /// <summary>
         /// Unsubscribes, aborts the channel and stops the heartbeat loop by clearing _enable;
-        /// inside HandleException, so if Unsubscribe throws, the abort, the flag and the counter
-        /// reset are skipped.
+        /// inside HandleException, and the abort, the flag and the counter reset still run if
+        /// Unsubscribe throws.
         /// </summary>
         public void DisConnect()
         {
@@ -257,12 +257,18 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
             {
                 // Going through SvrObject builds a channel when none exists yet, so the null check
                 // here does not stop a channel from being created just to unsubscribe.
-                SvrObject?.Unsubscribe(_subscribeId);
-                // Abort is used rather than Close so a faulted or unresponsive channel does not
-                // block the caller.
-                Communication?.Abort();
-                _enable = false;
-                Interlocked.Exchange(ref _errorCounter, 0);
+                try
+                {
+                    SvrObject?.Unsubscribe(_subscribeId);
+                }
+                finally
+                {
+                    // Abort is used rather than Close so a faulted or unresponsive channel does not
+                    // block the caller.
+                    Communication?.Abort();
+                    _enable = false;
+                    Interlocked.Exchange(ref _errorCounter, 0);
+                }
             });
         }
 
@@ -282,6 +288,8 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
                     // running from an earlier connection does not start this connection with its
                     // old failure count.
                     _errorCounter = 0;
+                    if (Communication?.State == CommunicationState.Closed || Communication?.State == CommunicationState.Faulted)
+                        CreateSvrChannel();
                     SvrObject.Subscribe(_subscribeId);
                 }
 
