@@ -156,7 +156,7 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
                 CreateNetTcpHost();
 
                 this.cancellationTokenSourceForServer = new CancellationTokenSource();
-                this._webHost.StartAsync(this.cancellationTokenSourceForServer.Token);
+                this._webHost.StartAsync(this.cancellationTokenSourceForServer.Token).GetAwaiter().GetResult();
 
                 return true;
             }
