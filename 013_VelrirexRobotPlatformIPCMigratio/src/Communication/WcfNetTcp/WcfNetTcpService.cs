@@ -278,17 +278,16 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
             };
 
             // The update delegate may run more than once under contention. It must stay free of
-            // side effects beyond raising the event.
-            Subscribers.AddOrUpdate(subscribeId, subscriber, (keyId, oldValue) =>
+            // side effects.
+            if (Subscribers.TryAdd(subscribeId, subscriber))
             {
                 // 第一次建立连接
-                if (!Subscribers.ContainsKey(keyId))
-                {
-                    ClientConnectedEvent?.Invoke(keyId);
-                }
-
-                return subscriber;
-            });
+                ClientConnectedEvent?.Invoke(subscribeId);
+            }
+            else
+            {
+                Subscribers.AddOrUpdate(subscribeId, subscriber, (keyId, oldValue) => subscriber);
+            }
 
             Logger.Verbose($"AddOrUpdateSubscribe {subscribeId},TotalCount:{Subscribers.Count}");
         }
