@@ -82,9 +82,12 @@ namespace Velrirex.Robot.Platform.IPCMigration
         /// </summary>
         public int? GetExecutorProcessId(string connectedId)
         {
-            if (_executorProcessIdDict.TryGetValue(connectedId, out var processId))
+            lock (_executorProcessIdDict)
             {
-                return processId;
+                if (_executorProcessIdDict.TryGetValue(connectedId, out var processId))
+                {
+                    return processId;
+                }
             }
             return null;
         }
@@ -169,14 +172,20 @@ namespace Velrirex.Robot.Platform.IPCMigration
 
             // Dictionary.Add throws if the key is already present, so two live executors must
             // never share a ConnectId. If startExecutorFunc throws, nothing is recorded here.
-            _executorProcessIdDict.Add(client.ConnectId, processId);
+            lock (_executorProcessIdDict)
+            {
+                _executorProcessIdDict.Add(client.ConnectId, processId);
+            }
             // The wait runs on a thread-pool thread so the caller is not blocked. The entry is
             // removed only after the process has exited, and the exit code becomes the task's
             // result.
             res.ProcessWaitTask = Task.Run(() =>
             {
                 var exitCode = ProcessHelper.WaitForExit(processId);
-                _executorProcessIdDict.Remove(client.ConnectId);
+                lock (_executorProcessIdDict)
+                {
+                    _executorProcessIdDict.Remove(client.ConnectId);
+                }
                 return exitCode;
             });
             return res;
