@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Net.NetworkInformation;
 using Velrirex.Robot.Common;
@@ -144,7 +145,7 @@ public class SystemManager : ISystemManager
         if (dataParts.Length == 0)
             throw new InvalidOperationException($"{uptimeFilePath} has no content");
 
-        if (decimal.TryParse(dataParts[0], out var seconds))
+        if (decimal.TryParse(dataParts[0], NumberStyles.Number, CultureInfo.InvariantCulture, out var seconds))
         {
             return DateTime.Now.AddSeconds(-1 * (int)seconds);
         }
