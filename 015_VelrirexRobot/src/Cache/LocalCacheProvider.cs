@@ -31,8 +31,8 @@ public class LocalCacheProvider : ICacheProvider
         {
             AbsoluteExpiration = DateTime.Now + TimeSpan.FromMinutes(cacheTimeInMinutes)
         };
-        // Add keeps an existing entry under the same key, so this call never replaces a value.
-        Cache.Add(new CacheItem(key, data), policy);
+        // Set replaces any existing entry under the same key.
+        Cache.Set(new CacheItem(key, data), policy);
     }
 
     public void Set(string key, object data, string dependFile)
@@ -42,9 +42,10 @@ public class LocalCacheProvider : ICacheProvider
             throw new FileNotFoundException(dependFile);
 
         var policy = new CacheItemPolicy();
-        // The policy has no expiration, so the entry stays until removed or evicted; the file is
-        // only checked for existence.
-        Cache.Add(new CacheItem(key, data), policy);
+        policy.ChangeMonitors.Add(new HostFileChangeMonitor(new List<string> { Path.GetFullPath(dependFile) }));
+        // The policy has no expiration, so the entry stays until removed, evicted, or the
+        // dependency file changes. Set replaces any existing entry under the same key.
+        Cache.Set(new CacheItem(key, data), policy);
     }
 
     public bool IsSet(string key)
