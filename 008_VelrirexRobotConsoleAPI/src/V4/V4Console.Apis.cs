@@ -2842,7 +2842,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 }
                 // Expects semicolon-separated key=value pairs. At least four pairs are required,
                 // and AuthenticationUrl, ClientId, ClientSecret and HubUrl must all be present.
-                var array = id.Split(';');
+                var array = id.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 if (array.Length < 4)
                 {
                     throw new Exception("v4 Connection string is invalid, less than 4 parts");
