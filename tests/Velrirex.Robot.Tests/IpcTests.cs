@@ -9,7 +9,7 @@ using Xunit;
 namespace Velrirex.Robot.Tests;
 
 /// <summary>
-/// The service's net.tcp IPC endpoint (013's WcfNetTcpServer) answered by 013's own WCF client, on a
+/// The service's net.tcp IPC endpoint (the IPC part's WcfNetTcpServer) answered by its own WCF client, on a
 /// free loopback port given through the ProxyServer address setting. Its handlers on the static
 /// service events outlive it, so it shares a collection with the service tests.
 /// </summary>

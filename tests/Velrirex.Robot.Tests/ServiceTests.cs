@@ -72,7 +72,7 @@ public sealed class ServiceFixture : IDisposable
     }
 
     /// <summary>
-    /// 013's net.tcp service raises static events, as there is one server to a process: a host
+    /// The IPC part's net.tcp service raises static events, as there is one server to a process: a host
     /// that is done lets go of them, so that it does not answer the next host's calls.
     /// </summary>
     internal static void ReleaseNetTcpEvents()
@@ -100,7 +100,7 @@ public sealed class ServiceFixture : IDisposable
 }
 
 /// <summary>
-/// The service hosts share the process's HOME and 013's static events, and their tests and the
+/// The service hosts share the process's HOME and the IPC part's static events, and their tests and the
 /// console tests wait on timings: they run one at a time, with no other test beside them.
 /// </summary>
 [CollectionDefinition("net.tcp", DisableParallelization = true)]

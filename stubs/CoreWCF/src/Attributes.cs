@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. The contract and behaviour attributes and their enums.
+// Velrirex.Robot.Platform.IPCMigration calls. The contract and behaviour attributes and their enums.
 namespace CoreWCF
 {
     public enum SessionMode

@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. Bindings and messages; a message is one of the
+// Velrirex.Robot.Platform.IPCMigration calls. Bindings and messages; a message is one of the
 // System.ServiceModel client library, so the served encoders can write it.
 using System.Collections.ObjectModel;
 

@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. Session state, the operation context, the exceptions
+// Velrirex.Robot.Platform.IPCMigration calls. Session state, the operation context, the exceptions
 // and the net.tcp binding.
 namespace CoreWCF
 {

@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. The host-builder extensions: Kestrel listens on the
+// Velrirex.Robot.Platform.IPCMigration calls. The host-builder extensions: Kestrel listens on the
 // net.tcp address and hands each connection to a net.tcp session serving the configured endpoints.
 using System.Net;
 using CoreWCF.Channels;

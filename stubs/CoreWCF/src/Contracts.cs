@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. The operations of a contract, read from its
+// Velrirex.Robot.Platform.IPCMigration calls. The operations of a contract, read from its
 // [ServiceContract]/[OperationContract] attributes, and their SOAP bodies: document/literal wrapped,
 // parameters serialized with DataContractSerializer in the contract namespace.
 using System.Collections.Concurrent;

@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. Service descriptions, behaviours and error handlers.
+// Velrirex.Robot.Platform.IPCMigration calls. Service descriptions, behaviours and error handlers.
 using System.Collections.ObjectModel;
 using CoreWCF.Channels;
 using CoreWCF.Description;

@@ -1,5 +1,5 @@
 // Stand-in replacement of CoreWCF (not served by the package registry): only the members that
-// 013_VelrirexRobotPlatformIPCMigratio calls. A net.tcp duplex session as the served WCF client
+// Velrirex.Robot.Platform.IPCMigration calls. A net.tcp duplex session as the served WCF client
 // speaks it: .NET Message Framing [MC-NMF] (preamble, sized envelopes, end and fault records)
 // carrying SOAP 1.2 / WS-Addressing 1.0 messages in the binary session encoding of
 // System.ServiceModel.Primitives. Each connection gets its own service instance; calls are
