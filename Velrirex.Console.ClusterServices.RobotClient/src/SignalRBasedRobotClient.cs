@@ -69,14 +69,14 @@ namespace Velrirex.Console.ClusterServices.RobotClient
         {
             this.options = options;
             this.robot = robot;
-            this.Logger = (ILogger)this.robot?.Logger;
+            this.Logger = this.robot?.Logger;
             this.logConfigurer = logConfigurer;
             // The robot calls back into the server through this client.
             if (robot != null)
-                robot.RobotCallback = (IRobotCallback)this;
+                robot.RobotCallback = this;
             // The connection is built in the constructor with options.TransportType, so events can
             // be subscribed before StartAsync.
-            this.InitHubConnection(options, new HttpTransportType?());
+            this.InitHubConnection(options, null);
         }
 
         public ILogger Logger { get; set; }
@@ -120,25 +120,25 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             this._httpTransportType = transportType ?? options.TransportType;
             this.MachineCode = options.MachineCode;
             if (Logger != null)
-                this.Logger.LogInformation("connect with machine:{0}", (object)MachineCode);
+                this.Logger.LogInformation("connect with machine:{0}", MachineCode);
 
             // An empty delay array gives the automatic reconnect no retry attempts. Long polling
             // appends LongPollingUrlSuffix to the server URL, and every other transport uses the
             // URL as it is.
-            IHubConnectionBuilder s = new HubConnectionBuilder().WithAutomaticReconnect(new TimeSpan[0]).WithUrl(_httpTransportType == HttpTransportType.LongPolling ? this.options.RobotServerUrl + this.options.LongPollingUrlSuffix : this.options.RobotServerUrl, (Action<HttpConnectionOptions>)(o =>
+            IHubConnectionBuilder builder = new HubConnectionBuilder().WithAutomaticReconnect(new TimeSpan[0]).WithUrl(_httpTransportType == HttpTransportType.LongPolling ? this.options.RobotServerUrl + this.options.LongPollingUrlSuffix : this.options.RobotServerUrl, o =>
             {
                 o.Transports = this._httpTransportType;
                 o.Headers.Add("ClientId", "robot");
                 o.Headers.Add("RobotId", options.ClientId);
                 o.Headers.Add("MachineCode", this.MachineCode);
-                o.Headers.Add("SdkVersion", (string)SdkVersion);
+                o.Headers.Add("SdkVersion", SdkVersion);
                 // SignalR calls this provider on each connection attempt. GetAccessTokenAsync
                 // returns the cached token until NextRefreshTime is reached.
-                o.AccessTokenProvider = (Func<Task<string>>)(() => (Task<string>)this.GetAccessTokenAsync());
-            }));
+                o.AccessTokenProvider = () => this.GetAccessTokenAsync();
+            });
             if (this.logConfigurer != null)
-                s.ConfigureLogging(this.logConfigurer);
-            this._connection = s.Build();
+                builder.ConfigureLogging(this.logConfigurer);
+            this._connection = builder.Build();
             if (this.closedHandlers != null)
                 this._connection.Closed += this.closedHandlers;
             if (this.reconnectedHandlers != null)
@@ -148,22 +148,22 @@ namespace Velrirex.Console.ClusterServices.RobotClient
 
             // These handlers block the receive callback until the robot task completes, while the
             // async handlers below await it instead.
-            this._connection.On<StartRunInstanceRequestDTO, CancellationToken>("StartRunInstanceAsync", (Action<StartRunInstanceRequestDTO, CancellationToken>)((instance, t) => this.robot.StartRunInstanceAsync(instance, t).GetAwaiter().GetResult()));
-            this._connection.On<StopRunInstanceRequestDTO, CancellationToken>("StopRunInstanceAsync", (Action<StopRunInstanceRequestDTO, CancellationToken>)((req, t) => this.robot.StopRunInstanceAsync(req, t).GetAwaiter().GetResult()));
-            this._connection.On<StopRunInstanceSyncRequestDTO, CancellationToken>("StopRunInstanceSync", (Action<StopRunInstanceSyncRequestDTO, CancellationToken>)((req, t) => this.robot.StopRunInstanceSync(req, t).GetAwaiter().GetResult()));
-            this._connection.On<PrepareRemoteDesktopRequestDTO, CancellationToken>("PrepareRemoteDesktopAsync", (Func<PrepareRemoteDesktopRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.PrepareRemoteDesktopAsync(req, t)));
-            this._connection.On<CancellationToken>("PingAsync", (Action<CancellationToken>)(t => this.robot.PingAsync(t).GetAwaiter().GetResult()));
-            this._connection.On<int, string, CancellationToken>("ServerException", (Action<int, string, CancellationToken>)((errorCode, errorMessage, t) => this.robot.ServerException(errorCode, errorMessage, t).GetAwaiter().GetResult()));
-            this._connection.On<RobotDisconnectRequestDTO, CancellationToken>("DisconnectAsync", (Func<RobotDisconnectRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.DisconnectAsync(req, t)));
-            this._connection.On<CancellationToken>("UpgradeAsync", (Func<CancellationToken, Task>)(async t => await this.robot.UpgradeAsync(t)));
-            this._connection.On<Guid, CancellationToken>("PrepareRealTimeLogUploadingAsync", (Func<Guid, CancellationToken, Task>)(async (runInstanceId, t) => await this.robot.PrepareRealTimeLogUploadingAsync(runInstanceId, t)));
-            this._connection.On<PauseRunInstanceRequestDTO, CancellationToken>("PauseRunInstanceAsync", (Func<PauseRunInstanceRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.PauseRunInstanceAsync(req, t)));
-            this._connection.On<PauseRunInstanceSyncRequestDTO, CancellationToken>("PauseRunInstanceSync", (Func<PauseRunInstanceSyncRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.PauseRunInstanceSync(req, t)));
-            this._connection.On<ResumeRunInstanceRequestDTO, CancellationToken>("ResumeRunInstanceAsync", (Func<ResumeRunInstanceRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.ResumeRunInstanceAsync(req, t)));
-            this._connection.On<ResumeRunInstanceSyncRequestDTO, CancellationToken>("ResumeRunInstanceSync", (Func<ResumeRunInstanceSyncRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.ResumeRunInstanceSync(req, t)));
-            this._connection.On<NotifyRobotRefreshRequestDTO, CancellationToken>("NotifyRobotRefreshAsync", (Func<NotifyRobotRefreshRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.NotifyRobotRefreshAsync(req, t)));
-            this._connection.On<SyncConfigurationRequestDTO, CancellationToken>("SyncConfigurationAsync", (Func<SyncConfigurationRequestDTO, CancellationToken, Task>)(async (req, t) => await this.robot.SyncConfigurationAsync(req, t)));
-            this._connection.On<Guid, QueryRunInstanceLogRequestDTO, CancellationToken>("QueryJobLogsAsync", (Func<Guid, QueryRunInstanceLogRequestDTO, CancellationToken, Task>)(async (requestId, request, t) => await this.robot.QueryJobLogsAsync(requestId, request, t)));
+            this._connection.On<StartRunInstanceRequestDTO, CancellationToken>("StartRunInstanceAsync", (instance, t) => this.robot.StartRunInstanceAsync(instance, t).GetAwaiter().GetResult());
+            this._connection.On<StopRunInstanceRequestDTO, CancellationToken>("StopRunInstanceAsync", (req, t) => this.robot.StopRunInstanceAsync(req, t).GetAwaiter().GetResult());
+            this._connection.On<StopRunInstanceSyncRequestDTO, CancellationToken>("StopRunInstanceSync", (req, t) => this.robot.StopRunInstanceSync(req, t).GetAwaiter().GetResult());
+            this._connection.On<PrepareRemoteDesktopRequestDTO, CancellationToken>("PrepareRemoteDesktopAsync", async (req, t) => await this.robot.PrepareRemoteDesktopAsync(req, t));
+            this._connection.On<CancellationToken>("PingAsync", t => this.robot.PingAsync(t).GetAwaiter().GetResult());
+            this._connection.On<int, string, CancellationToken>("ServerException", (errorCode, errorMessage, t) => this.robot.ServerException(errorCode, errorMessage, t).GetAwaiter().GetResult());
+            this._connection.On<RobotDisconnectRequestDTO, CancellationToken>("DisconnectAsync", async (req, t) => await this.robot.DisconnectAsync(req, t));
+            this._connection.On<CancellationToken>("UpgradeAsync", async t => await this.robot.UpgradeAsync(t));
+            this._connection.On<Guid, CancellationToken>("PrepareRealTimeLogUploadingAsync", async (runInstanceId, t) => await this.robot.PrepareRealTimeLogUploadingAsync(runInstanceId, t));
+            this._connection.On<PauseRunInstanceRequestDTO, CancellationToken>("PauseRunInstanceAsync", async (req, t) => await this.robot.PauseRunInstanceAsync(req, t));
+            this._connection.On<PauseRunInstanceSyncRequestDTO, CancellationToken>("PauseRunInstanceSync", async (req, t) => await this.robot.PauseRunInstanceSync(req, t));
+            this._connection.On<ResumeRunInstanceRequestDTO, CancellationToken>("ResumeRunInstanceAsync", async (req, t) => await this.robot.ResumeRunInstanceAsync(req, t));
+            this._connection.On<ResumeRunInstanceSyncRequestDTO, CancellationToken>("ResumeRunInstanceSync", async (req, t) => await this.robot.ResumeRunInstanceSync(req, t));
+            this._connection.On<NotifyRobotRefreshRequestDTO, CancellationToken>("NotifyRobotRefreshAsync", async (req, t) => await this.robot.NotifyRobotRefreshAsync(req, t));
+            this._connection.On<SyncConfigurationRequestDTO, CancellationToken>("SyncConfigurationAsync", async (req, t) => await this.robot.SyncConfigurationAsync(req, t));
+            this._connection.On<Guid, QueryRunInstanceLogRequestDTO, CancellationToken>("QueryJobLogsAsync", async (requestId, request, t) => await this.robot.QueryJobLogsAsync(requestId, request, t));
         }
 
         public async Task<string> GetAccessTokenAsync()
@@ -178,7 +178,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
         /// <summary>
         /// Setting the cache to null makes the next GetAccessTokenAsync request a new token.
         /// </summary>
-        private void ReleaseAccessToken() => this._accessTokenResult = (SignalRBasedRobotClient.AccessTokenResult)null;
+        private void ReleaseAccessToken() => this._accessTokenResult = null;
 
         /// <summary>
         /// Posts a client_credentials request for the apigateway scope. A non-success status is
@@ -188,7 +188,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
         {
             string authenticationUrl = this.options.AuthenticationUrl;
             HttpClient tokenClient = new HttpClient();
-            HttpResponseMessage tokenResult = await tokenClient.PostAsync(authenticationUrl, (HttpContent)new FormUrlEncodedContent((IEnumerable<KeyValuePair<string, string>>)new Dictionary<string, string>()
+            HttpResponseMessage tokenResult = await tokenClient.PostAsync(authenticationUrl, new FormUrlEncodedContent(new Dictionary<string, string>()
             {
                 {
                     "client_id",
@@ -216,7 +216,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             {
                 // This is a placeholder. The branches below either replace it or set its code and
                 // message.
-                RobotHubException e = new RobotHubException((Exception)null);
+                RobotHubException e = new RobotHubException();
                 // A status of 500 or higher is treated as a token server network failure without
                 // parsing the body.
                 if ((int)tokenResult.StatusCode >= 500)
@@ -280,7 +280,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
                 // Subscribers are notified before the exception is thrown to the caller.
                 this.ClientException?.Invoke(e);
                 if (this.Logger != null)
-                    this.Logger.LogError((Exception)e, "get token error.");
+                    this.Logger.LogError(e, "get token error.");
                 throw e;
             }
             // Only a successful response reaches parsing.
@@ -303,7 +303,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             // The token is refreshed 300 seconds before it expires. For example, expires_in 3600
             // gives a refresh after 3300 seconds. A lifetime under 300 seconds is used in full, so
             // 200 refreshes after 200 seconds.
-            this._accessTokenResult.NextRefreshTime = DateTimeOffset.UtcNow.AddSeconds((double)(this._accessTokenResult.ExpiresIn < 300 ? this._accessTokenResult.ExpiresIn : this._accessTokenResult.ExpiresIn - 300));
+            this._accessTokenResult.NextRefreshTime = DateTimeOffset.UtcNow.AddSeconds(this._accessTokenResult.ExpiresIn < 300 ? this._accessTokenResult.ExpiresIn : this._accessTokenResult.ExpiresIn - 300);
         }
 
         protected string MachineCode { get; set; }
@@ -314,7 +314,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             {
                 // The heartbeat time is cleared first and set again only after registration
                 // succeeds.
-                this.robot.LastHeartbeatTime = new DateTime?();
+                this.robot.LastHeartbeatTime = null;
                 if (this.Logger != null)
                     this.Logger.LogInformation("start to connect");
                 this.baseToken = token;
@@ -333,9 +333,9 @@ namespace Velrirex.Console.ClusterServices.RobotClient
                 {
                     RobotHubExceptionCode? errorCode = response.ErrorCode;
                     // A failed registration with no error code is reported as ClientError.
-                    throw new RobotHubException(errorCode.HasValue ? errorCode.GetValueOrDefault() : RobotHubExceptionCode.ClientError, (Exception)null);
+                    throw new RobotHubException(errorCode.HasValue ? errorCode.GetValueOrDefault() : RobotHubExceptionCode.ClientError);
                 }
-                this.robot.LastHeartbeatTime = new DateTime?(DateTime.Now);
+                this.robot.LastHeartbeatTime = DateTime.Now;
                 this.robot.ServerLicensedSku = response.Sku;
                 this.robot.RobotName = response.Name;
                 this.robot.DepartmentId = response.DepartmentId;
@@ -361,7 +361,7 @@ namespace Velrirex.Console.ClusterServices.RobotClient
                     // Long polling is tried only once. If it is also rejected, an exception is
                     // thrown, which keeps the recursive StartAsync below from looping.
                     if (_httpTransportType == HttpTransportType.LongPolling)
-                        throw new RobotHubException(RobotHubExceptionCode.ServerDoesNotSupportLongPolling, (Exception)ex);
+                        throw new RobotHubException(RobotHubExceptionCode.ServerDoesNotSupportLongPolling, ex);
 
                     // This builds a new HubConnection. Handlers added earlier through Closed,
                     // Reconnected or Reconnecting are attached to the new connection as well.
@@ -369,13 +369,13 @@ namespace Velrirex.Console.ClusterServices.RobotClient
                     await this.StartAsync(req, token);
                 }
                 else
-                    throw new RobotHubException(RobotHubExceptionCode.ClientError, (Exception)ex);
+                    throw new RobotHubException(RobotHubExceptionCode.ClientError, ex);
             }
             catch (HttpRequestException ex)
             {
                 // An HttpRequestException here comes from the token request made during connection
                 // start.
-                throw new RobotHubException(RobotHubExceptionCode.TokenServerNetworkError, (Exception)ex);
+                throw new RobotHubException(RobotHubExceptionCode.TokenServerNetworkError, ex);
             }
             catch (Exception ex) when (!(ex is RobotHubException))
             {
@@ -418,11 +418,11 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             if (ApiNameVersionMap.ContainsKey(name) && ApiVersion >= ApiNameVersionMap[name])
                 return;
             if (ApiNameVersionMap.ContainsKey(name))
-                throw new RobotHubException(RobotHubExceptionCode.LowerThanMinimumRequiredApiVersion, string.Format("robot api version[{0}] is lower than require version[{1}", (object)this.ApiVersion, (object)ApiNameVersionMap[name]), (Exception)null);
+                throw new RobotHubException(RobotHubExceptionCode.LowerThanMinimumRequiredApiVersion, string.Format("robot api version[{0}] is lower than require version[{1}", this.ApiVersion, ApiNameVersionMap[name]));
             // Names with no ApiVersionAttribute on IRobotCallback are rejected rather than called
             // unchecked.
-            this.Logger?.LogError("robot api[{0}] has no version", (object)name);
-            throw new RobotHubException(RobotHubExceptionCode.ClientError, "hub api version missing", (Exception)null);
+            this.Logger?.LogError("robot api[{0}] has no version", name);
+            throw new RobotHubException(RobotHubExceptionCode.ClientError, "hub api version missing");
         }
 
         /// <summary>
@@ -505,9 +505,9 @@ namespace Velrirex.Console.ClusterServices.RobotClient
             if (!this.isUploadLogsAfterCompleteEnabled.HasValue || lastRunInstanceId != runInstanceId)
             {
                 if (this.IsApiSupported("CheckUploadLogsAfterCompleteEnabledAsync"))
-                    this.isUploadLogsAfterCompleteEnabled = new bool?(await _connection.InvokeAsync<bool>("CheckUploadLogsAfterCompleteEnabledAsync", (object)runInstanceId));
+                    this.isUploadLogsAfterCompleteEnabled = await _connection.InvokeAsync<bool>("CheckUploadLogsAfterCompleteEnabledAsync", runInstanceId);
                 else
-                    this.isUploadLogsAfterCompleteEnabled = new bool?(false);
+                    this.isUploadLogsAfterCompleteEnabled = false;
                 lastRunInstanceId = runInstanceId;
             }
             return this.isUploadLogsAfterCompleteEnabled.Value;
