@@ -388,14 +388,12 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
 
         public Task<RobotReply> ReportCompletionAsync(RunInstanceResult completionResult)
         {
-            var task = _connection.InvokeAsync<RobotReply>("ReportCompletionAsync", completionResult);
-            return task;
+            return _connection.InvokeAsync<RobotReply>("ReportCompletionAsync", completionResult);
         }
 
         public Task<RobotReply> ReportLogAsync(RunInstanceLogEntry logEntry)
         {
-            var task = this._connection.InvokeAsync<RobotReply>("ReportLogAsync", logEntry);
-            return task;
+            return this._connection.InvokeAsync<RobotReply>("ReportLogAsync", logEntry);
         }
 
         public Task<RobotReply> BulkReportLogsAsync(IList<RunInstanceLogEntry> logs)
@@ -411,14 +409,12 @@ namespace Velrirex.Console.ClusterServices.RobotClient.V1
                     item.Message = item.Message.Substring(0, 500);
             }
 
-            var task = this._connection.InvokeAsync<RobotReply>("BulkReportLogsAsync", logs);
-            return task;
+            return this._connection.InvokeAsync<RobotReply>("BulkReportLogsAsync", logs);
         }
 
         public Task<RobotReply> ReportProgressAsync(RunInstanceProgressResult progressResult)
         {
-            var task = _connection.InvokeAsync<RobotReply>("ReportProgressAsync", progressResult);
-            return task;
+            return _connection.InvokeAsync<RobotReply>("ReportProgressAsync", progressResult);
         }
 
         public Task<RobotHeartbeatReply> ReportStatusAsync(RobotHeartbeatRequest heartbeatRequest)
