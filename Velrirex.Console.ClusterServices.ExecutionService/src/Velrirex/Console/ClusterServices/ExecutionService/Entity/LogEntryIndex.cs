@@ -22,13 +22,13 @@ namespace Velrirex.Console.ClusterServices.ExecutionService.Entity
             {
                 if (long.TryParse(splitIndex[0], out var indexOffset)
                     && long.TryParse(splitIndex[1], out var contentOffset)
-                    && int.TryParse(splitIndex[2], out var contenttLength))
+                    && int.TryParse(splitIndex[2], out var contentLength))
                 {
                     return new LogEntryIndex
                     {
                         IndexOffset = indexOffset,
                         ContentOffset = contentOffset,
-                        ContentLength = contenttLength
+                        ContentLength = contentLength
                     };
                 }
             }
