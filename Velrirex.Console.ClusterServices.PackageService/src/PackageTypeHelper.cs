@@ -83,17 +83,17 @@ namespace Velrirex.Console.ClusterServices.PackageService
             if (workName.Contains("[") && workName.Contains("]"))
             {
                 // 泛型名称部分
-                var temp = new string(workName.TakeWhile(p => p != '[').ToArray()).Split('`');
+                var nameParts = new string(workName.TakeWhile(p => p != '[').ToArray()).Split('`');
                 // Generic name without the arity suffix, e.g. "System.Collections.Generic.List`1"
                 // gives "System.Collections.Generic.List".
-                string nameString = temp.First();
+                string nameString = nameParts.First();
 
                 // 泛型参数部分
                 var start = workName.IndexOf('[');
                 var end = workName.LastIndexOf(']');
                 // Text between the outer brackets, holding the bracketed type arguments.
                 var content = workName.Substring(start + 1, end - start - 1);
-                var pList = new List<TypeName>();
+                var typeArguments = new List<TypeName>();
                 // Each loop iteration takes one "[...]" argument, simplifies it recursively, and
                 // removes it from the remaining text.
                 while (content.Contains("]"))
@@ -103,15 +103,15 @@ namespace Velrirex.Console.ClusterServices.PackageService
                     // whole.
                     var itemEnd = FindPairedChar(content, '[', ']');
                     var arg = content.Substring(itemStart + 1, itemEnd - itemStart - 1);
-                    pList.Add(StringSimplify(arg));
+                    typeArguments.Add(StringSimplify(arg));
 
                     content = content.Remove(itemStart, itemEnd - itemStart + 1);
                 }
 
                 return new TypeName
                 {
-                    Short = nameString.Split('.').Last() + "<" + string.Join(",", pList.Select(p => p.Short)) + ">" + arrayFlag,
-                    Full = nameString + "<" + string.Join(",", pList.Select(p => p.Full)) + ">" + arrayFlag
+                    Short = nameString.Split('.').Last() + "<" + string.Join(",", typeArguments.Select(p => p.Short)) + ">" + arrayFlag,
+                    Full = nameString + "<" + string.Join(",", typeArguments.Select(p => p.Full)) + ">" + arrayFlag
                 };
             }
             else if (workName.Contains("`"))
