@@ -412,34 +412,34 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
         }
 
 
-        private static BelretecRobotConfig GetOptionsByConnectionString(string id)
+        private static BelretecRobotConfig GetOptionsByConnectionString(string connectionString)
         {
             try
             {
-                if (id == null)
+                if (connectionString == null)
                 {
                     throw new Exception("[GW]connection string is empty");
                 }
 
-                var list = id.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p =>
+                var fields = connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p =>
                 {
-                    var pn = p.Split(new[] { '=' }, 2);
+                    var kv = p.Split(new[] { '=' }, 2);
                     // Only the first '=' of a segment separates key and value. For "a=b=c" the
                     // value is "b=c".
-                    return new { Key = pn[0], Value = pn[1] };
+                    return new { Key = kv[0], Value = kv[1] };
                 }).ToDictionary(p => p.Key, p => p.Value);
-                if (!list.ContainsKey("Api") || !list.ContainsKey("Id") || !list.ContainsKey("SupplierCode") ||
-                    !list.ContainsKey("SupplierKey"))
+                if (!fields.ContainsKey("Api") || !fields.ContainsKey("Id") || !fields.ContainsKey("SupplierCode") ||
+                    !fields.ContainsKey("SupplierKey"))
                 {
                     throw new Exception("[GW]Connection string is invalid, field missing");
                 }
 
                 return new BelretecRobotConfig()
                 {
-                    ApiUrl = list["Api"],
-                    RobotId = list["Id"],
-                    SupplierCode = list["SupplierCode"],
-                    SupplierKey = list["SupplierKey"],
+                    ApiUrl = fields["Api"],
+                    RobotId = fields["Id"],
+                    SupplierCode = fields["SupplierCode"],
+                    SupplierKey = fields["SupplierKey"],
                 };
             }
             catch (Exception e)

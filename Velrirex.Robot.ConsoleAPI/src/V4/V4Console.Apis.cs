@@ -2832,17 +2832,17 @@ namespace Velrirex.Robot.ConsoleAPI.V4
             }
         }
 
-        private static RobotClientOptions GetOptionsByConnectionString(string id)
+        private static RobotClientOptions GetOptionsByConnectionString(string connectionString)
         {
             try
             {
-                if (id == null)
+                if (connectionString == null)
                 {
                     throw new Exception("v4 connection string is empty");
                 }
                 // Expects semicolon-separated key=value pairs. At least four pairs are required,
                 // and AuthenticationUrl, ClientId, ClientSecret and HubUrl must all be present.
-                var array = id.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                var array = connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 if (array.Length < 4)
                 {
                     throw new Exception("v4 Connection string is invalid, less than 4 parts");
