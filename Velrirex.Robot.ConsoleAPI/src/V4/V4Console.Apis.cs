@@ -406,7 +406,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
                   // When both the completion upload and realtime streaming are on, entries are
                   // marked JustForOutline.
-                  bool notSendToOutline = uploadFileLogAfterCompleted & isRealtimeLogEnable;
+                  bool justForOutline = uploadFileLogAfterCompleted & isRealtimeLogEnable;
 
                   if (log == null)
                   {
@@ -428,7 +428,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
                   var v4Log = ConvertJobLog(log);
 
-                  v4Log.JustForOutline = notSendToOutline;
+                  v4Log.JustForOutline = justForOutline;
 
                   TaskCompletionSource<int> completeEvent = new TaskCompletionSource<int>();
 
@@ -617,8 +617,8 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 if (result.VideoStartAt != null)
                 {
                     var now = DateTimeOffset.Now;
-                    var givenOfset = new DateTimeOffset((result.VideoStartAt.Value).Ticks, TimeSpan.Zero);
-                    videoStartAt = givenOfset.Add(-now.Offset);
+                    var givenOffset = new DateTimeOffset((result.VideoStartAt.Value).Ticks, TimeSpan.Zero);
+                    videoStartAt = givenOffset.Add(-now.Offset);
                 }
 
                 if (!Guid.TryParse(result.SourceJobId, out Guid consoleJobId))
@@ -993,12 +993,12 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                     using (Stream responseStream = httpWebResponse.GetResponseStream())
                     using (Stream stream = new FileStream(req.SaveTo, FileMode.Create))
                     {
-                        byte[] bArr = new byte[1024];
-                        int size = responseStream.Read(bArr, 0, bArr.Length);
-                        while (size > 0)
+                        byte[] buffer = new byte[1024];
+                        int bytesRead = responseStream.Read(buffer, 0, buffer.Length);
+                        while (bytesRead > 0)
                         {
-                            stream.Write(bArr, 0, size);
-                            size = responseStream.Read(bArr, 0, bArr.Length);
+                            stream.Write(buffer, 0, bytesRead);
+                            bytesRead = responseStream.Read(buffer, 0, buffer.Length);
                         }
                     };
                 };
