@@ -519,8 +519,7 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
 
                 var serviceUri = new Uri(new Uri(_config.ApiUrl), _jobUploadPath[runInstanceId]);
                 var fileName = Path.GetFileName(filePath);
-                var response = await UploadFileStream(filePath, serviceUri);
-                return response;
+                return await UploadFileStream(filePath, serviceUri);
             }
             catch (Exception e)
             {

@@ -660,9 +660,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                         throw new MessageTooLongException();
                 }
 
-                var replyTask = _client.ReportCompletionAsync(consoleResult, token);
-
-                var reply = await replyTask;
+                var reply = await _client.ReportCompletionAsync(consoleResult, token);
                 // On the first attempt the running state is cleared right away, so a job started
                 // next does not see the old instance. Retries leave the state alone.
                 if (!isRetry)
@@ -732,7 +730,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 }
             }
 
-            var replyTask = _client.ReportStartAsync(new ReportStartRequestDTO()
+            var reply = await _client.ReportStartAsync(new ReportStartRequestDTO()
             {
                 Arguments = dto.Arguments?.Select(p => new PackageVersionArgument
                 {
@@ -759,7 +757,6 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
             }, token);
 
-            var reply = await replyTask;
             if (reply != null && !reply.IsSuccess)
             {
                 throw new ConsoleException(ConsoleErrorCode.InternalServerError, reply.ErrorMessage);
@@ -1474,7 +1471,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 {
                     return Enumerable.Empty<GlobalTaskSchedulerModel>().ToList();
                 }
-                var ret = tasks.Select(p => new GlobalTaskSchedulerModel()
+                return tasks.Select(p => new GlobalTaskSchedulerModel()
                 {
                     Id = p.Id,
                     Name = p.Name,
@@ -1484,8 +1481,6 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                     Source = TaskSchedulerSource.Console,
                     Url = p.Url
                 }).ToList();
-
-                return ret;
             }
             catch (Exception ex)
             {

@@ -71,7 +71,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
         /// </summary>
         public override LoginResponse ThirdLogin(LoginResponse res)
         {
-            var resp = new LoginResponse
+            return new LoginResponse
             {
                 ApiUrl = this.ApiUrl,
                 AuthenticationUrl = this.SSOUrl,
@@ -83,7 +83,6 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 TokenExpireIn = GetRealExpiredIn(res.Token) ?? res.TokenExpireIn,
                 Properties = res.Properties
             };
-            return resp;
         }
         // exp eg. 1675683036
         private int? GetRealExpiredIn(string token)
