@@ -98,9 +98,9 @@ namespace Velrirex.Robot.ConsoleAPI.Belretec
             StartHeartbeat();
         }
 
-        private void OnDisconnect(DisconnectionInfo ce)
+        private void OnDisconnect(DisconnectionInfo info)
         {
-            _logger.Warning("disconnect, code: {0}, reason: {1}", ce.CloseStatus, ce.CloseStatusDescription);
+            _logger.Warning("disconnect, code: {0}, reason: {1}", info.CloseStatus, info.CloseStatusDescription);
             // Any disconnect clears the licence, so a reconnect must receive a licence again
             // before IsConnected is true.
             SetLicensed(false);

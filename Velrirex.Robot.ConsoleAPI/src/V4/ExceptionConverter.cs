@@ -69,12 +69,12 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 case HttpStatusCode.BadRequest:
                     // errRes is null when the body was empty or unparseable, which yields Unknown
                     // and the log line below.
-                    var ccode = GetErrorCode(errRes);
-                    if (ccode == ConsoleErrorCode.Unknown)
+                    var errorCode = GetErrorCode(errRes);
+                    if (errorCode == ConsoleErrorCode.Unknown)
                     {
                         _logger.Error("400 error,code:{0}, message {1}", response.StatusCode, msg);
                     }
-                    return new ConsoleException(ccode, msg);
+                    return new ConsoleException(errorCode, msg);
                 case HttpStatusCode.Forbidden:
                     return new ConsoleException(ConsoleErrorCode.NoPermission);
                 // Status 0 means no HTTP response was received at all, such as a connection or

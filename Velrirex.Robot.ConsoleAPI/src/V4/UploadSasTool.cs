@@ -24,12 +24,12 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
         private static readonly VelrirexLogger _logger = VelrirexLogger.GetLogger<UploadSasTool>();
 
-        public UploadSasTool(Uri consoleApiBaseUri, UploadTokenInfo getToken, Func<int, int, MultiUploadSasUriItem,
+        public UploadSasTool(Uri consoleApiBaseUri, UploadTokenInfo uploadTokenInfo, Func<int, int, MultiUploadSasUriItem,
             HttpResponseMessage, Task<bool>> onResponse, int uploadThreadCount = 3)
         {
             _consoleApiBaseUri = consoleApiBaseUri;
             _onResponse = onResponse;
-            _uploadTokenInfo = getToken;
+            _uploadTokenInfo = uploadTokenInfo;
             _uploadThreadCount = Math.Max(uploadThreadCount, 1);
         }
         private async Task<bool> ProcessResponseAsync(int totalTask, int doneTask, MultiUploadSasUriItem currentTask, HttpResponseMessage response)

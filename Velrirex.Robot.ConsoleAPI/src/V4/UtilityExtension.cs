@@ -35,12 +35,12 @@ namespace Velrirex.Robot.ConsoleAPI.V4
             }
             try
             {
-                IEnumerable<string> ienums = null;
+                IEnumerable<string> previousValues = null;
                 if (isReplace)
                 {
                     if (headers.Contains(name))
                     {
-                        ienums = headers.GetValues(name);
+                        previousValues = headers.GetValues(name);
                         headers.Remove(name);
                     }
                 }
@@ -54,7 +54,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                         }
                     }
                 }
-                return (true, ienums);
+                return (true, previousValues);
             }
             catch (Exception) { }
             return (false, null);
