@@ -406,7 +406,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
                   // When both the completion upload and realtime streaming are on, entries are
                   // marked JustForOutline.
-                  bool notSendToOutline = uploadFileLogAfterCompleted & isRealtimeLogEnable;
+                  bool justForOutline = uploadFileLogAfterCompleted & isRealtimeLogEnable;
 
                   if (log == null)
                   {
@@ -428,7 +428,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
                   var v4Log = ConvertJobLog(log);
 
-                  v4Log.JustForOutline = notSendToOutline;
+                  v4Log.JustForOutline = justForOutline;
 
                   TaskCompletionSource<int> completeEvent = new TaskCompletionSource<int>();
 
@@ -617,8 +617,8 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 if (result.VideoStartAt != null)
                 {
                     var now = DateTimeOffset.Now;
-                    var givenOfset = new DateTimeOffset((result.VideoStartAt.Value).Ticks, TimeSpan.Zero);
-                    videoStartAt = givenOfset.Add(-now.Offset);
+                    var givenOffset = new DateTimeOffset((result.VideoStartAt.Value).Ticks, TimeSpan.Zero);
+                    videoStartAt = givenOffset.Add(-now.Offset);
                 }
 
                 if (!Guid.TryParse(result.SourceJobId, out Guid consoleJobId))
@@ -660,9 +660,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                         throw new MessageTooLongException();
                 }
 
-                var replyTask = _client.ReportCompletionAsync(consoleResult, token);
-
-                var reply = await replyTask;
+                var reply = await _client.ReportCompletionAsync(consoleResult, token);
                 // On the first attempt the running state is cleared right away, so a job started
                 // next does not see the old instance. Retries leave the state alone.
                 if (!isRetry)
@@ -732,7 +730,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 }
             }
 
-            var replyTask = _client.ReportStartAsync(new ReportStartRequestDTO()
+            var reply = await _client.ReportStartAsync(new ReportStartRequestDTO()
             {
                 Arguments = dto.Arguments?.Select(p => new PackageVersionArgument
                 {
@@ -759,7 +757,6 @@ namespace Velrirex.Robot.ConsoleAPI.V4
 
             }, token);
 
-            var reply = await replyTask;
             if (reply != null && !reply.IsSuccess)
             {
                 throw new ConsoleException(ConsoleErrorCode.InternalServerError, reply.ErrorMessage);
@@ -993,12 +990,12 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                     using (Stream responseStream = httpWebResponse.GetResponseStream())
                     using (Stream stream = new FileStream(req.SaveTo, FileMode.Create))
                     {
-                        byte[] bArr = new byte[1024];
-                        int size = responseStream.Read(bArr, 0, bArr.Length);
-                        while (size > 0)
+                        byte[] buffer = new byte[1024];
+                        int bytesRead = responseStream.Read(buffer, 0, buffer.Length);
+                        while (bytesRead > 0)
                         {
-                            stream.Write(bArr, 0, size);
-                            size = responseStream.Read(bArr, 0, bArr.Length);
+                            stream.Write(buffer, 0, bytesRead);
+                            bytesRead = responseStream.Read(buffer, 0, buffer.Length);
                         }
                     };
                 };
@@ -1474,7 +1471,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 {
                     return Enumerable.Empty<GlobalTaskSchedulerModel>().ToList();
                 }
-                var ret = tasks.Select(p => new GlobalTaskSchedulerModel()
+                return tasks.Select(p => new GlobalTaskSchedulerModel()
                 {
                     Id = p.Id,
                     Name = p.Name,
@@ -1484,8 +1481,6 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                     Source = TaskSchedulerSource.Console,
                     Url = p.Url
                 }).ToList();
-
-                return ret;
             }
             catch (Exception ex)
             {
@@ -2832,17 +2827,17 @@ namespace Velrirex.Robot.ConsoleAPI.V4
             }
         }
 
-        private static RobotClientOptions GetOptionsByConnectionString(string id)
+        private static RobotClientOptions GetOptionsByConnectionString(string connectionString)
         {
             try
             {
-                if (id == null)
+                if (connectionString == null)
                 {
                     throw new Exception("v4 connection string is empty");
                 }
                 // Expects semicolon-separated key=value pairs. At least four pairs are required,
                 // and AuthenticationUrl, ClientId, ClientSecret and HubUrl must all be present.
-                var array = id.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                var array = connectionString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 if (array.Length < 4)
                 {
                     throw new Exception("v4 Connection string is invalid, less than 4 parts");
