@@ -78,7 +78,7 @@ namespace Velrirex.Robot.Service.Abstractions.Entity
         {
             // The history model shares the same Properties dictionary instance, so changes made
             // through either object show in both.
-            var model = new HistoryConsoleUser()
+            return new HistoryConsoleUser()
             {
                 Id = Id,
                 Account = Account,
@@ -88,8 +88,6 @@ namespace Velrirex.Robot.Service.Abstractions.Entity
                 Properties = Properties,
                 UserId = UserId
             };
-
-            return model;
         }
     }
 

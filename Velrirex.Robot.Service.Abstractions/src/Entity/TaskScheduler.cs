@@ -51,7 +51,7 @@ namespace Velrirex.Robot.Service.Abstractions.Entity
         /// </summary>
         public GlobalTaskSchedulerModel ToGlobalModel()
         {
-            var gl = new GlobalTaskSchedulerModel
+            return new GlobalTaskSchedulerModel
             {
                 Id = this.Id.ToString(),
                 Name = this.Name,
@@ -60,7 +60,6 @@ namespace Velrirex.Robot.Service.Abstractions.Entity
                 Source = TaskSchedulerSource.Local,
                 WorkflowName = null
             };
-            return gl;
         }
 
         /// <summary>

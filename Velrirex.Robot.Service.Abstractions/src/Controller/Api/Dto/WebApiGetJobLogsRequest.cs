@@ -21,7 +21,7 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
 
         public GetJobLogsRequest ToReq(string windowsUserName)
         {
-            var req = new GetJobLogsRequest(windowsUserName, null)
+            return new GetJobLogsRequest(windowsUserName, null)
             {
                 JobId = this.JobId,
                 UseRandomActivateWorker = true,
@@ -29,8 +29,6 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
                 SkipLineCount = this.SkipLineCount,
                 LogType = this.Type,
             };
-
-            return req;
         }
     }
 }

@@ -13,13 +13,11 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
         /// </summary>
         public GetJobOutputResuleRequest ToReq(string windowsUserName)
         {
-            var req = new GetJobOutputResuleRequest(windowsUserName, null)
+            return new GetJobOutputResuleRequest(windowsUserName, null)
             {
                 JobId = this.JobId,
                 UseRandomActivateWorker = true,
             };
-
-            return req;
         }
     }
 }

@@ -13,13 +13,11 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
         /// </summary>
         public GetJobStatusRequest ToReq(string windowsUserName)
         {
-            var req = new GetJobStatusRequest(windowsUserName, null)
+            return new GetJobStatusRequest(windowsUserName, null)
             {
                 JobId = this.JobId,
                 UseRandomActivateWorker = true,
             };
-
-            return req;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
 
         public GetJobRecordsRequest ToReq(string windowsUserName)
         {
-            var req = new GetJobRecordsRequest(windowsUserName, null)
+            return new GetJobRecordsRequest(windowsUserName, null)
             {
                 Count = this.Limit,
                 MaxId = this.MaxId,
@@ -43,8 +43,6 @@ namespace Velrirex.Robot.Service.Abstractions.Controller.Api.Dto
                 EndDateTime = this.EndTime,
                 Status = this.Status,
             };
-
-            return req;
         }
     }
 }

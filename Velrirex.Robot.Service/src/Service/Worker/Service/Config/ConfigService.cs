@@ -114,12 +114,11 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
             _context.Save(config, isFormatted: true);
             SetRunOnStartup(config.STARTUP);
 
-            var newConfig = config;
             // Handlers are raised only when the config is new or differs from the last one by
             // Equals.
-            if (lastConfig == null || !lastConfig.Equals(newConfig))
+            if (lastConfig == null || !lastConfig.Equals(config))
             {
-                OnUserConfigChanged?.Invoke(this, new UserConfigChangedEventArgs(lastConfig, newConfig));
+                OnUserConfigChanged?.Invoke(this, new UserConfigChangedEventArgs(lastConfig, config));
             }
         }
 

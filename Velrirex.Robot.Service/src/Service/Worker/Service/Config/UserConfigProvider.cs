@@ -39,8 +39,7 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
 
         public string GetByIndex<T>(string index = null) where T : class, new()
         {
-            var result = GetFilePath(index);
-            return result;
+            return GetFilePath(index);
         }
 
         public string GetConfig(string name)
