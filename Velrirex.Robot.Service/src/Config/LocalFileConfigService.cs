@@ -48,8 +48,8 @@ public sealed class LocalFileConfigService : IConfigProvider
     public string CreateIndex<T>(string index)
         where T : class, new()
     {
-        var skuIndex = typeof(T).Name;
+        var typeName = typeof(T).Name;
         // A null or empty index gives just the type name, e.g. "Foo".
-        return string.IsNullOrEmpty(index) ? skuIndex : skuIndex + "_" + index;
+        return string.IsNullOrEmpty(index) ? typeName : typeName + "_" + index;
     }
 }

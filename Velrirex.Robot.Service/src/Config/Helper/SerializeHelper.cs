@@ -15,13 +15,13 @@ public sealed class SerializeHelper
         res = default(T);
         if (!string.IsNullOrEmpty(data))
         {
-            var s = new JsonSerializer();
-            Initialize(s);
+            var serializer = new JsonSerializer();
+            Initialize(serializer);
             using (var sr = new StringReader(data))
             {
                 using (var reader = new JsonTextReader(sr))
                 {
-                    res = s.Deserialize<T>(reader);
+                    res = serializer.Deserialize<T>(reader);
                 }
             }
         }
@@ -35,8 +35,8 @@ public sealed class SerializeHelper
     /// </summary>
     public static string Serialize(object serializeObject, bool isIndented = false)
     {
-        var s = new JsonSerializer();
-        Initialize(s);
+        var serializer = new JsonSerializer();
+        Initialize(serializer);
 
 
         using (var sw = new StringWriter())
@@ -46,7 +46,7 @@ public sealed class SerializeHelper
                 writer.Formatting = isIndented ? Formatting.Indented : Formatting.None;
                 // Double quotes keep the output standard JSON whatever the writer default is.
                 writer.QuoteChar = '\"';
-                s.Serialize(writer, serializeObject);
+                serializer.Serialize(writer, serializeObject);
                 // Read inside the using block; the writer is not flushed first.
                 return sw.ToString();
             }

@@ -152,34 +152,34 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
         /// </summary>
         public T GetGlobalCommonConfig<T>(string fileName)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetGlobalCommonConfigPath();
+            var configFilePath = Path.Combine(folderPath, fileName);
             return GetConfigFromFile<T>(configFilePath);
         }
 
         public T GetUserCommonConfig<T>(string sid, string fileName)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetUserCommonConfigPath(sid);
+            var configFilePath = Path.Combine(folderPath, fileName);
             return GetConfigFromFile<T>(configFilePath);
         }
 
         public void SaveGlobalCommonConfig<T>(string fileName, T model)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            SaveConfigFromFile(filePath, fileName, model);
+            var folderPath = GetGlobalCommonConfigPath();
+            SaveConfigFromFile(folderPath, fileName, model);
         }
 
         public void SaveUserCommonConfig<T>(string sid, string fileName, T model)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            SaveConfigFromFile(filePath, fileName, model);
+            var folderPath = GetUserCommonConfigPath(sid);
+            SaveConfigFromFile(folderPath, fileName, model);
         }
 
         public void DeleteGlobalCommonConfig(string fileName)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetGlobalCommonConfigPath();
+            var configFilePath = Path.Combine(folderPath, fileName);
             if (File.Exists(configFilePath))
             {
                 File.Delete(configFilePath);
@@ -188,8 +188,8 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
 
         public void DeleteUserCommonConfig(string sid, string fileName)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetUserCommonConfigPath(sid);
+            var configFilePath = Path.Combine(folderPath, fileName);
             if (File.Exists(configFilePath))
             {
                 File.Delete(configFilePath);
@@ -271,11 +271,11 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
         {
             get
             {
-                var jsonSerializer = new JsonSerializerSettings();
+                var settings = new JsonSerializerSettings();
                 // Null properties are left out of the file, so reading it back leaves them at
                 // their type defaults.
-                jsonSerializer.NullValueHandling = NullValueHandling.Ignore;
-                return jsonSerializer;
+                settings.NullValueHandling = NullValueHandling.Ignore;
+                return settings;
             }
         }
     }
