@@ -2,7 +2,7 @@ using System.Globalization;
 using Velrirex.Robot.Common;
 using Velrirex.Robot.Service.Abstractions.Worker;
 using LocalizationResource = Velrirex.Robot.Localization.Properties.Resource;
-using Resq = Velrirex.Robot.Resource.Properties.Resource;
+using ServiceResource = Velrirex.Robot.Resource.Properties.Resource;
 namespace Velrirex.Robot.Service.Manager;
 
 internal class ResourceManager
@@ -41,7 +41,7 @@ internal class ResourceManager
     }
     public static string GetDefaultRobotName(CultureInfo cultureInfo = null)
     {
-        return Resq.ResourceManager.GetString("RobotNameDefault",
+        return ServiceResource.ResourceManager.GetString("RobotNameDefault",
             cultureInfo ?? Cultures.DefaultCulture);
     }
 }

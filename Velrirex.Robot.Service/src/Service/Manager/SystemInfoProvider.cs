@@ -136,8 +136,8 @@ public class SystemInfoProvider : ISystemInfoProvider
     {
         try
         {
-            var timeSpan = PlatformFactory.SystemManager.GetSystemStartTime();
-            return timeSpan.ToUniversalTime();
+            var startTime = PlatformFactory.SystemManager.GetSystemStartTime();
+            return startTime.ToUniversalTime();
         }
         catch (Exception ex)
         {
@@ -175,7 +175,7 @@ public class SystemInfoProvider : ISystemInfoProvider
         var messages = new List<string>();
         try
         {
-            decimal alltotal = 0;
+            decimal allTotal = 0;
             decimal allCanUse = 0;
             var disks = DriveInfo.GetDrives();
             foreach (DriveInfo disk in disks)
@@ -185,26 +185,26 @@ public class SystemInfoProvider : ISystemInfoProvider
                 {
                     // The raw size is divided by 2^30, giving GiB. Values under 1 GB keep 5
                     // decimals so small drives do not round to zero.
-                    var useSize = decimal.Round(disk.TotalSize / 1073741824.0m, 5);
+                    var totalSize = decimal.Round(disk.TotalSize / 1073741824.0m, 5);
                     var canUse = decimal.Round(disk.TotalFreeSpace / 1073741824.0m, 5);
-                    if (useSize >= decimal.One)
+                    if (totalSize >= decimal.One)
                     {
-                        useSize = decimal.Round(useSize, 1);
+                        totalSize = decimal.Round(totalSize, 1);
                     }
                     if (canUse >= decimal.One)
                     {
                         canUse = decimal.Round(canUse, 1);
                     }
-                    alltotal += useSize;
+                    allTotal += totalSize;
                     allCanUse += canUse;
                     messages.Add(
-                        $"{disk.Name.Replace(":\\", "")}:{canUse}/{useSize}G");
+                        $"{disk.Name.Replace(":\\", "")}:{canUse}/{totalSize}G");
                 }
             }
 
             // The summed free/total line is placed first. A failure returns whatever entries were
             // built so far, without this total line.
-            messages.Insert(0, $"{allCanUse}/{alltotal}G");
+            messages.Insert(0, $"{allCanUse}/{allTotal}G");
         }
         catch
         {

@@ -80,22 +80,22 @@ public sealed class ClearLogVideoJob : WorkerJobBase
 
         // The list is built on the calling thread and only the deletion runs in the background; a
         // null list means the folder is missing or the scan failed.
-        List<DeleteFileInfo> videosFiles = GetPerUserDeleteVideos(sid, logPath, userConfig.VideoStorageMaxDay);
+        List<DeleteFileInfo> videoFiles = GetPerUserDeleteVideos(sid, logPath, userConfig.VideoStorageMaxDay);
 
         _ = Task.Run(() =>
         {
-            ApplyDeleteVideos(sid, videosFiles);
+            ApplyDeleteVideos(sid, videoFiles);
         });
     }
 
-    private void ApplyDeleteVideos(string sid, IReadOnlyCollection<DeleteFileInfo> videosFiles)
+    private void ApplyDeleteVideos(string sid, IReadOnlyCollection<DeleteFileInfo> videoFiles)
     {
-        if ((videosFiles == null) || (!videosFiles.Any()))
+        if ((videoFiles == null) || (!videoFiles.Any()))
         {
             return;
         }
 
-        foreach (DeleteFileInfo file in videosFiles)
+        foreach (DeleteFileInfo file in videoFiles)
         {
             try
             {
@@ -223,7 +223,7 @@ public sealed class ClearLogVideoJob : WorkerJobBase
 
         try
         {
-            List<DeleteFileInfo> logFiles = logBaseDirInfo.EnumerateFiles("*.mp4", SearchOption.AllDirectories)
+            List<DeleteFileInfo> videoFiles = logBaseDirInfo.EnumerateFiles("*.mp4", SearchOption.AllDirectories)
                 .Select(f => new DeleteFileInfo()
                 {
                     LastWriteTime = f.LastWriteTime,
@@ -233,8 +233,8 @@ public sealed class ClearLogVideoJob : WorkerJobBase
                 }).Where(f => (DateTime.Now - f.LastWriteTime).TotalDays > videoStorageMaxDay)
                 .ToList();
 
-            _logger.Debug($"windowsUserName {_windowsUserName} more than {videoStorageMaxDay} days video Count {logFiles.Count} ");
-            return logFiles;
+            _logger.Debug($"windowsUserName {_windowsUserName} more than {videoStorageMaxDay} days video Count {videoFiles.Count} ");
+            return videoFiles;
         }
         catch (Exception e)
         {
@@ -246,9 +246,9 @@ public sealed class ClearLogVideoJob : WorkerJobBase
     /// <summary>
     /// The user's job log folder, which holds the logs, screenshots and videos of every run.
     /// </summary>
-    private bool TryGetLogPath(string sid, out string log)
+    private bool TryGetLogPath(string sid, out string logPath)
     {
-        log = Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), PathInfos.RelativeJobLogPath);
-        return log != null;
+        logPath = Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), PathInfos.RelativeJobLogPath);
+        return logPath != null;
     }
 }
