@@ -168,7 +168,7 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
         /// loop, and the delay runs after every attempt, so a failing console is not retried
         /// without a pause.
         /// </summary>
-        private async Task _heartbeat(CancellationTokenSource cts)
+        private async Task HeartbeatLoop(CancellationTokenSource cts)
         {
             while (!cts.IsCancellationRequested)
             {
@@ -211,7 +211,7 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
             var cts = this._heartbeatCancellationTokenSource = new CancellationTokenSource();
             // StartNew with an async delegate returns a Task<Task>, so this task completes at the
             // first await and does not follow the loop.
-            _heartbeatTask = Task.Factory.StartNew(() => _heartbeat(cts), cts.Token);
+            _heartbeatTask = Task.Factory.StartNew(() => HeartbeatLoop(cts), cts.Token);
         }
 
         /// <summary>

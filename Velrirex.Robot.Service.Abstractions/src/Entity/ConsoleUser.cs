@@ -57,10 +57,10 @@ namespace Velrirex.Robot.Service.Abstractions.Entity
             {
                 // Keys are matched ignoring case, so an incoming "Region" overwrites an existing
                 // "region" under the key already stored rather than adding a second entry.
-                var matchs = Properties.Where(p => string.Equals(kv.Key, p.Key, StringComparison.OrdinalIgnoreCase));
-                if (matchs.Any())
+                var matches = Properties.Where(p => string.Equals(kv.Key, p.Key, StringComparison.OrdinalIgnoreCase));
+                if (matches.Any())
                 {
-                    Properties[matchs.First().Key] = kv.Value;
+                    Properties[matches.First().Key] = kv.Value;
                 }
                 else
                 {

@@ -182,7 +182,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
             {
                 if (LogPath == null || LogFileFullName == null || BusinessLogFileFullName == null)
                 {
-                    InitRelatedPathes(JobStartTime.Value);
+                    InitRelatedPaths(JobStartTime.Value);
                 }
 
                 return false;
@@ -191,7 +191,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
             {
                 // The paths are built before JobStartTime is set, so if folder creation throws,
                 // the start time stays unset and a later call can try again.
-                InitRelatedPathes(dateTime);
+                InitRelatedPaths(dateTime);
                 JobStartTime = dateTime;
                 return true;
             }
@@ -236,7 +236,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
         /// One folder per start second under PackageLogFolder, e.g. 2024-01-02 03:04:05 gives
         /// "20240102030405".
         /// </summary>
-        private void InitRelatedPathes(DateTime dateTime)
+        private void InitRelatedPaths(DateTime dateTime)
         {
             // PackageLogFolder must be set first; a null value makes Path.Combine throw.
             LogPath = Path.Combine(PackageLogFolder, $"{dateTime:yyyyMMddHHmmss}");

@@ -11,7 +11,7 @@ namespace Velrirex.Robot.Service.Abstractions.Worker
     public interface ILocalPackageService : IAsyncStartService
     {
         Guid PackagesKey { get; }
-        List<LocalPackage> GetPackages(string arg);
+        List<LocalPackage> GetPackages(string searchPattern);
         string GetPackageMaxVersion(string packageName);
         /// <summary>
         /// Two Import overloads: one takes the file as bytes, the other as a path. Both return a
@@ -37,7 +37,7 @@ namespace Velrirex.Robot.Service.Abstractions.Worker
         /// </summary>
         List<LocalPackage> GetVersions(string packageName, int pageIndex = 1, int pageSize = int.MaxValue);
         bool Exists(string id);
-        int GetPackageCount(string arg);
+        int GetPackageCount(string searchPattern);
         int GetPackageVersionCount(string packageName);
     }
 }

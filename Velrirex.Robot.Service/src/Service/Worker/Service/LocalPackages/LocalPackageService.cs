@@ -46,30 +46,30 @@ namespace Velrirex.Robot.Service.Worker.Service.LocalPackages
         public Task Start() => Task.CompletedTask;
 
         /// <summary>
-        /// One row per package whose name contains arg (all packages for an empty arg): its highest
-        /// version.
+        /// One row per package whose name contains searchPattern (all packages for an empty
+        /// searchPattern): its highest version.
         /// </summary>
-        public List<LocalPackage> GetPackages(string arg)
+        public List<LocalPackage> GetPackages(string searchPattern)
         {
             using (var context = CreateContext())
             {
-                return Search(context, arg).ToList()
+                return Search(context, searchPattern).ToList()
                     .GroupBy(p => p.Name)
                     .Select(p => p.OrderByDescending(q => ToVersion(q.Version)).First())
                     .ToList();
             }
         }
 
-        public int GetPackageCount(string arg)
+        public int GetPackageCount(string searchPattern)
         {
             using (var context = CreateContext())
             {
-                return Search(context, arg).Select(p => p.Name).Distinct().Count();
+                return Search(context, searchPattern).Select(p => p.Name).Distinct().Count();
             }
         }
 
-        private static IQueryable<LocalPackage> Search(LocalPackageContext context, string arg) =>
-            context.LocalPackages.Where(p => string.IsNullOrEmpty(arg) || p.Name.Contains(arg));
+        private static IQueryable<LocalPackage> Search(LocalPackageContext context, string searchPattern) =>
+            context.LocalPackages.Where(p => string.IsNullOrEmpty(searchPattern) || p.Name.Contains(searchPattern));
 
         /// <summary>
         /// Versions are compared as version numbers; one that is not a number counts as 0.0.
@@ -131,14 +131,14 @@ namespace Velrirex.Robot.Service.Worker.Service.LocalPackages
         {
             using (var context = CreateContext())
             {
-                var exists = context.LocalPackages.Include(p => p.FileInfo).FirstOrDefault(p => p.Name == name && p.Version == version);
-                if (exists != null)
+                var existing = context.LocalPackages.Include(p => p.FileInfo).FirstOrDefault(p => p.Name == name && p.Version == version);
+                if (existing != null)
                 {
-                    using (var existsPackage = ZipPackageModel.Load(exists.FileInfo?.FileData ?? exists.File))
+                    using (var existingPackage = ZipPackageModel.Load(existing.FileInfo?.FileData ?? existing.File))
                     {
-                        if (existsPackage.Equals(package))
+                        if (existingPackage.Equals(package))
                         {
-                            return exists.Id;
+                            return existing.Id;
                         }
                     }
                     throw new InvalidOperationException($"package {name} version {version} already exists");
