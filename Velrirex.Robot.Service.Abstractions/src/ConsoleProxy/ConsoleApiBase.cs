@@ -18,10 +18,10 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
         protected string ApiUrl { get; private set; }
         protected string SSOUrl { get; private set; }
 
-        public ConsoleApiBase(string apiurl, string ssourl)
+        public ConsoleApiBase(string apiUrl, string ssoUrl)
         {
-            this.ApiUrl = apiurl;
-            this.SSOUrl = ssourl;
+            this.ApiUrl = apiUrl;
+            this.SSOUrl = ssoUrl;
         }
 
         public abstract Task<LoginResponse> Login(LoginRequest req, CancellationToken token = default(CancellationToken));

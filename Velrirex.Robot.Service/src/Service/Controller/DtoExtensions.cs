@@ -88,58 +88,58 @@ namespace Velrirex.Robot.Service.Controller
         /// <summary>
         /// 转换为 TaskSchedulerDto
         /// </summary>
-        public static TaskSchedulerDto ToDto(this Service.Abstractions.Entity.TaskScheduler p)
+        public static TaskSchedulerDto ToDto(this Service.Abstractions.Entity.TaskScheduler taskScheduler)
         {
             // A null job maps to a null DTO. Each nested trigger part (Monthly, Weekly, Cron) and
             // RunJobOptions also stays null when its source is null, so the DTO keeps the same
             // shape as the stored record.
-            if (p is null) return null;
+            if (taskScheduler is null) return null;
             // When the video record option is absent, recording is reported as disabled and the
             // record type falls back to 任务结束后, so those fields always hold a value.
             var dto = new TaskSchedulerDto
             {
-                Id = p.Id,
-                Name = p.Name,
-                PackageId = p.PackageId,
-                PackageName = p.PackageName,
-                PackageSource = (PackageSource)p.PackageSource,
-                PackageVersion = p.PackageVersion,
-                PackageVersionId = p.PackageVersionId,
-                TriggerType = (TriggerType)p.TriggerType,
-                EndTime = p.EndTime,
-                StartTime = p.StartTime,
-                NextRunTime = p.NextRunTime,
-                Enabled = p.Enabled,
-                Trigger = p.Trigger is null ? null : new TaskSchedulerDto.TriggerModel
+                Id = taskScheduler.Id,
+                Name = taskScheduler.Name,
+                PackageId = taskScheduler.PackageId,
+                PackageName = taskScheduler.PackageName,
+                PackageSource = (PackageSource)taskScheduler.PackageSource,
+                PackageVersion = taskScheduler.PackageVersion,
+                PackageVersionId = taskScheduler.PackageVersionId,
+                TriggerType = (TriggerType)taskScheduler.TriggerType,
+                EndTime = taskScheduler.EndTime,
+                StartTime = taskScheduler.StartTime,
+                NextRunTime = taskScheduler.NextRunTime,
+                Enabled = taskScheduler.Enabled,
+                Trigger = taskScheduler.Trigger is null ? null : new TaskSchedulerDto.TriggerModel
                 {
-                    Interval = p.Trigger.Interval,
-                    ExecuteTime = p.Trigger.ExecuteTime,
-                    Monthly = p.Trigger.Monthly is null ? null : new TaskSchedulerDto.TriggerModel.MonthlyTriggerModel
+                    Interval = taskScheduler.Trigger.Interval,
+                    ExecuteTime = taskScheduler.Trigger.ExecuteTime,
+                    Monthly = taskScheduler.Trigger.Monthly is null ? null : new TaskSchedulerDto.TriggerModel.MonthlyTriggerModel
                     {
-                        DayOfWeek = p.Trigger.Monthly.DayOfWeek,
-                        LoopType = (TaskSchedulerDto.TriggerModel.MonthlyTriggerModel.EnumLoopType)p.Trigger.Monthly.LoopType,
-                        Nth = p.Trigger.Monthly.Nth,
+                        DayOfWeek = taskScheduler.Trigger.Monthly.DayOfWeek,
+                        LoopType = (TaskSchedulerDto.TriggerModel.MonthlyTriggerModel.EnumLoopType)taskScheduler.Trigger.Monthly.LoopType,
+                        Nth = taskScheduler.Trigger.Monthly.Nth,
                     },
-                    Weekly = p.Trigger.Weekly is null ? null : new TaskSchedulerDto.TriggerModel.WeeklyTriggerModel
+                    Weekly = taskScheduler.Trigger.Weekly is null ? null : new TaskSchedulerDto.TriggerModel.WeeklyTriggerModel
                     {
-                        DayOfWeeks = p.Trigger.Weekly.DayOfWeeks
+                        DayOfWeeks = taskScheduler.Trigger.Weekly.DayOfWeeks
                     },
-                    Cron = p.Trigger.Cron is null ? null : new TaskSchedulerDto.TriggerModel.CronTriggerModel
+                    Cron = taskScheduler.Trigger.Cron is null ? null : new TaskSchedulerDto.TriggerModel.CronTriggerModel
                     {
-                        CronExpression = p.Trigger.Cron.CronExpression
+                        CronExpression = taskScheduler.Trigger.Cron.CronExpression
                     }
                 },
-                RunJobOption = p.RunJobOptions is null ? null : new RunJobOptionDto
+                RunJobOption = taskScheduler.RunJobOptions is null ? null : new RunJobOptionDto
                 {
-                    Arguments = p.RunJobOptions.Arguments?.To<BraleVex.DataContract.Robot.ArgumentItem>().ToList(),
-                    IsRunAsAdmin = p.RunJobOptions.RunAsAdmin,
-                    EnableRecordVideo = p.RunJobOptions.VideoRecordOption?.EnableRecord ?? false,
-                    VideoRecordType = (p.RunJobOptions.VideoRecordOption?.RecordType ?? Common.Enums.JobVideoRecordType.任务结束后).To<BraleVex.DataContract.Robot.Enums.JobVideoRecordType>(),
-                    IsNeedScreenshot = p.RunJobOptions.IsNeedScreenshot,
-                    Timeout = p.RunJobOptions.Timeout.To<TimeoutSettingDto>()
+                    Arguments = taskScheduler.RunJobOptions.Arguments?.To<BraleVex.DataContract.Robot.ArgumentItem>().ToList(),
+                    IsRunAsAdmin = taskScheduler.RunJobOptions.RunAsAdmin,
+                    EnableRecordVideo = taskScheduler.RunJobOptions.VideoRecordOption?.EnableRecord ?? false,
+                    VideoRecordType = (taskScheduler.RunJobOptions.VideoRecordOption?.RecordType ?? Common.Enums.JobVideoRecordType.任务结束后).To<BraleVex.DataContract.Robot.Enums.JobVideoRecordType>(),
+                    IsNeedScreenshot = taskScheduler.RunJobOptions.IsNeedScreenshot,
+                    Timeout = taskScheduler.RunJobOptions.Timeout.To<TimeoutSettingDto>()
                 },
-                OnRobotBusyAction = p.OnRobotBusyAction.To<OnRobotBusyActionEnum>(),
-                RetryOnFailedCount = p.RetryOnFailedCount,
+                OnRobotBusyAction = taskScheduler.OnRobotBusyAction.To<OnRobotBusyActionEnum>(),
+                RetryOnFailedCount = taskScheduler.RetryOnFailedCount,
             };
 
             // Arguments stay null when the source is null and become a new list otherwise.
