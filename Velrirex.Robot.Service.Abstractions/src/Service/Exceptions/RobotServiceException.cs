@@ -26,7 +26,7 @@ namespace Velrirex.Robot.Service.Abstractions.Service.Exceptions
         /// <summary>
         /// True only for the UnKnow code.
         /// </summary>
-        public bool IsUnknowException => (int)this.ErrorCode == (int)ErrorCodes.UnKnow;
+        public bool IsUnknowException => this.ErrorCode == ErrorCodes.UnKnow;
         public int IntErrorCode => (int)this.ErrorCode;
     }
 }
