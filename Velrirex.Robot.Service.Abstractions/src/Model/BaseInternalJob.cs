@@ -249,7 +249,7 @@ namespace Velrirex.Robot.Service.Abstractions.Model
             // together.
             LogFileFullName = GetSystemLogFileName(LogPath, dateTime);
             BusinessLogFileFullName = GetBusinessLogFileName(LogPath, dateTime);
-            DefaultJobResultFilePath = Path.Combine(LogPath, "result.job");
+            DefaultJobResultFilePath = Path.Combine(LogPath, Common.Consts.Job.OutputResultFileName);
         }
 
         /// <summary>

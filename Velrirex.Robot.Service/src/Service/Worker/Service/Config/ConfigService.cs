@@ -136,12 +136,12 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
 
         public string GetGlobalDbPath(string dbFileName)
         {
-            return Path.Combine(PlatformFactory.SystemManager.GetGlobalRobotDataPath(), "data", dbFileName);
+            return Path.Combine(PlatformFactory.SystemManager.GetGlobalRobotDataPath(), Consts.DbFolder, dbFileName);
         }
 
         public string GetUserDbPath(string sid, string dbFileName)
         {
-            return Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), "data", dbFileName);
+            return Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), Consts.DbFolder, dbFileName);
         }
 
         private static readonly VelrirexLogger _logger = VelrirexLogger.GetLogger<ConfigService>();
