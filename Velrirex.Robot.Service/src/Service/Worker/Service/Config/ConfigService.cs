@@ -114,12 +114,11 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
             _context.Save(config, isFormatted: true);
             SetRunOnStartup(config.STARTUP);
 
-            var newConfig = config;
             // Handlers are raised only when the config is new or differs from the last one by
             // Equals.
-            if (lastConfig == null || !lastConfig.Equals(newConfig))
+            if (lastConfig == null || !lastConfig.Equals(config))
             {
-                OnUserConfigChanged?.Invoke(this, new UserConfigChangedEventArgs(lastConfig, newConfig));
+                OnUserConfigChanged?.Invoke(this, new UserConfigChangedEventArgs(lastConfig, config));
             }
         }
 
@@ -137,12 +136,12 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
 
         public string GetGlobalDbPath(string dbFileName)
         {
-            return Path.Combine(PlatformFactory.SystemManager.GetGlobalRobotDataPath(), "data", dbFileName);
+            return Path.Combine(PlatformFactory.SystemManager.GetGlobalRobotDataPath(), Consts.DbFolder, dbFileName);
         }
 
         public string GetUserDbPath(string sid, string dbFileName)
         {
-            return Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), "data", dbFileName);
+            return Path.Combine(PlatformFactory.UserManager.GetRobotDataPath(sid), Consts.DbFolder, dbFileName);
         }
 
         private static readonly VelrirexLogger _logger = VelrirexLogger.GetLogger<ConfigService>();
@@ -153,34 +152,34 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
         /// </summary>
         public T GetGlobalCommonConfig<T>(string fileName)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetGlobalCommonConfigPath();
+            var configFilePath = Path.Combine(folderPath, fileName);
             return GetConfigFromFile<T>(configFilePath);
         }
 
         public T GetUserCommonConfig<T>(string sid, string fileName)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetUserCommonConfigPath(sid);
+            var configFilePath = Path.Combine(folderPath, fileName);
             return GetConfigFromFile<T>(configFilePath);
         }
 
         public void SaveGlobalCommonConfig<T>(string fileName, T model)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            SaveConfigFromFile(filePath, fileName, model);
+            var folderPath = GetGlobalCommonConfigPath();
+            SaveConfigFromFile(folderPath, fileName, model);
         }
 
         public void SaveUserCommonConfig<T>(string sid, string fileName, T model)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            SaveConfigFromFile(filePath, fileName, model);
+            var folderPath = GetUserCommonConfigPath(sid);
+            SaveConfigFromFile(folderPath, fileName, model);
         }
 
         public void DeleteGlobalCommonConfig(string fileName)
         {
-            var filePath = GetGlobalCommonConfigPath();
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetGlobalCommonConfigPath();
+            var configFilePath = Path.Combine(folderPath, fileName);
             if (File.Exists(configFilePath))
             {
                 File.Delete(configFilePath);
@@ -189,8 +188,8 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
 
         public void DeleteUserCommonConfig(string sid, string fileName)
         {
-            var filePath = GetUserCommonConfigPath(sid);
-            var configFilePath = Path.Combine(filePath, fileName);
+            var folderPath = GetUserCommonConfigPath(sid);
+            var configFilePath = Path.Combine(folderPath, fileName);
             if (File.Exists(configFilePath))
             {
                 File.Delete(configFilePath);
@@ -272,11 +271,11 @@ namespace Velrirex.Robot.Service.Worker.Service.Config
         {
             get
             {
-                var jsonSerializer = new JsonSerializerSettings();
+                var settings = new JsonSerializerSettings();
                 // Null properties are left out of the file, so reading it back leaves them at
                 // their type defaults.
-                jsonSerializer.NullValueHandling = NullValueHandling.Ignore;
-                return jsonSerializer;
+                settings.NullValueHandling = NullValueHandling.Ignore;
+                return settings;
             }
         }
     }
