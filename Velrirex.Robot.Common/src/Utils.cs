@@ -59,16 +59,16 @@ namespace Velrirex.Robot.Common
             }
 
             //返回包含目录中所有子目录的 DirectoryInfo 对象的数组。
-            DirectoryInfo DirectoryInfo = new DirectoryInfo(sPath);
-            DirectoryInfo[] Directoryinfos = DirectoryInfo.GetDirectories();
+            DirectoryInfo sourceDirectory = new DirectoryInfo(sPath);
+            DirectoryInfo[] subDirectories = sourceDirectory.GetDirectories();
 
             //文件复制到-新路径
-            CopyFile(DirectoryInfo, dPath);
+            CopyFile(sourceDirectory, dPath);
 
             //判断是否还有目录
-            if (Directoryinfos.Length > 0)
+            if (subDirectories.Length > 0)
             {
-                foreach (DirectoryInfo fileDir in Directoryinfos)
+                foreach (DirectoryInfo fileDir in subDirectories)
                 {
                     string strFullDir = fileDir.FullName;                       //原文件夹 path
                     string strDesDir = Path.Combine(dPath, fileDir.Name);       // 新文件夹path
@@ -86,17 +86,17 @@ namespace Velrirex.Robot.Common
         /// <summary>
         /// 复制文件
         /// </summary>
-        /// <param name="path"></param>
+        /// <param name="directory"></param>
         /// <param name="desPath"></param>
-        private static void CopyFile(DirectoryInfo path, string desPath)
+        private static void CopyFile(DirectoryInfo directory, string desPath)
         {
-            string fullPath = path.FullName;
-            foreach (FileInfo fileInfo in path.GetFiles())
+            string fullPath = directory.FullName;
+            foreach (FileInfo fileInfo in directory.GetFiles())
             {
                 // The same Replace caveat applies: every match of fullPath in the file path is
                 // swapped.
-                string fulleFilePath = fileInfo.FullName.Replace(fullPath, desPath);
-                fileInfo.CopyTo(fulleFilePath, true);
+                string targetFilePath = fileInfo.FullName.Replace(fullPath, desPath);
+                fileInfo.CopyTo(targetFilePath, true);
             }
         }
     }

@@ -85,17 +85,17 @@ namespace Velrirex.Robot.Common.Helpers
         /// </summary>
         private static int FindPairedChar(string str, char originChar, char targetChar)
         {
-            int s = 0;
+            int depth = 0;
             for (int i = 0; i < str.Length; i++)
             {
                 if (str[i] == originChar)
                 {
-                    s++;
+                    depth++;
                 }
                 else if (str[i] == targetChar)
                 {
-                    s--;
-                    if (s == 0)
+                    depth--;
+                    if (depth == 0)
                     {
                         return i;
                     }
