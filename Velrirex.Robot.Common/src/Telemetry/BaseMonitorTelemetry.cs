@@ -45,7 +45,7 @@ namespace Velrirex.Robot.Common.Telemetry
         /// key equal to one already set (Type, Message, StackTrace, InnerMessage and so on) throws
         /// ArgumentException.
         /// </summary>
-        public virtual void ReportException(ExceptionMainType mainType, Exception ex, string? secondaryType = null, Dictionary<string,string>? addtionalInfos = null)
+        public virtual void ReportException(ExceptionMainType mainType, Exception ex, string? secondaryType = null, Dictionary<string,string>? additionalInfos = null)
         {
             if (ex == null)
             {
@@ -71,9 +71,9 @@ namespace Velrirex.Robot.Common.Telemetry
                 baseProperties.Add("InnerStackTrace", ex.InnerException.StackTrace);
             }
 
-            if (addtionalInfos != null)
+            if (additionalInfos != null)
             {
-                foreach (var item in addtionalInfos)
+                foreach (var item in additionalInfos)
                 {
                     baseProperties.Add(item.Key, item.Value); 
                 }

@@ -10,43 +10,43 @@ namespace Velrirex.Robot.Common.Telemetry
     {
 
         #region Exception
-        public virtual void ReportException(ExceptionMainType mainType, Exception ex, string secondaryType = null, Dictionary<string, string> addtionalInfos = null)
+        public virtual void ReportException(ExceptionMainType mainType, Exception ex, string secondaryType = null, Dictionary<string, string> additionalInfos = null)
         {
             // A null exception reports nothing.
             if (ex == null) { return; }
 
-            Dictionary<string, string> kWs = new Dictionary<string, string>()
+            Dictionary<string, string> properties = new Dictionary<string, string>()
             {
                 { "Type", mainType.ToString() }
             };
-            if (!string.IsNullOrWhiteSpace(secondaryType)) kWs.Add("SecondaryType", secondaryType);
+            if (!string.IsNullOrWhiteSpace(secondaryType)) properties.Add("SecondaryType", secondaryType);
 
-            kWs.Add("Message", ex.Message);
-            kWs.Add("StackTrace", ex.StackTrace);
+            properties.Add("Message", ex.Message);
+            properties.Add("StackTrace", ex.StackTrace);
 
             if (ex.InnerException != null)
             {
-                kWs.Add("InnerMessage", ex.InnerException.Message);
-                kWs.Add("InnerStackTrace", ex.InnerException.StackTrace);
+                properties.Add("InnerMessage", ex.InnerException.Message);
+                properties.Add("InnerStackTrace", ex.InnerException.StackTrace);
             }
-            if (addtionalInfos != null)
+            if (additionalInfos != null)
             {
-                foreach (var k in addtionalInfos)
+                foreach (var k in additionalInfos)
                 {
                     // Add throws on a duplicate key, including Type, Message, StackTrace and the
                     // inner-exception keys.
-                    kWs.Add(k.Key, k.Value);
+                    properties.Add(k.Key, k.Value);
                 }
             }
 
-            this.ReportEvent(EventType.Exception, kWs);
+            this.ReportEvent(EventType.Exception, properties);
         }
         #endregion
 
         #region Console Connect 
         public virtual void ReportConsoleBind(string apiUrl, bool isActivate)
         {
-            Dictionary<string, string> kWs = new Dictionary<string, string>
+            Dictionary<string, string> properties = new Dictionary<string, string>
             {
                 { "ApiUrl", apiUrl }
             };
@@ -54,26 +54,26 @@ namespace Velrirex.Robot.Common.Telemetry
             // bind.
             if (!isActivate)
             {
-                kWs.Add("BindWithLocalLicense", true.ToString());
+                properties.Add("BindWithLocalLicense", true.ToString());
             }
 
-            this.ReportEvent(EventType.BindToConsole, kWs);
+            this.ReportEvent(EventType.BindToConsole, properties);
         }
 
         public virtual void ReportActivate(ActivateType activateType)
         {
-            Dictionary<string, string> kWs = new Dictionary<string, string>
+            Dictionary<string, string> properties = new Dictionary<string, string>
             {
                 { "Type", activateType.ToString() }
             };
-            this.ReportEvent(EventType.Activate, kWs);
+            this.ReportEvent(EventType.Activate, properties);
         }
         #endregion
 
         #region Job Execute
         public virtual void ReportJobFinishEvent(ActivateType? activateType, string jobStartTime, string jobRunTime, string jobType, string jobStatus, JobTriggeredType triggeredBy, bool hasVideoRecord, bool hasScreenshotRecord, bool? isRunAsAdmin, bool isSetTimeout, int? errorCode, string packageId, string packageVersion, string packageSource, string errorMessage)
         {
-            Dictionary<string, string> kWs = new Dictionary<string, string>
+            Dictionary<string, string> properties = new Dictionary<string, string>
             {
                 { "ActivateType",activateType.HasValue? activateType.ToString(): null },
                 { "JobStartTime",jobStartTime },
@@ -93,23 +93,23 @@ namespace Velrirex.Robot.Common.Telemetry
             // value was unknown.
             if (isRunAsAdmin != null)
             {
-                kWs.Add("IsRunAsAdmin", isRunAsAdmin.ToString());
+                properties.Add("IsRunAsAdmin", isRunAsAdmin.ToString());
             }
             if (errorCode != null)
             {
-                kWs.Add("ErrorCode", errorCode.Value.ToString());
+                properties.Add("ErrorCode", errorCode.Value.ToString());
             }
-            this.ReportEvent(EventType.RunJobEvent, kWs);
+            this.ReportEvent(EventType.RunJobEvent, properties);
         }
         #endregion
 
         #region Common
         public virtual void ReportNewTaskScheduler()
         {
-            Dictionary<string, string> kWs = new Dictionary<string, string>
+            Dictionary<string, string> properties = new Dictionary<string, string>
             {
             };
-            this.ReportEvent(EventType.CreateTaskScheduler, kWs);
+            this.ReportEvent(EventType.CreateTaskScheduler, properties);
         }
         #endregion
 
