@@ -36,13 +36,13 @@ internal class Program
         {
             _logger.Error(e);
             // Bad or missing options, including failed validation in CheckValid, exit with -7.
-            Environment.Exit((int)-7);
+            Environment.Exit(-7);
         }
         catch (Exception e)
         {
             _logger.Error(e);
             // Anything else is logged and exits with -1.
-            Environment.Exit((int)-1);
+            Environment.Exit(-1);
         }
     }
 }

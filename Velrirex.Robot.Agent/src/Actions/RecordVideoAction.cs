@@ -80,7 +80,7 @@ internal class RecordVideoAction : BaseAction
         }
         catch (Exception e)
         {
-            _ffmpeg_ErrorOccurred(e);
+            OnRecordingError(e);
         }
 
         await Finish();
@@ -90,11 +90,11 @@ internal class RecordVideoAction : BaseAction
         }
     }
 
-    private void _ffmpeg_ErrorOccurred(Exception obj)
+    private void OnRecordingError(Exception exception)
     {
-        _logger.Error(obj, "recording error captrued");
+        _logger.Error(exception, "recording error captrued");
         // Only out-of-memory cancels recording; other errors are just logged.
-        if (obj is OutOfMemoryException)
+        if (exception is OutOfMemoryException)
         {
             _exception = new AgentException(ErrorCode.OutOfMemory);
             _recordingTokenSource.Cancel();
@@ -119,7 +119,7 @@ internal class RecordVideoAction : BaseAction
     /// Ends when the executor process exits, no longer exists (ArgumentException) or cannot be
     /// inspected, or when the token is cancelled.
     /// </summary>
-    private Task ExecutorMonitoring(int excutorProcessid, CancellationToken token)
+    private Task ExecutorMonitoring(int executorProcessId, CancellationToken token)
     {
         return Task.Run(async () =>
         {
@@ -127,7 +127,7 @@ internal class RecordVideoAction : BaseAction
             {
                 try
                 {
-                    var process = System.Diagnostics.Process.GetProcessById(excutorProcessid);
+                    var process = System.Diagnostics.Process.GetProcessById(executorProcessId);
                     if (process.HasExited)
                     {
                         break;
