@@ -20,12 +20,11 @@ namespace Velrirex.Robot.Api
         [HttpGet("robot")]
         public async Task<IActionResult> GetRobotInfo()
         {
-            var res = await Process(() =>
+            return await Process(() =>
             {
                 var info = ControllerBase.GetRobotInfo?.Invoke(WindowsUserNameNullable);
                 return Task.FromResult(new BaseResponse<RobotInfoDto>(new RobotInfoDto(info)));
             });
-            return res;
         }
 
 
@@ -35,7 +34,7 @@ namespace Velrirex.Robot.Api
         [HttpGet("jobs")]
         public async Task<IActionResult> QueryJobsAsync([FromQuery]WebApiGetJobsRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (QueryJobs is null) throw new NotImplementedException();
                 var res = await QueryJobs.Invoke(WindowsUserName,req??new WebApiGetJobsRequest());
@@ -48,7 +47,6 @@ namespace Velrirex.Robot.Api
                 
                 return new BaseResponse<List<JobRecord>>(res);
             });
-            return res;
         }
 
         /// <summary>
@@ -57,13 +55,12 @@ namespace Velrirex.Robot.Api
         [HttpGet("taskschedulers")]
         public async Task<IActionResult> QueryTaskSchedulerAsync()
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (QueryTaskSchedulers is null) throw new NotImplementedException();
                 var res = await QueryTaskSchedulers.Invoke(WindowsUserName,new WebApiQueryTaskSchedulersRequest());
                 return new BaseResponse<List<TaskScheduler>>(res);
             });
-            return res;
         }
 
         /// <summary>
@@ -72,7 +69,7 @@ namespace Velrirex.Robot.Api
         [HttpPost("taskschedulers")]
         public async Task<IActionResult> CreateTaskSchedulerAsync([FromBody] TaskScheduler model)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (AddTaskScheduler is null) throw new NotImplementedException();
                 var res = await AddTaskScheduler(WindowsUserName, new WebApiAddTaskSchedulersRequest
@@ -81,7 +78,6 @@ namespace Velrirex.Robot.Api
                 });
                 return new BaseResponse<TaskScheduler>(res);
             });
-            return res;
         }
 
 
@@ -91,7 +87,7 @@ namespace Velrirex.Robot.Api
         [HttpPost("packages/execute")]
         public async Task<IActionResult> ExecuteFromPackage([FromBody] WebApiExecuteLocalPackageRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (ExecuteLocalPackage is null) throw new NotImplementedException();
                 if (string.IsNullOrWhiteSpace(req.PackageName)) throw new ArgumentNullException(nameof(req.PackageName));
@@ -101,7 +97,6 @@ namespace Velrirex.Robot.Api
                 var res = await ExecuteLocalPackage(WindowsUserName, req);
                 return new BaseResponse<string>(res);
             });
-            return res;
         }
 
         /// <summary>
@@ -110,7 +105,7 @@ namespace Velrirex.Robot.Api
         [HttpPost("packages/{packageId}/{packageVersionId}/execute")]
         public async Task<IActionResult> ExecuteFromPackageIdWithArgs([FromRoute] string packageId, [FromRoute] string packageVersionId, [FromBody] WebApiExecuteLocalPackageRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (ExecuteLocalPackage is null) throw new NotImplementedException();
 
@@ -122,7 +117,6 @@ namespace Velrirex.Robot.Api
                 var res = await ExecuteLocalPackage(WindowsUserName, req);
                 return new BaseResponse<string>(res);
             });
-            return res;
         }
 
         /// <summary>
@@ -131,7 +125,7 @@ namespace Velrirex.Robot.Api
         [HttpPost("packages")]
         public async Task<IActionResult> PublishPackageAsync([FromBody] WebApiPublishLocalPackageRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (PublishPackage is null) throw new NotImplementedException();
 
@@ -147,7 +141,6 @@ namespace Velrirex.Robot.Api
                 var res = await PublishPackage(WindowsUserName, req);
                 return new BaseResponse<string>(res);
             });
-            return res;
         }
 
 
@@ -157,7 +150,7 @@ namespace Velrirex.Robot.Api
         [HttpPost("dgs/execute")]
         public async Task<IActionResult> ExecuteFromDgs([FromBody] WebApiExecuteDgsRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (ExecuteDgsFile is null) throw new NotImplementedException();
 
@@ -170,7 +163,6 @@ namespace Velrirex.Robot.Api
                 var res = await ExecuteDgsFile(WindowsUserName, req);
                 return new BaseResponse<string>(res);
             });
-            return res;
         }
 
         /// <summary>
@@ -179,7 +171,7 @@ namespace Velrirex.Robot.Api
         [HttpGet("jobs/{jobId}/logs")]
         public async Task<IActionResult> GetJobLogsAsync([FromRoute] string jobId, [FromQuery] WebApiGetJobLogsRequest req)
         {
-            var res = await Process(async () =>
+            return await Process(async () =>
             {
                 if (GetJobLogs is null) throw new NotImplementedException();
 
@@ -198,7 +190,6 @@ namespace Velrirex.Robot.Api
                 }
                 return new BaseResponse<string>(log);
             });
-            return res;
         }
 
         [HttpPost("test")]

@@ -51,16 +51,16 @@ namespace Velrirex.Robot.Api
         }
 
 
-        private static void WritePortFile(string runPortFile)
+        private static void WritePortFile(string portFileName)
         {
             try
             {
-                var dir = Path.GetDirectoryName(runPortFile);
+                var dir = Path.GetDirectoryName(portFileName);
                 if (!Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
-                File.WriteAllText(runPortFile, Url);
+                File.WriteAllText(portFileName, Url);
             }
             catch (Exception ex)
             {
