@@ -30,7 +30,7 @@ public class ProcessHelper
         if (!File.Exists(statusFile))
             return null;
 
-        string uIdLine = null;
+        string uidLine = null;
         var lines = File.ReadAllLines(statusFile);
         for (int i = 0; i < lines.Length; i++)
         {
@@ -38,17 +38,17 @@ public class ProcessHelper
             // The prefix match ignores case, so "Uid:" in the status file matches.
             if (line.StartsWith("uid:", StringComparison.OrdinalIgnoreCase))
             {
-                uIdLine = line;
+                uidLine = line;
                 break;
             }
         }
 
-        if (uIdLine == null)
+        if (uidLine == null)
             return null;
 
         // Skip(1) drops the "Uid:" label; of the tab-separated real, effective, saved and
         // filesystem uids, only the first numeric one is returned.
-        foreach (var part in uIdLine.Split('\t', StringSplitOptions.RemoveEmptyEntries).Skip(1))
+        foreach (var part in uidLine.Split('\t', StringSplitOptions.RemoveEmptyEntries).Skip(1))
         {
             if (int.TryParse(part, out var _))
                 return part.Trim();

@@ -67,13 +67,13 @@ public class SystemManager : ISystemManager
     public string DetermineNamedPipeHost(ServiceRunMode serviceRunMode)
     {
         if (serviceRunMode == ServiceRunMode.Host)
-            return "net.tcp://127.0.0.1:7002";
+            return Consts.NetTcpEndpointAddress;
 
         var portPath = ".tcp";
         var runPortFile = Path.Combine(UserManager.InternalGetCurrentUserRobotDataPath(), portPath);
         if (Consts.CurrentModule == RobotModule.RobotMonitorService)
         {
-            int port = 7003;
+            int port = Consts.NetTcpEndpointPerUserPort;
             // Probes upward from 7003 until no active TCP listener holds the port, e.g. 7003 and
             // 7004 busy gives 7005.
             for (; IsPortOccupied(port); port++) { }
@@ -119,8 +119,8 @@ public class SystemManager : ISystemManager
     /// </summary>
     bool IsPortOccupied(int port)
     {
-        var listener = IPGlobalProperties.GetIPGlobalProperties();
-        foreach (var l in listener.GetActiveTcpListeners())
+        var ipProperties = IPGlobalProperties.GetIPGlobalProperties();
+        foreach (var l in ipProperties.GetActiveTcpListeners())
         {
             if (l.Port == port) { return true; }
         }
@@ -134,7 +134,7 @@ public class SystemManager : ISystemManager
     public DateTime GetSystemStartTime()
     {
         const string uptimeFilePath = @"/proc/uptime";
-        if (!File.Exists("/proc/uptime"))
+        if (!File.Exists(uptimeFilePath))
             throw new InvalidOperationException($"{uptimeFilePath} missing");
 
         var uptimeText = File.ReadAllText(uptimeFilePath);

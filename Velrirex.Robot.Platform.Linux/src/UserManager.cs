@@ -74,12 +74,12 @@ public class UserManager : IUserManager
         if (!File.Exists(passwdFilePath))
             return null;
 
-        var uids = "x:" + uid + ":";
+        var uidPattern = "x:" + uid + ":";
         string uidLine = null;
         var lines = File.ReadAllLines(passwdFilePath);
         foreach (var line in lines)
         {
-            if (line.Contains(uids, StringComparison.OrdinalIgnoreCase))
+            if (line.Contains(uidPattern, StringComparison.OrdinalIgnoreCase))
             {
                 uidLine = line;
                 break;
