@@ -59,15 +59,15 @@ public class LocalRdpSessionHelper
                 .Select(group => Tuple.Create(group.Key, group.Count()));
             // Only a user owning exactly two sessions counts as the local remote-desktop user;
             // with several such users the first group wins.
-            string localRpdSessionUserName = users.Where(c => c.Item2 == 2).Select(c => c.Item1).FirstOrDefault();
-            if (string.IsNullOrEmpty(localRpdSessionUserName))
+            string localRdpSessionUserName = users.Where(c => c.Item2 == 2).Select(c => c.Item1).FirstOrDefault();
+            if (string.IsNullOrEmpty(localRdpSessionUserName))
             {
                 // Returns 0 when no user has exactly two sessions.
                 return 0;
             }
             // Enumerates again and takes the higher of that user's session ids, e.g. sessions 1
             // and 3 give 3.
-            return (uint)GetSessions().Where(c => c.UserName == localRpdSessionUserName).Select(c => c.SessionId).Max();
+            return (uint)GetSessions().Where(c => c.UserName == localRdpSessionUserName).Select(c => c.SessionId).Max();
         }
         return sessionId;
     }

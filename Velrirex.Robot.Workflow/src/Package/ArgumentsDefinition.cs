@@ -40,10 +40,10 @@ namespace Velrirex.Robot.Workflow.Package
 
         public DgsArgumentsDefinition()
         {
-            Initilize();
+            Initialize();
         }
 
-        private void Initilize()
+        private void Initialize()
         {
             Arguments = new List<ArgumentsItem>();
         }
@@ -87,9 +87,9 @@ namespace Velrirex.Robot.Workflow.Package
         public string OriginText { get; private set; }
         public ClickniumArgumentsDefinition()
         {
-            Initilize();
+            Initialize();
         }
-        private void Initilize()
+        private void Initialize()
         {
             Arguments = new List<ArgumentsItem>();
         }
@@ -107,12 +107,12 @@ namespace Velrirex.Robot.Workflow.Package
         {
             if (string.IsNullOrWhiteSpace(jsonContent)) return null;
             var def = new ClickniumArgumentsDefinition();
-            var orginArguments = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OriginArgumentDefinition>>(jsonContent);
+            var originArguments = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OriginArgumentDefinition>>(jsonContent);
             // An empty array yields a definition with no arguments, a null OriginArguments and a
             // null OriginText, not null.
-            if (orginArguments == null || !orginArguments.Any()) return def;
-            def.OriginArguments = orginArguments;
-            foreach (var ar in orginArguments)
+            if (originArguments == null || !originArguments.Any()) return def;
+            def.OriginArguments = originArguments;
+            foreach (var ar in originArguments)
             {
                 // Every argument is input-only. Default feeds both Default and DefaultValue, Dest
                 // becomes the name and Alias is not carried over.

@@ -21,9 +21,9 @@ namespace Velrirex.Robot.Workflow.Project
         /// </summary>
         public bool? GetRunAsAdmin()
         {
-            var boo = this.GetCommonSetting("RunAsAdmin");
-            if (boo == null) return null;
-            if (bool.TryParse(boo, out var v)) return v;
+            var settingText = this.GetCommonSetting("RunAsAdmin");
+            if (settingText == null) return null;
+            if (bool.TryParse(settingText, out var v)) return v;
             return null;
         }
 
@@ -44,11 +44,11 @@ namespace Velrirex.Robot.Workflow.Project
             // Zip entry names use forward slashes, so the backslashes in the relative path are
             // converted before the lookup; the folder constructor below keeps them for the file
             // system.
-            var projectJsonFile = ProjectSettingConst.SettingJsonFileRelativePath.Replace("\\", "/");
-            var projectJson = model.GetFileContentText(projectJsonFile);
-            if (!string.IsNullOrWhiteSpace(projectJson))
+            var settingJsonFile = ProjectSettingConst.SettingJsonFileRelativePath.Replace("\\", "/");
+            var settingJson = model.GetFileContentText(settingJsonFile);
+            if (!string.IsNullOrWhiteSpace(settingJson))
             {
-                _projectSetting = ProjectSettingDefinition.CreateFromJson(projectJson);
+                _projectSetting = ProjectSettingDefinition.CreateFromJson(settingJson);
             }
         }
 
