@@ -38,8 +38,8 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
                 hasHandled = true;
                 // For faults the reason text in the current culture is logged in place of an
                 // inner-exception message.
-                var innerException = ex.Reason.GetMatchingTranslation()?.Text;
-                Logger?.Error(ex, "Error Message:{0}, Inner Exception Message:{1}, Error Stack Trace:{2}", ex.Message, innerException, ex.StackTrace);
+                var reasonText = ex.Reason.GetMatchingTranslation()?.Text;
+                Logger?.Error(ex, "Error Message:{0}, Inner Exception Message:{1}, Error Stack Trace:{2}", ex.Message, reasonText, ex.StackTrace);
             }
             catch (Exception ex)
             {

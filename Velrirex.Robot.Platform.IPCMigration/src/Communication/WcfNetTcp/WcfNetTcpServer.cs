@@ -76,8 +76,7 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
 
         private ConsoleResult RequestConsoleAgent(string connectedId, ConsoleRequest request)
         {
-            var result = OnClientRequestAgentEvent?.Invoke(connectedId, request);
-            return result;
+            return OnClientRequestAgentEvent?.Invoke(connectedId, request);
         }
 
         private void OnUpdateStepResultEvent(string connectedId, StepResultDto stepResult)
@@ -208,7 +207,7 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
         private void CreateNetTcpHost()
         {
             var uri = new Uri(ServerAddress);
-            var basicHttpBinding = new CoreWCF.NetTcpBinding(CoreWCF.SecurityMode.None)
+            var netTcpBinding = new CoreWCF.NetTcpBinding(CoreWCF.SecurityMode.None)
             {
                 CloseTimeout = TimeSpan.FromSeconds(5),
                 OpenTimeout = TimeSpan.FromSeconds(5),
@@ -231,7 +230,7 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
                         app.UseServiceModel(builder =>
                         {
                             builder.AddService<WcfNetTcpService>()
-                            .AddServiceEndpoint<WcfNetTcpService, IWcfNetTcpService>(basicHttpBinding, uri.PathAndQuery.TrimEnd('/') + "/" + EndpointAddress.TrimStart('/'));
+                            .AddServiceEndpoint<WcfNetTcpService, IWcfNetTcpService>(netTcpBinding, uri.PathAndQuery.TrimEnd('/') + "/" + EndpointAddress.TrimStart('/'));
                         });
                     });
                 })

@@ -164,13 +164,13 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
             // loop.
             Subscribers.ToList().ForEach(subscriber =>
             {
-                var callback = subscriber.Value.Callback as ICommunicationObject;
+                var communicationObject = subscriber.Value.Callback as ICommunicationObject;
                 var connectedId = subscriber.Key.ToLower();
                 Logger.Debug($"{connectedId} TriggerCallback Start");
 
                 // Subscribe stores only callbacks that are ICommunicationObject, so a null here
                 // means the entry is unusable. It is dropped rather than retried.
-                if (callback == null || callback.State != CommunicationState.Opened)
+                if (communicationObject == null || communicationObject.State != CommunicationState.Opened)
                 {
                     RemoveSubscriber(connectedId);
                     return;
@@ -329,9 +329,9 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
             if (string.IsNullOrEmpty(subscribeId))
             {
                 // Keys enumeration on ConcurrentDictionary tolerates removal during the loop.
-                foreach (var kid in Subscribers.Keys)
+                foreach (var subscriberId in Subscribers.Keys)
                 {
-                    RemoveSubscriber(kid);
+                    RemoveSubscriber(subscriberId);
                 }
             }
             else
