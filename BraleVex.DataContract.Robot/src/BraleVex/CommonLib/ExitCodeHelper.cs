@@ -21,13 +21,13 @@ namespace BraleVex.CommonLib
         /// <summary>
         /// 将退出代码转为错误码
         /// </summary>
-        /// <param name="errorCode"></param>
+        /// <param name="exitCode"></param>
         /// <returns></returns>
-        public static ErrorCodes ConvertToErrorCode(int errorCode)
+        public static ErrorCodes ConvertToErrorCode(int exitCode)
         {
             // Takes the absolute value, so -5 and 5 both become error 5. int.MinValue throws
             // OverflowException.
-            return (ErrorCodes)Math.Abs(errorCode);
+            return (ErrorCodes)Math.Abs(exitCode);
         }
     }
 }
