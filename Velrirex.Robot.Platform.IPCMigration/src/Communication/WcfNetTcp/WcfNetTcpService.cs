@@ -277,8 +277,6 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
                 LastActiveTime = DateTime.Now,
             };
 
-            // The update delegate may run more than once under contention. It must stay free of
-            // side effects.
             if (Subscribers.TryAdd(subscribeId, subscriber))
             {
                 // 第一次建立连接
@@ -286,7 +284,7 @@ namespace Velrirex.Robot.Platform.IPCMigration.Communication.WcfNetTcp
             }
             else
             {
-                Subscribers.AddOrUpdate(subscribeId, subscriber, (keyId, oldValue) => subscriber);
+                Subscribers[subscribeId] = subscriber;
             }
 
             Logger.Verbose($"AddOrUpdateSubscribe {subscribeId},TotalCount:{Subscribers.Count}");
