@@ -213,10 +213,7 @@ public class ConsoleBindingTests(ServiceFixture service) : IClassFixture<Service
     [Fact]
     public void Belretec_BindToAGatewayThatDoesNotAnswer_IsRefused()
     {
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        var closed = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
-        listener.Stop();
+        var closed = $"http://127.0.0.1:{ServiceFixture.FreePort()}";
         var console = ConsoleLink();
         var bindKey = _stub.CreateRobot().BelretecConnectionString.Replace(_stub.Url, closed);
 
