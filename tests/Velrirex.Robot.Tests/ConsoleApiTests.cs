@@ -59,4 +59,22 @@ public class ConsoleApiTests
             await app.StopAsync();
         }
     }
+
+    [Fact]
+    public async Task Dispose_WithoutStop_EndsTheHeartbeatLoop()
+    {
+        var closed = $"http://127.0.0.1:{ServiceFixture.FreePort()}";
+        var proxy = ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+        var ticks = 0;
+        proxy.GetRobotConfig = () => { Interlocked.Increment(ref ticks); return null; };
+        proxy.Startup(new ConsoleProxyStartupConfig { ConnectionString = $"AuthenticationUrl={closed}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={closed}/v2/robothub", IsBound = false, HeartbeatInterval = 200 });
+        await Task.Delay(1000);
+        Assert.True(ticks > 0);
+
+        proxy.Dispose();
+        await Task.Delay(500);
+        Interlocked.Exchange(ref ticks, 0);
+        await Task.Delay(1000);
+        Assert.Equal(0, ticks);
+    }
 }

@@ -251,7 +251,12 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
 
         public virtual void Dispose()
         {
-            // Stop sets the task to null, so after Stop only the token source is disposed here.
+            // The loop is cancelled first, as Stop does, so that it ends with the console. Stop
+            // sets the task to null, so after Stop only the token source is disposed here.
+            if (_heartbeatCancellationTokenSource != null && !_heartbeatCancellationTokenSource.IsCancellationRequested)
+            {
+                _heartbeatCancellationTokenSource.Cancel();
+            }
             _heartbeatTask?.Dispose();
             _heartbeatCancellationTokenSource?.Dispose();
         }
