@@ -7,6 +7,7 @@ using Velrirex.Robot.Service.Abstractions.ConsoleProxy;
 using Velrirex.Robot.Service.Abstractions.ConsoleProxy.Dto;
 using Velrirex.Robot.Service.Abstractions.Model;
 using Velrirex.Robot.Service.Abstractions.Worker;
+using Velrirex.Robot.Service.Abstractions.Worker.Console.Model;
 using Xunit;
 
 namespace Velrirex.Robot.Tests;
@@ -76,5 +77,27 @@ public class ConsoleApiTests
         Interlocked.Exchange(ref ticks, 0);
         await Task.Delay(1000);
         Assert.Equal(0, ticks);
+    }
+
+    [Fact]
+    public async Task UploadVideo_ConsoleGivesNoUploadUri_AnswersNoVideoAndKeepsTheFile()
+    {
+        var app = await ConsoleRobotClientTests.StartConsole(new ConsoleRobotClientTests.Calls());
+        var url = app.Urls.First();
+        var proxy = ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+        proxy.GetLicenseRaw = () => "licence text";
+        var video = Path.GetTempFileName();
+        try
+        {
+            proxy.Bind(new ConsoleConnectDto { BindKey = $"AuthenticationUrl={url}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={url}/v2/robothub" });
+            Assert.Null(await proxy.UploadVideoFile(new UploadFileModel { JobId = Guid.NewGuid().ToString(), FileFullName = video }));
+            Assert.True(File.Exists(video));
+        }
+        finally
+        {
+            proxy.Unbind();
+            await app.StopAsync();
+            File.Delete(video);
+        }
     }
 }

@@ -9,6 +9,7 @@ using Velrirex.Console.ClusterServices.RobotClient;
 using Velrirex.Console.ClusterServices.RobotService.DTO.Request;
 using Velrirex.Console.ClusterServices.RobotService.DTO.Response;
 using Velrirex.Console.ClusterServices.RobotService.Enums;
+using Velrirex.Console.ClusterServices.StorageService;
 using Xunit;
 
 namespace Velrirex.Robot.Tests;
@@ -49,6 +50,9 @@ public class ConsoleRobotClientTests
 
         public void UpdateRunInstanceVideoId(Guid runInstanceId, string videoFileName, object mockToken) =>
             calls.Add(nameof(UpdateRunInstanceVideoId), runInstanceId, videoFileName);
+
+        /// <summary>An upload answer with no URI in it.</summary>
+        public MultiUploadSasUri GetUploadUriAsyncV2(GetUploadUriAsyncV2RequestDTO req) => new MultiUploadSasUri();
     }
 
     class Robot : RobotBase

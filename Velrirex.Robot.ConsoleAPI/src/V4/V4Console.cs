@@ -523,7 +523,10 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 using (var fs = GetFileStream(screenShotPath))
                 {
                     var result = await this._client.GetUploadUriAsync(imageName, fs.Length, runInstanceId);
-                    await UploadFileStreamToStorage(RobotServiceApiUrl, imageName, result, fs, new UploadProgressData());
+                    if (!await UploadFileStreamToStorage(RobotServiceApiUrl, imageName, result, fs, new UploadProgressData()))
+                    {
+                        return null;
+                    }
                 }
                 return imageName;
             }
@@ -1547,7 +1550,7 @@ namespace Velrirex.Robot.ConsoleAPI.V4
                 //remove File ;
                 DeleteUploadVideoFile(uploadResult, model.FileFullName, model.JobId);
 
-                return videoId;
+                return uploadResult ? videoId : null;
             }
             catch (Exception ex)
             {
