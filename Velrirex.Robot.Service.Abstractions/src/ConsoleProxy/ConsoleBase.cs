@@ -251,13 +251,10 @@ namespace Velrirex.Robot.Service.Abstractions.ConsoleProxy
 
         public virtual void Dispose()
         {
-            // The loop is cancelled first, as Stop does, so that it ends with the console. Stop
-            // sets the task to null, so after Stop only the token source is disposed here.
-            if (_heartbeatCancellationTokenSource != null && !_heartbeatCancellationTokenSource.IsCancellationRequested)
-            {
-                _heartbeatCancellationTokenSource.Cancel();
-            }
+            // Stop sets the task to null, so after Stop only the token source is disposed here.
             _heartbeatTask?.Dispose();
+            // The loop is cancelled before its token source is disposed, so it ends with the console.
+            Stop();
             _heartbeatCancellationTokenSource?.Dispose();
         }
 
