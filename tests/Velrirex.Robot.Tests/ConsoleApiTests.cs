@@ -26,14 +26,20 @@ public class ConsoleApiTests
             method.ReturnType.IsValueType ? Activator.CreateInstance(method.ReturnType) : null;
     }
 
+    /// <summary>The V4 proxy as the robot service creates it.</summary>
+    static ConsoleBase Proxy() => ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+
+    /// <summary>The connection string of robot-1 on the test console at this URL.</summary>
+    static string ConnectionString(string url) => $"AuthenticationUrl={url}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={url}/v2/robothub";
+
     [Fact]
     public async Task Bind_AfterStartup_RegistersAndKeepsOneHeartbeatLoop()
     {
         var calls = new ConsoleRobotClientTests.Calls();
         var app = await ConsoleRobotClientTests.StartConsole(calls);
         var url = app.Urls.First();
-        var connectionString = $"AuthenticationUrl={url}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={url}/v2/robothub";
-        var proxy = ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+        var connectionString = ConnectionString(url);
+        var proxy = Proxy();
         var ticks = 0;
         proxy.GetLicenseRaw = () => "licence text";
         proxy.GetSessionState = () => Task.FromResult(SessionState.Active);
@@ -65,10 +71,10 @@ public class ConsoleApiTests
     public async Task Dispose_WithoutStop_EndsTheHeartbeatLoop()
     {
         var closed = $"http://127.0.0.1:{ServiceFixture.FreePort()}";
-        var proxy = ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+        var proxy = Proxy();
         var ticks = 0;
         proxy.GetRobotConfig = () => { Interlocked.Increment(ref ticks); return null; };
-        proxy.Startup(new ConsoleProxyStartupConfig { ConnectionString = $"AuthenticationUrl={closed}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={closed}/v2/robothub", IsBound = false, HeartbeatInterval = 200 });
+        proxy.Startup(new ConsoleProxyStartupConfig { ConnectionString = ConnectionString(closed), IsBound = false, HeartbeatInterval = 200 });
         await Task.Delay(1000);
         Assert.True(ticks > 0);
 
@@ -84,12 +90,12 @@ public class ConsoleApiTests
     {
         var app = await ConsoleRobotClientTests.StartConsole(new ConsoleRobotClientTests.Calls());
         var url = app.Urls.First();
-        var proxy = ConsoleProvider.CreateProxyInstance(ConsoleVersion.V4, new UserContext("user"), DispatchProxy.Create<ISystemInfoProvider, NoSystemInfo>());
+        var proxy = Proxy();
         proxy.GetLicenseRaw = () => "licence text";
         var video = Path.GetTempFileName();
         try
         {
-            proxy.Bind(new ConsoleConnectDto { BindKey = $"AuthenticationUrl={url}/connect/token;ClientId=robot-1;ClientSecret=secret-1;HubUrl={url}/v2/robothub" });
+            proxy.Bind(new ConsoleConnectDto { BindKey = ConnectionString(url) });
             Assert.Null(await proxy.UploadVideoFile(new UploadFileModel { JobId = Guid.NewGuid().ToString(), FileFullName = video }));
             Assert.True(File.Exists(video));
         }
